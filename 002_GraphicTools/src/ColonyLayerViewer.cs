@@ -100,7 +100,7 @@ public class ColonyLayerViewer : ImageViewer
     int filterIdx = ip.colorFilterList.IndexOf(colorFilter);
     // Aggregate filters have no joints of their own, so the contours come from the nearest earlier
     // filter that is not aggregate. This needs such a filter to come before it in the list.
-    while (filter.mode == CountMode.Aggregate)
+    while (filter.mode == CountMode.SameColors)
 	{ filter = ip.colorFilterList[--filterIdx]; }
     if (mode == 0)
     { foreach (Layer layer in filter.countJoint)

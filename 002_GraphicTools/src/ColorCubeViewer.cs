@@ -321,7 +321,7 @@ namespace GraphicTools
     /// client, x = 30 gives 0.075. The corners rotate about Z, and the other parts of the bands
     /// drag-rotate. A false return leaves the centre to other handlers.
     /// </summary>
-    public override bool MouseMove(ViewControl.ViewControl viewControl, PointF cPoint, Point mousePoint, Size clientSize, float pxlScale)
+    public override bool MouseMove(ViewControl viewControl, PointF cPoint, Point mousePoint, Size clientSize, float pxlScale)
     {
       float mouseX = (float)mousePoint.X / (float)clientSize.Width;
       float mouseY = (float)mousePoint.Y / (float)clientSize.Height;

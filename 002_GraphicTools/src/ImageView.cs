@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using ProcessTools;
 using DialogTools;
-using ViewControl;
+using ViewPanel = GraphicTools.ViewControl.ViewPanel;
 
 namespace GraphicTools
 {
@@ -224,7 +224,7 @@ namespace GraphicTools
     /// Selection is recomputed on every move. Items are hit-tested before viewers, and a viewer
     /// that claims the mouse returns early, so the tool gets no move event.
     /// </summary>
-    internal void MouseMove(ViewControl.ViewControl viewControl, Point mousePoint, PointF cPoint, float pxlScale)
+    internal void MouseMove(ViewControl viewControl, Point mousePoint, PointF cPoint, float pxlScale)
     {
       if (ip == null) return;
 

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using DialogTools;
 using ProcessTools;
-using ViewControl;
 
 namespace GraphicTools
 {
@@ -33,7 +32,7 @@ namespace GraphicTools
       return 1;
     }
 
-    public virtual bool MouseMove (ViewControl.ViewControl viewControl, PointF cPoint, Point mousePoint, Size clientSize, float pxlScale)
+    public virtual bool MouseMove (ViewControl viewControl, PointF cPoint, Point mousePoint, Size clientSize, float pxlScale)
     {
       return false;
     }

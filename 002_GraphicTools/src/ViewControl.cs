@@ -728,7 +728,7 @@ namespace GraphicTools
 		public ViewControl()
 		{
 			// キャプションパネルの設定
-			captionBar.alignMode = ButtonBar.AlignMode.Right;
+			captionBar.alignMode = ButtonBar.AlignMode.right;
 			// This matches the 17-pixel scrollbar allowance used by the fit scales.
 			captionBar.rightPad = 17;
 			captionBar.buttonWidth = 38;
@@ -868,10 +868,10 @@ namespace GraphicTools
 		private object captionBar_Event(object source, object eventId, object data)
 		{
             switch ((ButtonBar.EventId)eventId) {
-				case (ButtonBar.EventId.StayOn): {
+				case (ButtonBar.EventId.ButtonHover): {
 					return true; 
 					}
-				case (ButtonBar.EventId.Click): {
+				case (ButtonBar.EventId.ButtonClick): {
 					int idx = captionBar.ButtonList.IndexOf((ButtonBar.Button)data);
 					// Clicking the already selected tool deselects it (index -1). Choosing a
 					// different tool leaves pan mode first, so left clicks go to the tool.

@@ -49,7 +49,7 @@ namespace ProcessTools
                         }
                         // A fresh default joint is built on every call, so layers from a previous
                         // call are discarded.
-                        defaultJoint = new LayerJoint(this, "Default");
+                        defaultJoint = new LayerJoint(this, "Default", "");
                         defaultJoint.SetDefaultLayers(darkClusterList, mergeDistSqr);
                         break;
                     case CountMode.Light:
@@ -61,7 +61,7 @@ namespace ProcessTools
                             if (!clus.isAccepted && Rgb8Luma(clus.rgb8Avg) >= lumaThr && clus.fraction > minClusFrac)
                                 lightClusterList.Add(clus);
                         }
-                        defaultJoint = new LayerJoint(this, "Default");
+                        defaultJoint = new LayerJoint(this, "Default", "");
                         defaultJoint.SetDefaultLayers(lightClusterList, mergeDistSqr);
                         break;
                     case CountMode.All:
@@ -71,7 +71,7 @@ namespace ProcessTools
                             if (!clus.isAccepted && clus.fraction > minClusFrac)
                                 allClusterList.Add(clus);
                         }
-                        defaultJoint = new LayerJoint(this, "Default");
+                        defaultJoint = new LayerJoint(this, "Default", "");
                         defaultJoint.SetDefaultLayers(allClusterList, mergeDistSqr);
                         break;
                     // Auto counts the regions of clusters clearly lighter or darker than the
@@ -114,7 +114,7 @@ namespace ProcessTools
                 string[] jointStrings = filterString.Split('|');
                 acceptJoint = new LayerJoint(this, "Accept", jointStrings[0]);
                 if (jointStrings.Length < 2)
-                    rejectJoint = new LayerJoint(this, "Reject");
+                    rejectJoint = new LayerJoint(this, "Reject", "");
                 else
                     rejectJoint = new LayerJoint(this, "Reject", jointStrings[1]);
             }

@@ -1,4 +1,3 @@
-using PaintTools;
 using System;
 using System.Collections.Generic;
 

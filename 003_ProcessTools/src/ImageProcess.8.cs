@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using PaintTools;
 using System.Drawing;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -824,7 +824,6 @@ namespace ProcessTools {
         /// </summary>
         public static ImageProcess ip;
         public static Exception testEx;
-        public int editFilterIdx;
         public ColorFilter editFilter {
             get {
                 // Any index outside the list, including −1, means no filter is being edited.

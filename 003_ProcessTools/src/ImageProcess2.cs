@@ -8,7 +8,6 @@ using System.Drawing;
 using Point = System.Drawing.Point;
 using PointF = System.Drawing.PointF;
 using static System.Math;
-using static ProcessTools.ShapeModeFlags;
 
 namespace ProcessTools {
     public partial class ImageProcess {
