@@ -73,7 +73,7 @@ namespace FlashGrow20.CommonTools
             // the insert.
             while (!string.IsNullOrWhiteSpace(nam))
             {
-                imageName = ProcessContext.SufixIncrement(imageName);
+                imageName = FileTools.SufixIncrement(imageName);
                 parm.Clear();
                 parm.Add("@imageName", imageName);
                 nam = Storage.getString("Select Name from CapturedImages where Name=@imageName;", parm);

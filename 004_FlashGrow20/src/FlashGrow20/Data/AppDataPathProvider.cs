@@ -152,7 +152,10 @@ namespace FlashGrow20.Data
         private bool GrantAccess( string fullPath )
         {
             DirectoryInfo dInfo = new DirectoryInfo(fullPath);
-            DirectorySecurity dSecurity = dInfo.GetAccessControl();
+            DirectorySecurity dSecurity;
+            // Mono has no access rules (it throws PlatformNotSupportedException): the folder keeps the
+            // permissions it was created with.
+            try { dSecurity = dInfo.GetAccessControl(); } catch (PlatformNotSupportedException) { return false; }
             dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
             dInfo.SetAccessControl(dSecurity);
             return true;

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Data.SQLite;
 
-using log4net;
 
 
 using System.Runtime.Serialization.Json;

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using TIS.Imaging;
 
 namespace FlashGrow20.Data
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using static DialogTools.MessageWindow;
 
 namespace FlashGrow20.Data
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Data.SQLite;
 using System.Data;
 using System.Windows.Forms;
-using FlashGrow20.TemporalUtils;
 using System.IO;
 using System.Linq;
 using System.Globalization;
@@ -12,7 +11,6 @@ using System.Text;
 using System.Threading;
 using System.Diagnostics;
 
-using FlashGrow20.UsersAdministration;
 using Etg;
 
 using NewAppFG2.Properties;

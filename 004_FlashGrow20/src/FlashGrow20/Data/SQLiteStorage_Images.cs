@@ -2,10 +2,8 @@ using System;
 using System.Data.SQLite;
 using System.Data;
 using System.Windows.Forms;
-using FlashGrow20.TemporalUtils;
 using System.Linq;
 using System.Text;
-using FlashGrow20.UsersAdministration;
 
 using NewAppFG2.Properties;
 

@@ -7,8 +7,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Windows.Forms;
 using NewAppFG2;
-using MethodTools;
-using Vanara.PInvoke;
 using Properties = NewAppFG2.Properties;
 
 namespace FlashGrow20.Data
@@ -297,7 +295,7 @@ namespace FlashGrow20.Data
             StringBuilder sqlCmd = new StringBuilder("--Add new input values to Worksheets.\n");
             sqlCmd.Append("ALTER TABLE WorkSheets ADD Th_to_Background INTEGER Default Null;").Append("\n");
             sqlCmd.Append("ALTER TABLE WorkSheets ADD Abs_min_diameter Real Default Null;").Append("\n");
-            sqlCmd.Append("Insert into AccessList (Id,Resource,Role,Permissions) VALUES(41,'ctrl_btnDeleteWorkSheet',2,1+2);").Append("\n");
+            sqlCmd.Append("Insert into AccessList (Resource,Role,Permissions) VALUES('ctrl_btnDeleteWorkSheet',2,1+2);").Append("\n");
 
             //dataConnection
             this.dataConnect();

@@ -25,7 +25,9 @@ namespace FlashGrow20.Data
             // Tables are created only when the file holds no data, then updateVersion runs on
             // every call, so a fresh file also walks the upgrade chain up to the target version.
             SettingsData settingsData = new SettingsData(name);
-            SQLiteStorage_Settings storageSettings = new SQLiteStorage_Settings(name);            
+            SQLiteStorage_Settings storageSettings = new SQLiteStorage_Settings(name) { encriptar = false };
+            // Debian's SQLite has no encryption codec: the file is kept unencrypted, under its plain name.
+            storageSettings.filePath = storageSettings.getPathFromFilename(name);
             if (!storageSettings.bdContieneDatos())
             {
                 storageSettings.createDataTables();
@@ -39,7 +41,8 @@ namespace FlashGrow20.Data
         public override ViewsData createViewsData(string name)
         {
             ViewsData viewsData = new ViewsData(name);
-            SQLiteStorage_Views storageViews = new SQLiteStorage_Views(name);           
+            SQLiteStorage_Views storageViews = new SQLiteStorage_Views(name) { encriptar = false };
+            storageViews.filePath = storageViews.getPathFromFilename(name);
             if (!storageViews.bdContieneDatos())
             {
                 storageViews.createDataTables();                
@@ -53,7 +56,8 @@ namespace FlashGrow20.Data
         public override ImagesData createImagesData(string name)
         {
             ImagesData imagesData = new ImagesData(name);
-            SQLiteStorage_Images storageImages = new SQLiteStorage_Images(name);
+            SQLiteStorage_Images storageImages = new SQLiteStorage_Images(name) { encriptar = false };
+            storageImages.filePath = storageImages.getPathFromFilename(name);
             if (!storageImages.bdContieneDatos())           
             {
                 storageImages.createDataTables();

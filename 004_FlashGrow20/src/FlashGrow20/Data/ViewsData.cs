@@ -243,7 +243,8 @@ namespace FlashGrow20.Data
             ViewValues.Add("'Custom View'");
 
             Views.Add("DataSource");
-            ViewValues.Add("'" + EscapeSql(view.DataSource) + "'");            
+            // CustomView has doubled its quotes already.
+            ViewValues.Add("'" + view.DataSource + "'");
             
             storage.insertInto("Views", Views.ToArray(), ViewValues.ToArray());
 
