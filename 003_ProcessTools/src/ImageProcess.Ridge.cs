@@ -12,17 +12,18 @@ namespace ProcessTools
         public unsafe int ForwardRidgeList(Ridge ridge, int node, int dir)
         {
             pFlag[node] |= fRidgeDone;
-            for (Ridgel ridgel = new Ridgel(node, dir); ridgel.val != 0; ridgel = ridgel.next)
+            Ridgel ridgel = new Ridgel(node, dir);
+            while (true)
             {
                 ridge.ridgels.Add(ridgel);
                 int end = ridgel.node + dir4Inc[ridgel.dir];
                 if (end == node)
                     return -1;
                 pFlag[end] |= fRidgeDone;
-                if (ridgel.next.val == 0)
+                ridgel = ridgel.next;
+                if (ridgel.val == 0)
                     return end;
             }
-            return node;
         }
 
         /// <summary>
