@@ -88,4 +88,23 @@ public class DataLayerTests
         Assert.Equal(new[] { "Plate id", "Counted colonies" }, mine.List.Where(c => c.Visible).OrderBy(c => c.Position).Select(c => c.HeaderText));
         Assert.Equal(new[] { "Name", "Count" }, mine.List.Where(c => c.Visible).OrderBy(c => c.Position).Select(c => c.FieldOnSource));
     }
+
+    [Fact]
+    public void AMethodWrittenBySettingsStorageReadsBackEqual()
+    {
+        var store = (SQLiteStorage_Settings)Settings;
+        var filler = new MethodFiller_Storage(Settings, "Default");
+        Method method = filler.fillMethod(Settings);
+        method.colonyClassSettings = filler.fillColonies(method, Settings);
+        method.Id = store.getNextId("CountSettings");
+        method.name = "Copy";
+        method.dilutionFactor = 10;
+        method.colonyClassSettings.Colonies[0].id = store.getNextId("ColonyClassSettings");
+        Assert.True(store.WriteMethod(method));
+        var back = new MethodFiller_Storage(Settings, "Copy");
+        Method read = back.fillMethod(Settings);
+        read.colonyClassSettings = back.fillColonies(read, Settings);
+        Assert.Equal(0, read.CompareTo(method));
+        Assert.Equal(10.0, read.dilutionFactor);
+    }
 }
