@@ -9,7 +9,7 @@ namespace GraphicTools {
 	public class ScaledMapViewer : ImageViewer {
 		public ImageProcess ip;
 		public ImageROI clipROI;
-		public enum ColorMode { Default, Tuned, Cluster, Layer }
+		public enum ColorMode { Default, Tuned, Cluster, Layer, Gray }
 		public ColorMode colorMode;
 		public int hueTune;
 		public int satPercent;
@@ -102,6 +102,8 @@ namespace GraphicTools {
 						if(b > 255)
 							b = 255;
 
+						if(colorMode == ColorMode.Gray)
+							r = g = b = (r + g + b) / 3;
 						// Alpha is forced to 0xff, so the map is fully opaque.
 						pViewMap[p] = r << 16 | g << 8 | b | unchecked((int)0xff000000);
 					}

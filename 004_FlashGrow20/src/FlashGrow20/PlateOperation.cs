@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using GraphicTools;
-using TIS.Imaging.VCDHelpers;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
 using DialogTools;
@@ -290,14 +289,14 @@ namespace FlashGrow20
         scaledBmp = workBmp;
         CapturedImage = scaledBmp;
         calibrationImage = new ImageView( 
-          "Calibration Image", ImageView.ViewType.Basic,
+          "Calibration Image", ImageView.ViewType.Map,
           scaledBmp.Size, vs.mmNominalHeight, ip );
         im.AddView( calibrationImage );
         reflectedViewer = new ScaledMapViewer( ip );
         reflectedViewer.clipROI = ImageROI.FromSizeAndMargin( scaledBmp.Size, 0 );
         calibrationImage.AddViewer( reflectedViewer );
         calibrationGrid = new CalibrationGrid();
-        calibrationGrid.enabledInteractions = CalibrationGrid.Interaction.Focus | CalibrationGrid.Interaction.Center;
+        calibrationGrid.enabledInteractions = CalibrationGrid.Interaction.Resize | CalibrationGrid.Interaction.Move;
         calibrationGrid.diameter = 80.0f * pxlmm00;
         calibrationGrid.maxDiam = 90.0f * pxlmm00;
         calibrationGrid.minDiam = 70.0f * pxlmm00;
@@ -403,13 +402,13 @@ namespace FlashGrow20
         switch (viewMode)
         {
           case TASViewMode.Basin:
-            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Basins;
+            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Basin;
             break;
           case TASViewMode.Area:
-            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Areas;
+            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Area;
             break;
           case TASViewMode.Region:
-            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Regions;
+            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Region;
             break;
           case TASViewMode.None:
             colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.None;
@@ -418,14 +417,14 @@ namespace FlashGrow20
               processedView.Invalidate();
             break;
           case TASViewMode.Cluster:
-            processedMapViewer.colorMode = ScaledMapViewer.ColorMode.Clustered;
-            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Path;
+            processedMapViewer.colorMode = ScaledMapViewer.ColorMode.Cluster;
+            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Default;
             if (processedView != null)
               processedView.Invalidate();
             break;
           case TASViewMode.Layer:
-            processedMapViewer.colorMode = ScaledMapViewer.ColorMode.Leveled;
-            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Path;
+            processedMapViewer.colorMode = ScaledMapViewer.ColorMode.Layer;
+            colonyLayerViewer.drawMode = ColonyLayerViewer.DrawMode.Default;
             if (processedView != null)
               processedView.Invalidate();
             break;
@@ -871,22 +870,22 @@ namespace FlashGrow20
           image16ROI = null;
           goto case PrcStep.PreProcess;
         case PrcStep.PreProcess:
-          ip.ReinitProcess( ImageProcess.PrcLevel.None );
+          ip.ReinitProcess( ImageProcess.PrcLevel.ColorMap );
           break;
         case PrcStep.PrimSegment:
-          ip.ReinitProcess( ImageProcess.PrcLevel.Tesellated );
+          ip.ReinitProcess( ImageProcess.PrcLevel.PrimSegment );
           break;
         case PrcStep.SecSegment:
-          ip.ReinitProcess( ImageProcess.PrcLevel.Segmented );
+          ip.ReinitProcess( ImageProcess.PrcLevel.SecSegment );
           break;
         case PrcStep.Histogram:
-          ip.ReinitProcess( ImageProcess.PrcLevel.Histogram );
+          ip.ReinitProcess( ImageProcess.PrcLevel.Histograms );
           break;
         case PrcStep.Clustering:
-          ip.ReinitProcess( ImageProcess.PrcLevel.Clustered );
+          ip.ReinitProcess( ImageProcess.PrcLevel.Clusters );
           break;
         case PrcStep.BuildBlobs:
-          ip.ReinitProcess( ImageProcess.PrcLevel.Leveled );
+          ip.ReinitProcess( ImageProcess.PrcLevel.Filters );
           break;
       }
     }
@@ -1263,13 +1262,13 @@ namespace FlashGrow20
       imageCircle = new Circle();
       imageCircle.Event += new GenericEventHandler( imageCircle_Event );
       capturedMapViewer = new ScaledMapViewer( ip );
-      capturedMapViewer.colorMode = ScaledMapViewer.ColorMode.unchanged;
+      capturedMapViewer.colorMode = ScaledMapViewer.ColorMode.Default;
       capturedView = new ImageView(
-        "Captured Image", ImageView.ViewType.Basic,
+        "Captured Image", ImageView.ViewType.Map,
         scaledBmp.Size, vs.mmNominalHeight, ip );
       im.AddView( capturedView );
 
-      capturedView.viewType = ImageView.ViewType.Basic;
+      capturedView.viewType = ImageView.ViewType.Map;
       capturedView.AddViewer( capturedMapViewer );
     }
 
@@ -1312,7 +1311,7 @@ namespace FlashGrow20
       if (processedView == null)
       {
         processedMapViewer = new ScaledMapViewer( ip );
-        processedMapViewer.colorMode = ScaledMapViewer.ColorMode.unchanged;
+        processedMapViewer.colorMode = ScaledMapViewer.ColorMode.Default;
         colonyLayerViewer = new ColonyLayerViewer( ip );
         countRegionViewer = new RegionPathViewer( countROI.RegionPath );
         layerSelectionViewer = new LayerSelectionViewer( ip );
@@ -1327,10 +1326,10 @@ namespace FlashGrow20
         countCircle.center.Y = (float)vs.countCircleY;
         countCircle.Event += new GenericEventHandler( countCircle_Event );
         processedView = new ImageView(
-          "Processed Image", ImageView.ViewType.Basic,
+          "Processed Image", ImageView.ViewType.Map,
           scaledBmp.Size, vs.mmNominalHeight, ip );
         im.AddView( processedView );
-        processedView.viewType = ImageView.ViewType.Basic;
+        processedView.viewType = ImageView.ViewType.Map;
         processedView.AddViewer( processedMapViewer );
         processedView.AddViewer( colonyLayerViewer );
         processedView.AddViewer( countRegionViewer );
@@ -1427,11 +1426,11 @@ namespace FlashGrow20
     {
       cubeViewer = new ColorCubeViewer( ip );
       colorCubeView = new ImageView(
-        "Color Cube", ImageView.ViewType.ColorCube,
+        "Color Cube", ImageView.ViewType.Cube,
         scaledBmp.Size, vs.mmNominalHeight, ip );
       im.AddView( colorCubeView );
       colorCubeView.AddViewer( cubeViewer );
-      colorCubeView.viewType = ImageView.ViewType.ColorCube;
+      colorCubeView.viewType = ImageView.ViewType.Cube;
       colorCubeView.viewSize = new Size( 512, 512 );
     }
 
@@ -1469,28 +1468,28 @@ namespace FlashGrow20
       switch (interaction)
       {
         case ImageInteraction.ImageDiameter:
-          imageCircle.enabledInteractions = Circle.Interaction.Diameter;
+          imageCircle.enabledInteractions = Circle.Interaction.Resize;
           return true;
         case ImageInteraction.ImageCenter:
-          imageCircle.enabledInteractions = Circle.Interaction.Center;
+          imageCircle.enabledInteractions = Circle.Interaction.Move;
           return true;
         case ImageInteraction.PlateDiameter:
-          plateCircle.enabledInteractions = Circle.Interaction.Diameter;
+          plateCircle.enabledInteractions = Circle.Interaction.Resize;
           return true;
         case ImageInteraction.ShapeStyle:
-          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.Select;
+          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.RegionEvents;
           return true;
         case ImageInteraction.MinColDiam:
-          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.Select;
+          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.RegionEvents;
           return true;
         case ImageInteraction.MaxColDiam:
-          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.Select;
+          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.RegionEvents;
           return true;
         case ImageInteraction.LayerFilter:
-          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.Select;
+          layerSelectionViewer.enabledInteractions = LayerSelectionViewer.Interaction.RegionEvents;
           return true;
         case ImageInteraction.ValidArea:
-          countCircle.enabledInteractions = Circle.Interaction.Center | Circle.Interaction.Diameter;
+          countCircle.enabledInteractions = Circle.Interaction.Move | Circle.Interaction.Resize;
           countCircle.color = vs.countRegionColor;
           processedView.ClearTools();
           processedView.AddTool( addAreaTool );
@@ -1607,7 +1606,7 @@ namespace FlashGrow20
 
       switch ((Circle.Interaction)eventId)
       {
-        case Circle.Interaction.Center:
+        case Circle.Interaction.Move:
           PointF center = (PointF)data;
           float rad = center.Module();
           // The centre is kept so the whole count circle stays inside the ROI circle: pxlRoiDiam
@@ -1639,7 +1638,7 @@ namespace FlashGrow20
           ccircle.center.Y = center.Y;
           context.RefreshOperation( PrcStep.RoiLimits );
           return true;
-        case Circle.Interaction.Diameter:
+        case Circle.Interaction.Resize:
           float diameter = (float)data;
           if (diameter > vs.pxlRoiDiam)
             diameter = vs.pxlRoiDiam;
@@ -1679,7 +1678,7 @@ namespace FlashGrow20
       Circle circle = source as Circle;
       switch ((Circle.Interaction)eventId)
       {
-        case Circle.Interaction.Diameter:
+        case Circle.Interaction.Resize:
           float diameter = (float)data;
           circle.diameter = diameter;
           vs.mmPlateDiam = diameter / vs.pxlmmScaled;
@@ -1695,7 +1694,7 @@ namespace FlashGrow20
     {
       switch ((LayerSelectionViewer.EventId)eventId)
       {
-        case LayerSelectionViewer.EventId.Position:
+        case LayerSelectionViewer.EventId.OverPixel:
           if (data != null)
           {
             try
@@ -1817,7 +1816,7 @@ namespace FlashGrow20
     {
       switch ((CalibrationGrid.Interaction)eventId)
       {
-        case CalibrationGrid.Interaction.Focus:
+        case CalibrationGrid.Interaction.Resize:
           float diameter = (float)data;
           // Pixel height of the 80 mm ring at nominal focus; a larger drawn diameter means the
           // plate is nearer, so z is positive.
@@ -1835,7 +1834,7 @@ namespace FlashGrow20
           vs.mmCalOffY = newY;
           _resultValid = true;
           return true;
-        case CalibrationGrid.Interaction.Center:
+        case CalibrationGrid.Interaction.Move:
           PointF center = (PointF)data;
           float newOffX = (float)center.X / pxlmmPrimary;
           if (newOffX < -vs.mmMaxHorzDev)

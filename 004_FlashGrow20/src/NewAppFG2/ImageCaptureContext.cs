@@ -10,15 +10,12 @@ using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
 
-using FlashGrow20.CommonTools.DisplayMessageDialogs;
-using DataCaptureTools.Resources;
 using System.ComponentModel;
 using NewAppFG2.Data;
 using System.Data;
 
 using System.Drawing;
 using System.Configuration;
-using Vanara.PInvoke;
 using FlashGrow20.CommonTools;
 
 namespace NewAppFG2

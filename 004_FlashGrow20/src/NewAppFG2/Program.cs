@@ -1,30 +1,71 @@
 using System;
+using System.Windows.Forms;
+using FlashGrow20;
 using FlashGrow20.Data;
+using Licensing;
+using NewAppFG2.Data;
 
 namespace NewAppFG2
 {
     static class Program
     {
         /// <summary>
-        /// Opens the program's three stores in its data folder, creating, seeding and upgrading
-        /// them on first use.
+        /// Creates the data folders and the three stores (seeded and upgraded on first use), the
+        /// environment on the settings store, and the program's context with its jobs.
         /// </summary>
-        public static ProcessContext OpenStores()
+        public static ProcessContext Start()
         {
+            AppDataPathProvider.Instance.GetImagesDataFolderPath();
             StoreFactorySQLite factory = new StoreFactorySQLite();
-            return new ProcessContext
+            ProcessContext context = new ProcessContext
             {
                 SettingsData = factory.createSettingsData("Settings"),
                 viewsData = factory.createViewsData("Views"),
                 ImagesData = factory.createImagesData("Images"),
             };
+            IStorage settings = context.SettingsData.storage;
+            context.ImageCaptureContext = new ImageCaptureContext(settings) { imagesData = context.ImagesData, ProcessContext = context };
+            context.ImageCaptureContext.ExtTrigger += context.RaiseExtTrigger;
+            context.MethodContext = new MethodContext { Storage = settings };
+            context.Permission = new Permission(settings, context);
+            context.LoadValueLimits();
+            context.ImageManager = new ImageManager();
+            context.PlateOperation = new PlateOperation(context, context.ImageManager);
+            context.ImageCaptureContext.PlateOperation = context.PlateOperation;
+            return context;
+        }
+
+        /// <summary>
+        /// Shows the licence prompt. OK tries the key typed in; Cancel ("Use mode Lite") or a
+        /// refused key leaves the program in lite mode.
+        /// </summary>
+        static bool CheckLicence()
+        {
+            using (ActivationKeyForm form = new ActivationKeyForm())
+            {
+                string signature = LicenceCheck.SystemSignature();
+                form.SystemSignatureText = signature;
+                if (form.ShowDialog() != DialogResult.OK)
+                    return false;
+                if (LicenceCheck.IsValidKey(signature, form.ActivationKeyText))
+                    return true;
+                MessageBox.Show(Properties.Resources.ModeLiteActive, form.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
         }
 
         [STAThread]
         static void Main()
         {
-            ProcessContext context = OpenStores();
-            Console.WriteLine("Data folder: " + AppDataPathProvider.Instance.GetVersionDataFolderPath());
+            Application.EnableVisualStyles();
+            ProcessContext context = Start();
+            context.ValidKey = CheckLicence();
+            using (LoginDialog login = new LoginDialog(context))
+                if (login.ShowDialog() != DialogResult.OK)
+                    return;
+            Application.Run(new MainForm(context));
+            context.LogOut();
+            context.ImageCaptureContext.Dispose();
         }
     }
 }

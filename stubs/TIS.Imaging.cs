@@ -1,0 +1,77 @@
+// Stand-in for the camera SDK TIS.Imaging, a device's library that is not available here. It has
+// only the members that IcTools.IcManager and ProcessContext call, and it finds no camera: the
+// device list is empty, so capture works only from a file.
+using System;
+using System.Drawing;
+
+namespace TIS.Imaging
+{
+    public class Device
+    {
+        public string Name { get; private set; }
+        readonly string serialNumber;
+
+        public Device(string name, string serialNumber)
+        {
+            Name = name;
+            this.serialNumber = serialNumber;
+        }
+
+        public bool GetSerialNumber(out string serial)
+        {
+            serial = serialNumber;
+            return serial != null;
+        }
+    }
+
+    public class ImageBuffer
+    {
+        public Bitmap Bitmap { get; internal set; }
+    }
+
+    public class ICImagingControl : IDisposable
+    {
+        public Device[] Devices { get { return new Device[0]; } }
+        public Device DeviceCurrent { get; private set; }
+        public bool DeviceValid { get { return DeviceCurrent != null; } }
+        public bool LiveVideoRunning { get; private set; }
+        public float ExposureSeconds { get; set; }
+        public int RedGain { get; set; }
+        public int GreenGain { get; set; }
+        public int BlueGain { get; set; }
+        public ImageBuffer ImageActiveBuffer { get; } = new ImageBuffer();
+
+        public void Open(Device device)
+        {
+            DeviceCurrent = device;
+        }
+
+        public void LiveStart()
+        {
+            CheckDevice();
+            LiveVideoRunning = true;
+        }
+
+        public void LiveStop()
+        {
+            LiveVideoRunning = false;
+        }
+
+        public void MemorySnapImage(int timeoutMs)
+        {
+            CheckDevice();
+        }
+
+        void CheckDevice()
+        {
+            if (!DeviceValid)
+                throw new InvalidOperationException("No imaging device is open.");
+        }
+
+        public void Dispose()
+        {
+            LiveStop();
+            DeviceCurrent = null;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using NewAppFG2;
+using Xunit;
+
+public class StartTests
+{
+    /// <summary>
+    /// The program's start on the temporary data folder, logged in as the default operator.
+    /// </summary>
+    public static ProcessContext LoggedIn(string user = "operator")
+    {
+        DataFolder.Settings.ToString();
+        ProcessContext context = Program.Start();
+        Assert.True(context.LogIn(user, user));
+        return context;
+    }
+
+    [Fact]
+    public void TheStartOpensTheStoresAndTheEnvironmentAndLogsInADefaultUser()
+    {
+        ProcessContext context = LoggedIn();
+        Assert.Equal(0, context.UserID);
+        Assert.Equal("camera", context.ImageCaptureContext.ImagingDevice.Name);
+        Assert.Equal("72BUC02", context.ImageCaptureContext.DeviceModel.Name);
+        Assert.Equal(0.0001, context.InoculatedVolumeMin);
+        Assert.Equal(60, context.ImageCaptureContext.MinutesForAutomaticLogout);
+        Assert.Same(context.PlateOperation, context.ImageCaptureContext.PlateOperation);
+        Assert.False(context.ValidKey);
+        context.LogOut();
+        Assert.Equal(-1, context.UserID);
+    }
+
+    [Fact]
+    public void WithoutAValidKeyTheLiteRoleDecides()
+    {
+        ProcessContext context = LoggedIn();
+        Assert.True(context.Permission.AccessPermissionCurrentUser("tabbar_colonyCountBar"));
+        Assert.False(context.Permission.AccessPermissionCurrentUser("tabbar_resultsViewBar"));
+        Assert.Equal("1", context.SettingsData.storage.getString("SELECT count(*) FROM AccessList WHERE Resource='tabbar_resultsViewBar' AND Role=0"));
+        context.LogOut();
+    }
+
+    [Fact]
+    public void AFailedLogInIsLoggedAndAGoodOneOpensASession()
+    {
+        ProcessContext context = Program.Start();
+        var storage = context.SettingsData.storage;
+        var name = new Dictionary<string, string> { { "@Name", "programmer" } };
+        string failed = storage.getString("SELECT count(*) FROM FailedLogins WHERE UserName=@Name;", name);
+        Assert.False(context.LogIn("programmer", "operator"));
+        Assert.Equal(-1, context.UserID);
+        Assert.Equal(int.Parse(failed) + 1, int.Parse(storage.getString("SELECT count(*) FROM FailedLogins WHERE UserName=@Name;", name)));
+        Assert.True(context.LogIn("programmer", "programmer"));
+        Assert.Equal(1, context.UserID);
+        Assert.Null(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
+        context.LogOut();
+        Assert.NotNull(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
+    }
+}
