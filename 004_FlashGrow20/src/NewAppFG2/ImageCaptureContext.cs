@@ -24,6 +24,7 @@ namespace NewAppFG2
     /// Holds the active environment: system settings, imaging device, calibration run and barcode
     /// reader. Each save inserts new rows, marks the old ones DiscardedBy, and reloads.
     /// </summary>
+    [System.ComponentModel.TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public class ImageCaptureContext : Subject<IDisposable>, INotifyPropertyChanged, System.IDisposable, FlashGrow20.CommonTools.IObserver<System.IDisposable>
     {
         #region Global Variables

@@ -10,6 +10,7 @@ namespace NewAppFG2
     /// <summary>
     /// A row of the ImagingDevice table: the camera and flash unit, or "From File".
     /// </summary>
+    [System.ComponentModel.TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public class ImagingDevice : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

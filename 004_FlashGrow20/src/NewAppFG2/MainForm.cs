@@ -26,7 +26,10 @@ namespace NewAppFG2
         /// <summary>
         /// The tabs whose screens are in the build, in bar order; the first is the home screen.
         /// </summary>
-        public static readonly List<Tab> Tabs = new List<Tab>();
+        public static readonly List<Tab> Tabs = new List<Tab>
+        {
+            new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = () => new ctrlColonyCount() },
+        };
 
         readonly ProcessContext context;
         readonly ToolStrip tabBar = new ToolStrip { Name = "tabBar", ImageScalingSize = new Size(32, 32), GripStyle = ToolStripGripStyle.Hidden };
@@ -38,16 +41,16 @@ namespace NewAppFG2
         {
             this.context = context;
             Text = Application.ProductName;
-            Size = new Size(1200, 800);
+            StartPosition = FormStartPosition.Manual;
+            Bounds = Screen.PrimaryScreen.WorkingArea;
             StatusStrip status = new StatusStrip();
             status.Items.AddRange(new ToolStripItem[] { lblUser, lblPixel });
             split.Panel2.Controls.Add(context.ImageManager.Panel);
             Controls.AddRange(new Control[] { split, tabBar, status });
-            split.SplitterDistance = 480;
+            split.SplitterDistance = 450;
             context.OwnerForm = this;
             context.UIContext = System.Threading.SynchronizationContext.Current;
             context.ChangeCursor = cursor => Cursor = cursor;
-            context.HomeRequested += ShowHome;
             context.SessionExpired += () => BeginInvoke(new Action(LogInAgain));
             context.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(ProcessContext.PxlInfoStatusLabel)) lblPixel.Text = context.PxlInfoStatusLabel; };
             BuildTabBar();

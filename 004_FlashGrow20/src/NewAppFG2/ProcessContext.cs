@@ -17,6 +17,7 @@ namespace NewAppFG2
     /// The program's context: its stores, the current user and session, the environment and the
     /// contexts of its jobs, and the plate operation that the screens share.
     /// </summary>
+    [System.ComponentModel.TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public partial class ProcessContext : INotifyPropertyChanged
     {
         public enum ProcessState { Other, CountRun, CountSettings, ExternalCounter, SATParams, WorksheetOperation, Verification, ImageCaptureSettings, Calibration, ViewResults }
@@ -28,10 +29,6 @@ namespace NewAppFG2
         /// back to the log-in.
         /// </summary>
         public event Action SessionExpired;
-        /// <summary>
-        /// Raised by SendToHome; the main window shows the home screen.
-        /// </summary>
-        public event Action HomeRequested;
         public event Action ExtTrigger;
 
         public SettingsData SettingsData { get; set; }
@@ -41,6 +38,7 @@ namespace NewAppFG2
         public ImageCaptureContext ImageCaptureContext { get; set; }
         public PlateOperation PlateOperation { get; set; }
         public ImageManager ImageManager { get; set; }
+        public WorksheetContext WorksheetContext { get; set; }
         public Permission Permission { get; set; }
 
         public IImageHandler ImageHandler { get { return ImageCaptureContext.ImageHandler; } }
@@ -61,6 +59,16 @@ namespace NewAppFG2
         public ProcessState State { get { return state; } set { state = value; NotifyPropertyChanged(nameof(State)); } }
 
         public bool Rejecting { get; set; }
+
+        bool remoteInput;
+        eRemoteInputMode remoteInputMode;
+        /// <summary>
+        /// True when the plates' input values come from the remote input (a folder or a worksheet)
+        /// instead of the screen.
+        /// </summary>
+        public bool RemoteInput { get { return remoteInput; } set { remoteInput = value; NotifyPropertyChanged(nameof(RemoteInput)); NotifyPropertyChanged(nameof(NotRemoteInput)); } }
+        public bool NotRemoteInput { get { return !remoteInput; } }
+        public eRemoteInputMode RemoteInputMode { get { return remoteInputMode; } set { remoteInputMode = value; NotifyPropertyChanged(nameof(RemoteInputMode)); } }
         public bool CaptureFromFile { get; set; }
 
         public Form OwnerForm { get; set; }
@@ -133,6 +141,7 @@ namespace NewAppFG2
             storage.ExecuteNonQuery("INSERT INTO Session (Id,UserId,StartTime,UTCStartTime) VALUES (@Id,@UserId,@Time,@UTCTime);", times, true);
             ImageCaptureContext.UserId = UserID;
             MethodContext.UserId = UserID;
+            WorksheetContext.UserId = UserID;
             reInitSessionTimer();
             return true;
         }
@@ -179,9 +188,14 @@ namespace NewAppFG2
 
         #endregion
 
+        /// <summary>
+        /// Brings the shared image panel back to its default, empty state, so that a screen opening
+        /// does not show the views another screen left there.
+        /// </summary>
         public void SendToHome()
         {
-            HomeRequested?.Invoke();
+            PlateOperation?.DisableInteraction();
+            ImageManager?.ClearImagePanels();
         }
 
         public void Toast(string message)

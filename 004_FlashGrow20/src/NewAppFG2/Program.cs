@@ -27,11 +27,17 @@ namespace NewAppFG2
             context.ImageCaptureContext = new ImageCaptureContext(settings) { imagesData = context.ImagesData, ProcessContext = context };
             context.ImageCaptureContext.ExtTrigger += context.RaiseExtTrigger;
             context.MethodContext = new MethodContext { Storage = settings };
+            context.MethodContext.SetCurrentMethodByName(context.MethodContext.DefaultMethodName);
+            context.WorksheetContext = new WorksheetContext(settings);
             context.Permission = new Permission(settings, context);
             context.LoadValueLimits();
             context.ImageManager = new ImageManager();
             context.PlateOperation = new PlateOperation(context, context.ImageManager);
             context.ImageCaptureContext.PlateOperation = context.PlateOperation;
+            // The environment's "From File" device captures from a file; so does a machine with no
+            // camera connected, where no other capture can work.
+            context.CaptureFromFile = context.ImageCaptureContext.ImagingDevice.Name == "From File"
+                || context.ImageCaptureContext.IcManager.Control.Devices.Length == 0;
             return context;
         }
 

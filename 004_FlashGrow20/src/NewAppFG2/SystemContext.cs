@@ -11,6 +11,7 @@ namespace NewAppFG2
     /// The active row of the System table: password rules, separators, export folders and screen
     /// resolution. Each save writes a new row; the caller discards the old one.
     /// </summary>
+    [System.ComponentModel.TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public class SystemContext : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

@@ -13,6 +13,7 @@ namespace NewAppFG2
     /// Estructura para almacenar los datos del worksheet que puede ser añadidos a un
     /// extendedworksheet
     /// </summary>
+    [System.ComponentModel.TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public class WorksheetContext : INotifyPropertyChanged
     {
         #region Variables

@@ -728,23 +728,24 @@ namespace NewAppFG2.CustomControls
                 return;
             }
             // The excluded fraction is shown with two decimals and a percent sign, for example
-            // 12.3456 → "12.35 %". The reverse parse does not strip the " %" suffix.
+            // 12.3456 → "12.35 %". The reverse parse strips the " %" suffix.
             cevent.Value = ((float)cevent.Value).ToString("0.00") + " %";
         }
 
         private void _2DecToFloat(object sender, ConvertEventArgs cevent)
         {
+            string text = cevent.Value.ToString().Replace("%", "").Trim();
             if (cevent.DesiredType == typeof(float))
             {
-                cevent.Value = float.Parse(cevent.Value.ToString());
+                cevent.Value = float.Parse(text);
                 return;
             }
             if (cevent.DesiredType == typeof(int))
             {
-                cevent.Value = int.Parse(cevent.Value.ToString());
+                cevent.Value = int.Parse(text);
                 return;
             }
-            cevent.Value = double.Parse(cevent.Value.ToString());
+            cevent.Value = double.Parse(text);
         }
 
         private void cmbResultsGroup_SelectedIndexChanged(object sender, EventArgs e)

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using NewAppFG2.CommonTools.ModalDialogs;
 using NewAppFG2.CustomControls.ModelViews;
 using NewAppFG2.Data;
-using DotComm = NewAppFG2.CommonTools.DotComm;
+using DotComm = NewAppFG2.DotComm;
 using ResultsGroup = FlashGrow20.Data.ResultsGroup;
 using Method = FlashGrow20.Data.Method;
 using SpiralMode = FlashGrow20.Data.SpiralMode;

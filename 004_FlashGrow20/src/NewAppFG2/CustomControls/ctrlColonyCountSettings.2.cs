@@ -2,16 +2,13 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using System.Configuration.Install;
 using System.Management;
 
 using GraphicTools;
 using DialogTools;
 using ProcessTools;
-using NewAppFG2.DBManagement;
 using TIS.Imaging;
 using NewAppFG2.Properties;
-using NewAppFG2.MsmH5;
 
 
 namespace NewAppFG2.CustomControls

@@ -580,7 +580,7 @@ namespace NewAppFG2.CustomControls
             // In Advanced mode, the filter is cleared and the class's stored colours are reloaded.
             // The layer filter interaction is then enabled, and the accept label is highlighted
             // and focused. Other modes clear the filter and store its now-empty filter string.
-            if (_modelView.SelectedCountMode == ImageProcess.CountMode.Advanced)
+            if (_modelView.SelectedCountMode == ImageProcess.CountMode.Filter)
             {
                 if (PlateOperation.ip.editFilter != null)
                 {

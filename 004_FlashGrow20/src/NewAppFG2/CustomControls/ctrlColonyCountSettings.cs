@@ -1,18 +1,7 @@
 using System.Windows.Forms;
 
 using DialogTools;
-using DialogTools.Events;
-using DialogTools.Interface;
 using GraphicTools;
-using log4net;
-using NewAppFG2.BusinessObjects;
-using NewAppFG2.constants;
-using NewAppFG2.core;
-using NewAppFG2.Factories;
-using NewAppFG2.ImageAdquisition;
-using NewAppFG2.PetriDataClasses;
-using NewAppFG2.ProcessingCore;
-using NewAppFG2.UserManagement;
 
 namespace NewAppFG2.CustomControls
 {

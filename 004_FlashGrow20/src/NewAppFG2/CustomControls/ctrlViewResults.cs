@@ -1,7 +1,6 @@
 using FlashAndGrowViewsConfigurator;
 using NewAppFG2.CustomControls.AuxiliaryForms;
 using NewAppFG2.CustomControls.ModelViews;
-using NewAppFG2.Data.Elements;
 using System;
 using System.Windows.Forms;
 

@@ -6,6 +6,7 @@ namespace NewAppFG2.CustomControls.ModelViews
     /// Base of the screens' model views: the program's context and change notification for the
     /// bindings.
     /// </summary>
+    [TypeDescriptionProvider(typeof(PropertyChangedDescriptionProvider))]
     public class ModelView : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;

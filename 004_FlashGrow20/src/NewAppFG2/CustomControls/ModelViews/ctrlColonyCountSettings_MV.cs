@@ -3,7 +3,6 @@ using FlashGrow20;
 using FlashGrow20.CommonTools;
 using FlashGrow20.Data;
 using NewAppFG2.Data;
-using NewAppFG2.Operations;
 using NewAppFG2.Properties;
 using ProcessTools;
 using System;
@@ -347,7 +346,7 @@ namespace NewAppFG2.CustomControls.ModelViews
 
             while (names.ToString().Contains(newColonyClass.name))
             {
-                newColonyClass.name = ProcessContext.SufixIncrement(newColonyClass.name);
+                newColonyClass.name = FileTools.SufixIncrement(newColonyClass.name);
             }
 
             Context.MethodContext.AddColony(newColonyClass);
@@ -553,7 +552,7 @@ namespace NewAppFG2.CustomControls.ModelViews
 
             // The filter type follows the method's first colony class, not the selected one. The
             // list must hold at least one class, which ButtonDeleteColonyClass keeps true.
-            if (Context.MethodContext.CurrentMethodColonies[0].CountMode == (int)ProcessTools.ImageProcess.CountMode.ColorFiltered)
+            if (Context.MethodContext.CurrentMethodColonies[0].CountMode == (int)ProcessTools.ImageProcess.CountMode.Filter)
             {
                 typeFilter = "color";
             }
