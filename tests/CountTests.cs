@@ -52,7 +52,11 @@ public class CountTests
         string path = Path.Combine(DataFolder.Path, "plate.png");
         ColonyCountTests.Plate(960, 30, 28).Save(path);
         context.State = ProcessContext.ProcessState.CountRun;
-        var screen = new ctrlColonyCount_MV(context) { PlateId = "P1" };
+        var screen = new ctrlColonyCount_MV(context);
+        var refused = Assert.Throws<System.ApplicationException>(() => screen.ButtonPlay());
+        Assert.Equal(NewAppFG2.Properties.Resources.PlateIdentifierRequiered, refused.Message);
+        Assert.False(context.PlateOperation.ResultValid);
+        screen.PlateId = "P1";
         PickFile(path);
         screen.ButtonPlay();
         Assert.Equal(30, context.CountResults[0].Count);

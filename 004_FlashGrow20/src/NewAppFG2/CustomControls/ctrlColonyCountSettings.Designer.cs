@@ -77,6 +77,7 @@ namespace NewAppFG2.CustomControls
             tabColonyClasses.TabPages.AddRange(new[] { tabPage1, tabPage2 });
             tabPageColonyClasses.Controls.Add(tabColonyClasses);
             gbColonyClasses.Dock = DockStyle.Fill;
+            gbColonyClasses.Size = new Size(390, 330);
             Rows(gbColonyClasses, 16, new Control[] { lblColonyClassId, txtColonyClassId, lblAddColony, lblRemoveColony },
                 new Control[] { lblClassMarkColor, scbClassMarkColor, btnSelectClassMarkColor }, new Control[] { lblMinDiameter, minDiamUpDown, lblMaxDiameter, maxDiamUpDown },
                 new Control[] { lblLowerLimit, lblLower, lowerLimitBox, lblUpper, UpperLimitBox }, new Control[] { lblCFULimits, lblCFUWarning, CFUWarnLimitBox, lblCFUAlarm, CFUAlarmLimitBox },
