@@ -56,4 +56,23 @@ public class StartTests
         context.LogOut();
         Assert.NotNull(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
     }
+
+    [Fact]
+    public void InactivityEndsTheSession()
+    {
+        ProcessContext context = Program.Start();
+        context.ImageCaptureContext.MinutesForAutomaticLogout = 0.01;
+        bool expired = false;
+        context.SessionExpired += () => expired = true;
+        Assert.True(context.LogIn("operator", "operator"));
+        var end = System.DateTime.Now.AddSeconds(3);
+        while (!expired && System.DateTime.Now < end)
+        {
+            System.Windows.Forms.Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
+        }
+        Assert.True(expired);
+        Assert.Equal(-1, context.UserID);
+        Assert.NotNull(context.SettingsData.storage.getString("SELECT EndTime FROM Session ORDER BY Id DESC LIMIT 1;"));
+    }
 }

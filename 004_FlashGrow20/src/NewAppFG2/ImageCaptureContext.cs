@@ -1049,7 +1049,7 @@ namespace NewAppFG2
                     _languageId = int.Parse(tabEnv.Rows[0]["Language"].ToString());
 
                 if (tabEnv.Rows[0]["MinutesForAutomaticLogout"] != DBNull.Value)
-                    MinutesForAutomaticLogout = int.Parse(tabEnv.Rows[0]["MinutesForAutomaticLogout"].ToString());
+                    MinutesForAutomaticLogout = double.Parse(tabEnv.Rows[0]["MinutesForAutomaticLogout"].ToString());
 
                 if (tabEnv.Rows[0]["DaysBetweenVerifications"] != DBNull.Value)
                     DaysBetweenVerification = double.Parse(tabEnv.Rows[0]["DaysBetweenVerifications"].ToString());
