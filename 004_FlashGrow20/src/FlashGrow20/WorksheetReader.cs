@@ -29,11 +29,7 @@ namespace FlashGrow20
                 new Dictionary<string, string> { { "@Name", name ?? string.Empty } });
             foreach (DataRow row in rows.Rows)
             {
-                DataRow ext = extended.NewRow();
-                foreach (DataColumn column in extended.Columns)
-                    if (row.Table.Columns.Contains(column.ColumnName) && row[column.ColumnName] != DBNull.Value)
-                        ext[column] = column.DataType == typeof(string) ? row[column.ColumnName].ToString()
-                            : Convert.ChangeType(row[column.ColumnName], column.DataType, System.Globalization.CultureInfo.InvariantCulture);
+                DataRow ext = NewAppFG2.Data.ViewAdapter.FillLoadRow(extended.NewRow(), row);
                 extended.Rows.Add(ext);
                 if (row["DiscardedTime"] == DBNull.Value)
                     worksheet.LoadDataRow(worksheet.Columns.Cast<DataColumn>().Select(c => ext[c.ColumnName]).ToArray(), LoadOption.Upsert);
