@@ -10,32 +10,7 @@ using Xunit;
 
 public class CountTests
 {
-    /// <summary>
-    /// Answers the file dialog that the count from a file opens with the given path.
-    /// </summary>
-    static void PickFile(string path)
-    {
-        Timer timer = new Timer { Interval = 300 };
-        timer.Tick += (s, e) =>
-        {
-            foreach (Form form in Application.OpenForms)
-            {
-                var controls = Descendants(form).ToList();
-                var name = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
-                var open = controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open");
-                if (name != null && open != null)
-                {
-                    timer.Stop();
-                    name.Text = path;
-                    open.PerformClick();
-                    return;
-                }
-            }
-        };
-        timer.Start();
-    }
-
-    static IEnumerable<Control> Descendants(Control control)
+    internal static IEnumerable<Control> Descendants(Control control)
     {
         foreach (Control child in control.Controls)
         {
@@ -57,7 +32,7 @@ public class CountTests
         Assert.Equal(NewAppFG2.Properties.Resources.PlateIdentifierRequiered, refused.Message);
         Assert.False(context.PlateOperation.ResultValid);
         screen.PlateId = "P1";
-        PickFile(path);
+        Ui.PickFile(path);
         screen.ButtonPlay();
         Assert.Equal(30, context.CountResults[0].Count);
         Assert.Equal("plate", screen.PlateId);
@@ -78,7 +53,7 @@ public class CountTests
         string path = Path.Combine(DataFolder.Path, "plate.png");
         ColonyCountTests.Plate(960, 30, 28).Save(path);
         context.State = ProcessContext.ProcessState.CountRun;
-        PickFile(path);
+        Ui.PickFile(path);
         context.RunCountOperation();
         return context;
     }

@@ -195,6 +195,37 @@ namespace NewAppFG2
             return Storage.getString("SELECT count(*) FROM ProtectedMethods WHERE Name=@Name;", new Dictionary<string, string> { { "@Name", name ?? string.Empty } }) != "0";
         }
 
+        public string StoredMethodName(int id)
+        {
+            return Storage.getString("SELECT Name FROM CountSettings WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", id.ToString() } });
+        }
+
+        /// <summary>
+        /// The name with the next number that no active method has, e.g. "TEMPLATE_Sharp1".
+        /// </summary>
+        public string FreeMethodName(string name)
+        {
+            do
+                name = FlashGrow20.FileTools.SufixIncrement(name);
+            while (MethodNameRefusal(name, -1) != null);
+            return name;
+        }
+
+        /// <summary>
+        /// Why the method stored with this Id can not be saved under this name, or null: the name
+        /// is empty, protected, or another active method's.
+        /// </summary>
+        public string MethodNameRefusal(string name, int id)
+        {
+            if (string.IsNullOrWhiteSpace(name))
+                return NewAppFG2.Properties.Resources.MethodName + "?";
+            if (checkIfProtectedMethod(name) && StoredMethodName(id) != name)
+                return NewAppFG2.Properties.Resources.NewMethodIsNotAllowedToChange + " " + name;
+            string other = Storage.getString("SELECT count(*) FROM CountSettings WHERE Name=@Name AND Id<>@Id AND DiscardedTime IS NULL;",
+                new Dictionary<string, string> { { "@Name", name }, { "@Id", id.ToString() } });
+            return other == "0" ? null : "(" + name + ") " + NewAppFG2.Properties.Resources.MethodNameAlreadyExists;
+        }
+
         /// <summary>
         /// True when the current method differs from its stored copy.
         /// </summary>

@@ -199,13 +199,24 @@ namespace NewAppFG2
         /// </summary>
         public bool SaveCountSettings()
         {
-            string reason = GetReasonForChange();
-            if (reason == null)
-                return false;
             SQLiteStorage_Settings store = (SQLiteStorage_Settings)MethodContext.Storage;
             Method method = MethodContext.CurrentMethod;
             int storedId = method.Id;
-            method.PreviousVersion = storedId;
+            // A protected method (a template) stays as it is: its changes make a new method, named
+            // after it with the next free number unless the user gave another name.
+            bool fromTemplate = MethodContext.checkIfProtectedMethod(MethodContext.StoredMethodName(storedId));
+            if (fromTemplate && method.name == MethodContext.StoredMethodName(storedId))
+                method.name = MethodContext.FreeMethodName(method.name);
+            string refusal = MethodContext.MethodNameRefusal(method.name, storedId);
+            if (refusal != null)
+            {
+                MessageBox.Show(OwnerForm, refusal, Application.ProductName, MessageBoxButtons.OK);
+                return false;
+            }
+            string reason = GetReasonForChange();
+            if (reason == null)
+                return false;
+            method.PreviousVersion = fromTemplate ? (long?)null : storedId;
             method.ReasonForChange = reason;
             method.CreatedBy = UserID;
             method.Id = store.getNextId("CountSettings");
@@ -215,7 +226,8 @@ namespace NewAppFG2
                 colony.PreviousVersion = colony.id;
                 colony.id = colonyId++;
             }
-            store.ExecuteNonQuery(store.getDiscardedMethodQuery(storedId.ToString(), UserID));
+            if (!fromTemplate)
+                store.ExecuteNonQuery(store.getDiscardedMethodQuery(storedId.ToString(), UserID));
             store.WriteMethod(method);
             MethodContext.SetCurrentMethodById(method.Id);
             return true;

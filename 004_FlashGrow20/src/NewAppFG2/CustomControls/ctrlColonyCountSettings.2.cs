@@ -84,6 +84,7 @@ namespace NewAppFG2.CustomControls
 
             //Events
             this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
+            this.btnPerformAutoexposureAndAplyValue.Click += new EventHandler(btnPerformAutoexposureAndAplyValue_Click);
             this.lblAddColony.Click += new EventHandler(lblAddColony_Click);
             this.lblAddColony.MouseEnter += new EventHandler(lbl_MouseEnter);
             this.lblAddColony.MouseLeave += new EventHandler(lbl_MouseLeave);

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+/// <summary>
+/// Answers the next modal dialog of a type once it is open, as a user would.
+/// </summary>
+static class Ui
+{
+    /// <summary>
+    /// Answers the file dialog that the count from a file opens with the given path.
+    /// </summary>
+    public static void PickFile(string path)
+    {
+        Timer timer = new Timer { Interval = 300 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                var controls = CountTests.Descendants(form).ToList();
+                var name = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                var open = controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open");
+                if (name != null && open != null)
+                {
+                    timer.Stop();
+                    name.Text = path;
+                    open.PerformClick();
+                    return;
+                }
+            }
+        };
+        timer.Start();
+    }
+
+    public static void Soon<T>(Action<T> answer) where T : Form
+    {
+        Timer timer = new Timer { Interval = 200 };
+        timer.Tick += (s, e) =>
+        {
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
+            if (form == null)
+                return;
+            timer.Stop();
+            answer(form);
+        };
+        timer.Start();
+    }
+
+    /// <summary>
+    /// Types the text into the next GetStringDialog and presses OK.
+    /// </summary>
+    public static void Type(string text)
+    {
+        Soon<FlashGrow20.GetStringDialog>(d => { d.comboBox.Text = text; d.DialogResult = DialogResult.OK; });
+    }
+
+    /// <summary>
+    /// Presses the button with this text on the next message box.
+    /// </summary>
+    public static void Press(string button)
+    {
+        Soon<Form>(f => CountTests.Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick());
+    }
+}
