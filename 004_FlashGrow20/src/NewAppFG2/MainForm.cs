@@ -29,6 +29,7 @@ namespace NewAppFG2
         public static readonly List<Tab> Tabs = new List<Tab>
         {
             new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = () => new ctrlColonyCount() },
+            new Tab { Resource = "resultsViewBar", Text = Properties.Resources.ViewResults, Image = Properties.Resources.DataManager1, Create = () => new ctrlViewResults() },
         };
 
         readonly ProcessContext context;

@@ -32,7 +32,8 @@ namespace NewAppFG2
         /// <summary>
         /// The result views read by the screens (ViewAdapter.getData).
         /// </summary>
-        public object ResultViews { get; set; }
+        public object ResultViews { get { return resultViews; } set { resultViews = value; NotifyPropertyChanged(nameof(ResultViews)); } }
+        object resultViews;
 
         /// <summary>
         /// Whether a screen that shows the selected image is open.
@@ -254,11 +255,7 @@ namespace NewAppFG2
                     return;
                 name = dialog.comboBox.Text;
             }
-            IStorage storage = SettingsData.storage;
-            DateTime now = DateTime.Now;
-            storage.ExecuteNonQuery("INSERT INTO ResultsGroup (Id,Name,Text,CreatedTime,CreatedBy,UTCCreatedTime) VALUES (@Id,@Name,'',@Time,@UserId,@UTCTime);",
-                new Dictionary<string, string> { { "@Id", storage.getNextId("ResultsGroup").ToString() }, { "@Name", name }, { "@UserId", UserID.ToString() },
-                    { "@Time", now.ToString("yyyy-MM-dd HH:mm:ss.fff") }, { "@UTCTime", now.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss.fff") } }, true);
+            CustomControls.AuxiliaryForms.ManageResultsGroups.CreateGroup(SettingsData.storage, name, UserID);
         }
 
         public double PlateDiameter { get { return MethodContext.CurrentMethod.plateDiameter; } }

@@ -24,6 +24,7 @@ namespace NewAppFG2
                 ImagesData = factory.createImagesData("Images"),
             };
             IStorage settings = context.SettingsData.storage;
+            ((SQLiteStorage_Settings)settings).ImagesStorage = (SQLiteStorage)context.ImagesData.storage;
             context.ImageCaptureContext = new ImageCaptureContext(settings) { imagesData = context.ImagesData, ProcessContext = context };
             context.ImageCaptureContext.ExtTrigger += context.RaiseExtTrigger;
             context.MethodContext = new MethodContext { Storage = settings };

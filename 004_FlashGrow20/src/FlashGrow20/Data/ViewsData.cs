@@ -29,9 +29,17 @@ namespace FlashGrow20.Data
                           DataSetName = "ViewsDataSet"
                       };
         }
+        /// <summary>
+        /// The tables read from the store: the views and their columns.
+        /// </summary>
         private void generateDS()
         {
-            throw new NotImplementedException("XQ");
+            foreach (string table in new[] { "Views", "Columns" })
+            {
+                DataTable schema = storage.getDataTable("SELECT * FROM " + table + " LIMIT 0;").Clone();
+                schema.TableName = table;
+                ds.Tables.Add(schema);
+            }
         }
         
 

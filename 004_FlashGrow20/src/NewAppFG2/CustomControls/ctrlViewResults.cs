@@ -41,6 +41,7 @@ namespace NewAppFG2.CustomControls
 
             SetPermissions();
             RefreshViewResults();
+            ShowResultsGrid();
         }
 
         /// <summary>
@@ -52,6 +53,7 @@ namespace NewAppFG2.CustomControls
             context.State = ProcessContext.ProcessState.Other;
 
             cmbView.DataBindings.Clear();
+            HideResultsGrid();
         }
 
         /// <summary>

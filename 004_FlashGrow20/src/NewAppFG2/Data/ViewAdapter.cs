@@ -12,12 +12,13 @@ namespace NewAppFG2.Data
     public static class ViewAdapter
     {
         /// <summary>
-        /// The rows of a view, in the visible columns of the view, in their positions.
+        /// The rows of a view, in the columns of the view (the hidden ones too, such as the run's
+        /// Id), in their positions.
         /// </summary>
         public static DataTable getData(int view, IStorage viewStorage, IStorage dataStorage, ProcessContext context)
         {
             var id = new Dictionary<string, string> { { "@View", view.ToString() } };
-            DataTable table = GetEmptyTable(viewStorage.getDataTable("SELECT * FROM Columns WHERE View=@View AND Visible='YES' ORDER BY Position;", id));
+            DataTable table = GetEmptyTable(viewStorage.getDataTable("SELECT * FROM Columns WHERE View=@View ORDER BY Position;", id));
             table.TableName = viewStorage.getString("SELECT Name FROM Views WHERE Id=@View;", id);
             string source = viewStorage.getString("SELECT DataSource FROM Views WHERE Id=@View;", id);
             if (string.IsNullOrWhiteSpace(source))

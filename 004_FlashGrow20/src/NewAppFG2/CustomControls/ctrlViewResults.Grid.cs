@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace NewAppFG2.CustomControls
+{
+    /// <summary>
+    /// The results grid, shown in the image panel's place while the results screen is open: the
+    /// rows of the selected view, a filter on a column by right-clicking its header, and a menu
+    /// on the selected runs.
+    /// </summary>
+    public partial class ctrlViewResults
+    {
+        readonly DataGridView resultsGrid = new DataGridView
+        {
+            Name = "resultsGrid", Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
+            SelectionMode = DataGridViewSelectionMode.FullRowSelect, RowHeadersVisible = false,
+        };
+
+        void ShowResultsGrid()
+        {
+            if (resultsGrid.ContextMenuStrip == null)
+            {
+                ContextMenuStrip menu = new ContextMenuStrip();
+                menu.Items.Add(Properties.Resources.GetImageAndProcess, null, mnuReprocessImage_Click);
+                menu.Items.Add(Properties.Resources.Export, null, mnuExport_Click);
+                resultsGrid.ContextMenuStrip = menu;
+                resultsGrid.ColumnHeaderMouseClick += resultsGrid_ColumnHeaderMouseClick;
+            }
+            Context.ImageManager.Panel.Parent?.Controls.Add(resultsGrid);
+            resultsGrid.BringToFront();
+            _modelView.PropertyChanged += modelView_ResultsChanged;
+            ShowResults();
+        }
+
+        void HideResultsGrid()
+        {
+            if (_modelView != null)
+                _modelView.PropertyChanged -= modelView_ResultsChanged;
+            resultsGrid.Parent?.Controls.Remove(resultsGrid);
+        }
+
+        void modelView_ResultsChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(_modelView.Results))
+                ShowResults();
+        }
+
+        void ShowResults()
+        {
+            resultsGrid.DataSource = _modelView.Results;
+            foreach (DataGridViewColumn column in resultsGrid.Columns)
+            {
+                column.Visible = !_modelView.HiddenColumns.Contains(column.DataPropertyName);
+                column.HeaderText = _modelView.Results.Table.Columns[column.DataPropertyName].Caption;
+                if (_modelView.ColumnFormats.TryGetValue(column.DataPropertyName, out string format))
+                    column.DefaultCellStyle.Format = format;
+            }
+        }
+
+        void resultsGrid_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right)
+                _modelView.FilterColumn(resultsGrid.Columns[e.ColumnIndex].DataPropertyName, this);
+        }
+
+        IEnumerable<long> SelectedRunIds
+        {
+            get { return resultsGrid.SelectedRows.Cast<DataGridViewRow>().Select(r => Convert.ToInt64(((DataRowView)r.DataBoundItem)["Id"])); }
+        }
+
+        /// <summary>
+        /// Refuses an action the user's role lacks, as the other buttons of this screen do.
+        /// </summary>
+        bool Allowed(string resource)
+        {
+            if (Context.Permission.AccessPermissionCurrentUser(resource))
+                return true;
+            MessageBox.Show(Properties.Resources.NotEnoughtPermissions + (Context.ValidKey ? "" : "\n" + Properties.Resources.ModeLiteActive), "SphereFlash®", MessageBoxButtons.OK);
+            return false;
+        }
+
+        /// <summary>
+        /// Opens the count screen over this one and counts the stored image of the selected run
+        /// again.
+        /// </summary>
+        void mnuReprocessImage_Click(object sender, EventArgs e)
+        {
+            if (!SelectedRunIds.Any() || !Allowed("mnu_ReprocessImage"))
+                return;
+            long id = SelectedRunIds.First();
+            OpeningSon(new ctrlColonyCount());
+            Context.ReprocessImage(id);
+        }
+
+        void mnuExport_Click(object sender, EventArgs e)
+        {
+            int exported = _modelView.ExportRuns(SelectedRunIds);
+            Context.Toast(Properties.Resources.Export + ": " + exported);
+        }
+    }
+}
