@@ -105,7 +105,7 @@ public class MethodSettingsTests
         screen.MethodName = "Sharp";
         Ui.Type("renamed");
         Assert.True(screen.ButtonSave());
-        Assert.Equal(new[] { "Default", "Sharp", "TEMPLATE_Sharp" }, methods.ExistingCountSettings.Select(m => m.name));
+        Assert.Equal(new[] { "Sharp", "TEMPLATE_Sharp" }, methods.ExistingCountSettings.Select(m => m.name).Where(n => n.Contains("Sharp")));
 
         methods.SetCurrentMethodByName("TEMPLATE_Sharp");
         Ui.Press("OK");

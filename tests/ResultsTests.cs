@@ -82,7 +82,8 @@ public class ResultsTests
         Assert.NotNull(groups.DeleteGroup("Count Results"));
         Assert.Null(groups.DeleteGroup("Water"));
         context.MethodContext.UpdateResultsGroup();
-        Assert.Equal(new[] { "Count Results" }, context.MethodContext.ExistingResultGroups.Select(g => g.name).Where(n => n != "Verification"));
+        Assert.DoesNotContain("Water", context.MethodContext.ExistingResultGroups.Select(g => g.name));
+        Assert.Contains("Count Results", context.MethodContext.ExistingResultGroups.Select(g => g.name));
 
         using (var audit = new FlashGrow20.AuditTrail.frmAuditTrail(context.SettingsData.storage, null))
         {

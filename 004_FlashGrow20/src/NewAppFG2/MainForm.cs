@@ -20,7 +20,7 @@ namespace NewAppFG2
         {
             public string Resource, Text;
             public Image Image;
-            public Func<ctrlBase> Create;
+            public Func<ProcessContext, ctrlBase> Create;
         }
 
         /// <summary>
@@ -28,8 +28,9 @@ namespace NewAppFG2
         /// </summary>
         public static readonly List<Tab> Tabs = new List<Tab>
         {
-            new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = () => new ctrlColonyCount() },
-            new Tab { Resource = "resultsViewBar", Text = Properties.Resources.ViewResults, Image = Properties.Resources.DataManager1, Create = () => new ctrlViewResults() },
+            new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = c => new ctrlColonyCount() },
+            new Tab { Resource = "resultsViewBar", Text = Properties.Resources.ViewResults, Image = Properties.Resources.DataManager1, Create = c => new ctrlViewResults() },
+            new Tab { Resource = "workSheetBar", Text = Properties.Resources.Worksheet, Image = Properties.Resources.newProcess_petit, Create = c => new DeleteMeWorksheet_Dialog(c) },
         };
 
         readonly ProcessContext context;
@@ -113,7 +114,7 @@ namespace NewAppFG2
                     button.Checked = tab != null && item.Name == tab.Resource;
             if (tab == null)
                 return;
-            screen = tab.Create();
+            screen = tab.Create(context);
             screen.Context = context;
             screen.Dock = DockStyle.Fill;
             split.Panel1.Controls.Add(screen);

@@ -143,6 +143,7 @@ namespace NewAppFG2
             MethodContext.UserId = UserID;
             WorksheetContext.UserId = UserID;
             reInitSessionTimer();
+            StartRemoteControl();
             return true;
         }
 
@@ -152,6 +153,7 @@ namespace NewAppFG2
         public void LogOut()
         {
             sessionTimer.Stop();
+            StopRemoteControl();
             if (sessionId >= 0)
             {
                 DateTime now = DateTime.Now;

@@ -92,8 +92,8 @@ namespace NewAppFG2.CustomControls
             this.Panel_tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
             this.Panel_tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
             this.Panel_tableLayoutPanel.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
-            this.Panel_tableLayoutPanel.Controls.Add(this.lblDiscard, 0, 0);
-            this.Panel_tableLayoutPanel.Controls.Add(this.lblAccept, 0, 0);
+            this.Panel_tableLayoutPanel.Controls.Add(this.lblDiscard, 2, 0);
+            this.Panel_tableLayoutPanel.Controls.Add(this.lblAccept, 1, 0);
             this.Panel_tableLayoutPanel.Controls.Add(this.lblPlay, 0, 0);
             this.Panel_tableLayoutPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.Panel_tableLayoutPanel.Location = new System.Drawing.Point(0, 579);

@@ -1057,7 +1057,9 @@ namespace NewAppFG2.CustomControls
 
             if (srcWorksheet != null)
             {
-                DataRowView row = srcWorksheet.Current as DataRowView;
+                // Mono's CurrencyManager throws instead of giving no current row while the
+                // position is outside the list (it is, while the data source is being replaced).
+                DataRowView row = srcWorksheet.Position >= 0 && srcWorksheet.Position < srcWorksheet.Count ? srcWorksheet.Current as DataRowView : null;
                 if (row != null)
                 {
                     _modelView.PlateId = row["Plate_Id"].ToString();

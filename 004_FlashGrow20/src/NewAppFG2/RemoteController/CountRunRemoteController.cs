@@ -24,6 +24,7 @@ namespace NewAppFG2.RemoteController
 
         public void OnNext(CommandListener value)
         {
+            _commandListener = value as UDPCommandListener;
             lock (_receivedMessages)
             {
                 _receivedMessages.Add(value.LastReceivedMessage);

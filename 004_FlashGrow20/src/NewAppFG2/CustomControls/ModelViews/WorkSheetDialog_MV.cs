@@ -6,14 +6,14 @@ using FlashGrow20.Data;
 namespace NewAppFG2.CustomControls.ModelViews
 {
     /// <summary>
-    /// The remote input of the count screens: whether the plates come from a folder or a worksheet,
-    /// and which input values of the method a worksheet row may set.
+    /// The count of the plates of a worksheet (the worksheet screen) and the remote input of the
+    /// count screens: whether the plates come from a folder or a worksheet. The plate, its input
+    /// values and the count are those of the count screen.
     /// </summary>
-    public class WorkSheetDialog_MV : ModelView
+    public class WorkSheetDialog_MV : ctrlColonyCount_MV
     {
-        public WorkSheetDialog_MV(ProcessContext context)
+        public WorkSheetDialog_MV(ProcessContext context) : base(context)
         {
-            Context = context;
             Context.PropertyChanged += Context_PropertyChanged;
         }
 
@@ -23,28 +23,34 @@ namespace NewAppFG2.CustomControls.ModelViews
                 NotifyPropertyChanged(e.PropertyName);
         }
 
+        /// <summary>
+        /// Raised after a count of the worksheet's plate was stored.
+        /// </summary>
+        public event Action ResultSaved;
+
         public bool RemoteInput { get { return Context.RemoteInput; } set { Context.RemoteInput = value; } }
         public ProcessContext.eRemoteInputMode RemoteInputMode { get { return Context.RemoteInputMode; } set { Context.RemoteInputMode = value; } }
 
-        bool Input(string name) { return Method.translateEnvironmentSettings(Context.MethodContext.CurrentMethod.inputValues)[name]; }
-        public bool InputValue_Resultsgroup { get { return Input("ResultsGroup"); } }
-        public bool InputValue_SpiralMode { get { return Input("SpiralMode"); } }
-        public bool InputValue_InoculatedVolume { get { return Input("InoculatedVolume"); } }
-        public bool InputValue_DilutionFactor { get { return Input("DilutionFactor"); } }
-        public bool InputValue_ThresholdToBackground { get { return Input("ThrToBack"); } }
-        public bool InputValue_MinDiameter { get { return Input("AbsMinDiameter"); } }
-        public bool InputValue_PlateDiameter { get { return Input("PlateDiameter"); } }
+        string worksheetName;
+        public string WorksheetName { get { return worksheetName; } set { worksheetName = value; NotifyPropertyChanged(nameof(WorksheetName)); } }
 
-        public double CurrentDilutionFactor
-        {
-            get { return Context.MethodContext.CurrentDilutionFactor ?? 0; }
-            set { Context.MethodContext.CurrentDilutionFactor = value; NotifyPropertyChanged(nameof(CurrentDilutionFactor)); }
-        }
+        bool plateIdIsSelected;
+        /// <summary>
+        /// The plate identifier is a row of the loaded worksheet.
+        /// </summary>
+        public bool PlateIdIsSelected { get { return plateIdIsSelected; } set { plateIdIsSelected = value; NotifyPropertyChanged(nameof(PlateIdIsSelected)); } }
 
-        public double CurrentInoculatedVolume
+        /// <summary>
+        /// The method of a worksheet row, by Id.
+        /// </summary>
+        public new long MethodSelectedItem { get { return base.MethodSelectedItem; } set { base.MethodSelectedItem = (int)value; NotifyPropertyChanged(nameof(MethodSelectedItem)); } }
+
+        public override int ButtonSaveCount()
         {
-            get { return Context.MethodContext.CurrentMethod.inoculatedVolume ?? 0; }
-            set { Context.MethodContext.CurrentMethod.inoculatedVolume = value; NotifyPropertyChanged(nameof(CurrentInoculatedVolume)); }
+            int id = base.ButtonSaveCount();
+            if (id >= 0)
+                ResultSaved?.Invoke();
+            return id;
         }
 
         /// <summary>

@@ -328,7 +328,7 @@ namespace NewAppFG2.CustomControls.ModelViews
         /// <summary>
         /// Stores the count; returns the run's Id, or -1 when nothing was stored.
         /// </summary>
-        public int ButtonSaveCount()
+        public virtual int ButtonSaveCount()
         {
             if (string.IsNullOrWhiteSpace(PlateId))
                 throw new System.ApplicationException(Resources.PlateIdentifierRequiered);
