@@ -64,6 +64,7 @@ public class MethodSettingsTests
 
         // back to the seeded values, for the other tests' counts
         context.State = ProcessContext.ProcessState.CountSettings;
+        context.MethodContext.ColonyClassId = context.MethodContext.CurrentMethodColonies.Single(c => c.name == "Class 1").id;
         screen.ButtonDeleteColonyClass();
         screen.MinDiameter = 0.5;
         Ui.Type("back");

@@ -52,7 +52,7 @@ public class StartTests
         Assert.Equal(int.Parse(failed) + 1, int.Parse(storage.getString("SELECT count(*) FROM FailedLogins WHERE UserName=@Name;", name)));
         Assert.True(context.LogIn("programmer", "programmer"));
         Assert.Equal(1, context.UserID);
-        Assert.Null(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
+        Assert.Equal("", storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
         context.LogOut();
         Assert.NotNull(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
     }

@@ -10,19 +10,24 @@ static class Ui
     /// <summary>
     /// Answers the file dialog that the count from a file opens with the given path.
     /// </summary>
-    public static void PickFile(string path)
+    public static void PickFile(string path, int times = 1)
     {
         Timer timer = new Timer { Interval = 300 };
+        Form answered = null;
         timer.Tick += (s, e) =>
         {
             foreach (Form form in Application.OpenForms)
             {
+                if (form == answered)
+                    continue;
                 var controls = CountTests.Descendants(form).ToList();
                 var name = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
                 var open = controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open");
                 if (name != null && open != null)
                 {
-                    timer.Stop();
+                    answered = form;
+                    if (--times == 0)
+                        timer.Stop();
                     name.Text = path;
                     open.PerformClick();
                     return;
@@ -32,12 +37,12 @@ static class Ui
         timer.Start();
     }
 
-    public static void Soon<T>(Action<T> answer) where T : Form
+    public static void Soon<T>(Action<T> answer, Func<T, bool> which = null) where T : Form
     {
         Timer timer = new Timer { Interval = 200 };
         timer.Tick += (s, e) =>
         {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal);
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal && (which == null || which(f)));
             if (form == null)
                 return;
             timer.Stop();
@@ -57,8 +62,13 @@ static class Ui
     /// <summary>
     /// Presses the button with this text on the next message box.
     /// </summary>
-    public static void Press(string button)
+    public static void Press(string button, Action<string> message = null)
     {
-        Soon<Form>(f => CountTests.Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick());
+        Soon<Form>(f =>
+        {
+            // Mono's message box draws its text, kept in a field of the form.
+            message?.Invoke(f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(f) as string);
+            CountTests.Descendants(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+        }, f => f.GetType().Name == "MessageBoxForm");
     }
 }

@@ -573,8 +573,9 @@ namespace ProcessTools
                         circleList.Add(new BlobCircle(ip.Point32ToPointF(primaryCircle.fittedCenter), primaryCircle.fittedRadius / 32f));
                     }
                 // With no surviving primary circle, one circle is fitted to the bounding box of
-                // the first vertex contour, so the blob still yields one item.
-                if (circleList.Count == 0)
+                // the first vertex contour, so the blob still yields one item. A blob larger than
+                // the largest colony has no vertex contour (SetDistanceHullFlags) and yields none.
+                if (circleList.Count == 0 && vtxContourList.Count > 0)
                 {
                     float minX = float.MaxValue;
                     float maxX = float.MinValue;

@@ -117,6 +117,15 @@ namespace FlashGrow20
         public float tBlueLevel { get { return tBlue ?? calibration?.TBlueLevel ?? 0; } set { tBlue = value; } }
         public float rNomIntensity, rNomRedLevel, rNomBlueLevel, tNomIntensity, tNomRedLevel, tNomBlueLevel;
 
+        /// <summary>
+        /// Drops the values measured by a calibration run, so the stored calibration is used again.
+        /// </summary>
+        public void ClearCalibrationValues()
+        {
+            calOffX = calOffY = calOffZ = null;
+            rInt = rRed = rBlue = tInt = tRed = tBlue = null;
+        }
+
         public int hueTune { get { return capture.HueTuneBar - 50; } }
         public int satPercent { get { return capture.SatTuneBar * 2; } }
         public int lightPercent { get { return capture.LightTuneBar * 2; } }

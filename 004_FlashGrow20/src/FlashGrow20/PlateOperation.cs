@@ -285,7 +285,7 @@ namespace FlashGrow20
         float blueCorrection = (100.0f + vs.rBlueLevel) / 100.0f;
         int bGain00 = (int)(128.0f * vs.rNomBlueGain / blueCorrection + 0.5f);
         float texp = 0;
-        Bitmap workBmp = PlateCapture( true, false, ref texp, rGain00, 128, bGain00 );
+        Bitmap workBmp = virtualCapture ? (Bitmap) backBitmap.Clone() : PlateCapture( true, false, ref texp, rGain00, 128, bGain00 );
         scaledBmp = workBmp;
         CapturedImage = scaledBmp;
         calibrationImage = new ImageView( 

@@ -31,6 +31,8 @@ namespace NewAppFG2
             new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = c => new ctrlColonyCount() },
             new Tab { Resource = "resultsViewBar", Text = Properties.Resources.ViewResults, Image = Properties.Resources.DataManager1, Create = c => new ctrlViewResults() },
             new Tab { Resource = "workSheetBar", Text = Properties.Resources.Worksheet, Image = Properties.Resources.newProcess_petit, Create = c => new DeleteMeWorksheet_Dialog(c) },
+            new Tab { Resource = "calibrationBar", Text = Properties.Resources.Calibrate, Image = Properties.Resources.CalibrationBar1, Create = c => new ctrlCalibration() },
+            new Tab { Resource = "verifyBar", Text = Properties.Resources.Verify, Image = Properties.Resources.VerifyBar1, Create = c => new ctrlVerification() },
         };
 
         readonly ProcessContext context;
@@ -86,6 +88,23 @@ namespace NewAppFG2
             tabBar.Items.Add(about);
             lblUser.Text = context.SettingsData.storage.getString("SELECT Name FROM User WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", context.UserID.ToString() } });
             ShowHome();
+            AskForCalibrationOrVerification();
+        }
+
+        /// <summary>
+        /// Opens the calibration tab when the system forces a new calibration once the device's
+        /// one has expired, or the verification tab when a forced verification is due.
+        /// </summary>
+        void AskForCalibrationOrVerification()
+        {
+            ImageCaptureContext capture = context.ImageCaptureContext;
+            string resource = capture.SystemContext.ForceNewCalibration && !capture.IsCalibrationUpToDay() ? "calibrationBar"
+                : capture.NeedForVerification ? "verifyBar" : null;
+            ToolStripItem tab = resource == null ? null : tabBar.Items[resource];
+            if (tab == null)
+                return;
+            MessageBox.Show(this, resource == "calibrationBar" ? Properties.Resources.DueCalibrationDate : Properties.Resources.DueVerificationDate, Application.ProductName);
+            tab.PerformClick();
         }
 
         void ShowHome()

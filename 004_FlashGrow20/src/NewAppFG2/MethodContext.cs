@@ -186,9 +186,10 @@ namespace NewAppFG2
         public DataTable ExistingCountModes { get { return Storage.getDataTable("SELECT * FROM CountMode ORDER BY Id;"); } }
 
         /// <summary>
-        /// The oldest active method, the one chosen when the current one goes.
+        /// The oldest active method that is not protected (a template or a verification method),
+        /// the one chosen at the start and when the current one goes.
         /// </summary>
-        public string DefaultMethodName { get { return Storage.getString("SELECT Name FROM CountSettings WHERE DiscardedTime IS NULL ORDER BY Id LIMIT 1;"); } }
+        public string DefaultMethodName { get { return Storage.getString("SELECT Name FROM CountSettings WHERE DiscardedTime IS NULL AND Name NOT IN (SELECT Name FROM ProtectedMethods) ORDER BY Id LIMIT 1;"); } }
 
         public bool checkIfProtectedMethod(string name)
         {

@@ -1,3 +1,4 @@
+using System.IO;
 using System;
 using System.Windows.Forms;
 using FlashGrow20;
@@ -28,6 +29,7 @@ namespace NewAppFG2
             context.ImageCaptureContext = new ImageCaptureContext(settings) { imagesData = context.ImagesData, ProcessContext = context };
             context.ImageCaptureContext.ExtTrigger += context.RaiseExtTrigger;
             context.MethodContext = new MethodContext { Storage = settings };
+            ImportMethods(context);
             context.MethodContext.SetCurrentMethodByName(context.MethodContext.DefaultMethodName);
             context.WorksheetContext = new WorksheetContext(settings);
             context.Permission = new Permission(settings, context);
@@ -40,6 +42,22 @@ namespace NewAppFG2
             context.CaptureFromFile = context.ImageCaptureContext.ImagingDevice.Name == "From File"
                 || context.ImageCaptureContext.IcManager.Control.Devices.Length == 0;
             return context;
+        }
+
+        /// <summary>
+        /// Imports the methods of the files in the Methods folder beside the program that are not
+        /// active in the settings store: the VERIFICATION_* methods, which the settings upgrades
+        /// discard.
+        /// </summary>
+        static void ImportMethods(ProcessContext context)
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Methods");
+            if (!Directory.Exists(folder))
+                return;
+            foreach (string file in Directory.GetFiles(folder, "*.xml"))
+                foreach (Method method in MethodImport.getMethods(file))
+                    using (var filler = new MethodFiller_string_XMLNode())
+                        filler.saveMethod(method, context, true);
         }
 
         /// <summary>

@@ -25,7 +25,8 @@ namespace FlashGrow20.Data
         }
 
         /// <summary>
-        /// The first column of the first row the query returns, or null when it returns none.
+        /// The first column of the first row the query returns, or an empty string when it returns
+        /// none (or NULL), as the callers compare with string.Empty.
         /// </summary>
         public string getString(string query, bool closeConnection)
         {
@@ -47,7 +48,7 @@ namespace FlashGrow20.Data
                     foreach (KeyValuePair<string, string> kvp in parameters)
                         cmd.Parameters.Add(new SQLiteParameter(kvp.Key, kvp.Value));
                     object value = cmd.ExecuteScalar();
-                    return value == null || value is System.DBNull ? null : value.ToString();
+                    return value == null || value is System.DBNull ? string.Empty : value.ToString();
                 }
             }
             finally

@@ -196,6 +196,13 @@ namespace NewAppFG2.CustomControls
       binding = new Binding("Text", (object) this._modelView, "Circularity70mm", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble5);
       this.txtCircularity.DataBindings.Add(binding);
+      // The light levels and the circularity are the internal controls of the run, shown to the
+      // roles that have them.
+      bool internals = this.Context.Permission.AccessPermissionCurrentUser("group_InternalCalibrationRunDialog_Controls");
+      foreach (Control control in new Control[] { this.label8, this.label9, this.label10, this.label11, this.label12, this.label13, this.label14, this.label15,
+        this.txtReflectedRedLevel, this.txtReflectedBlueLevel, this.txtReflectedIntensity, this.txtTransmittedRedLevel, this.txtTransmittedBlueLevel,
+        this.txtTransmittedIntensity, this.lblCircularity, this.txtCircularity })
+        control.Visible = internals;
       // Called after all bindings exist so the refreshed values reach the text boxes.
       this._modelView.SelectCalibrationViewAndRefresh();
     }
@@ -603,8 +610,8 @@ namespace NewAppFG2.CustomControls
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
-      this.tableLayoutPanel1.Controls.Add((Control) this.lblDiscard, 0, 0);
-      this.tableLayoutPanel1.Controls.Add((Control) this.lblAccept, 0, 0);
+      this.tableLayoutPanel1.Controls.Add((Control) this.lblDiscard, 2, 0);
+      this.tableLayoutPanel1.Controls.Add((Control) this.lblAccept, 1, 0);
       this.tableLayoutPanel1.Controls.Add((Control) this.lblPlay, 0, 0);
       this.tableLayoutPanel1.Location = new Point(3, 576);
       this.tableLayoutPanel1.Name = "tableLayoutPanel1";

@@ -152,8 +152,8 @@ namespace NewAppFG2.CustomControls
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 25F));
-            this.tableLayoutPanel1.Controls.Add(this.lblDiscard, 0, 0);
-            this.tableLayoutPanel1.Controls.Add(this.lblAccept, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.lblDiscard, 2, 0);
+            this.tableLayoutPanel1.Controls.Add(this.lblAccept, 1, 0);
             this.tableLayoutPanel1.Controls.Add(this.btnPlay, 0, 0);
             this.tableLayoutPanel1.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 579);
