@@ -121,9 +121,7 @@ namespace NewAppFG2
         public bool LogIn(string userName, string password)
         {
             IStorage storage = SettingsData.storage;
-            string hash;
-            using (var sha = new System.Security.Cryptography.SHA1CryptoServiceProvider())
-                hash = Convert.ToBase64String(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(password ?? string.Empty)));
+            string hash = PasswordHash(password);
             string id = storage.getString("SELECT Id FROM User WHERE Name=@Name AND Password=@Password AND DiscardedBy IS NULL;",
                 new Dictionary<string, string> { { "@Name", userName ?? string.Empty }, { "@Password", hash } });
             DateTime now = DateTime.Now;
@@ -145,6 +143,15 @@ namespace NewAppFG2
             reInitSessionTimer();
             StartRemoteControl();
             return true;
+        }
+
+        /// <summary>
+        /// The password as the User table keeps it: SHA1 of its UTF-8 bytes, in base64.
+        /// </summary>
+        public static string PasswordHash(string password)
+        {
+            using (var sha = new System.Security.Cryptography.SHA1CryptoServiceProvider())
+                return Convert.ToBase64String(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(password ?? string.Empty)));
         }
 
         /// <summary>
