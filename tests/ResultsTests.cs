@@ -15,7 +15,7 @@ public class ResultsTests
     /// Counts a drawn plate picked from a file named after the plate and saves it as the count
     /// screen does; returns the run's Id.
     /// </summary>
-    static long SavedRun(ProcessContext context, string plate, int disks)
+    internal static long SavedRun(ProcessContext context, string plate, int disks)
     {
         string path = Path.Combine(DataFolder.Path, plate + ".png");
         ColonyCountTests.Plate(960, disks, 28).Save(path);

@@ -51,10 +51,11 @@ public class StartTests
         Assert.Equal(-1, context.UserID);
         Assert.Equal(int.Parse(failed) + 1, int.Parse(storage.getString("SELECT count(*) FROM FailedLogins WHERE UserName=@Name;", name)));
         Assert.True(context.LogIn("programmer", "programmer"));
-        Assert.Equal(1, context.UserID);
-        Assert.Equal("", storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
+        string id = context.UserID.ToString();
+        Assert.Equal(storage.getString("SELECT Id FROM User WHERE Name=@Name AND DiscardedBy IS NULL;", name), id);
+        Assert.Equal("", storage.getString("SELECT EndTime FROM Session WHERE UserId=" + id + " ORDER BY Id DESC LIMIT 1;"));
         context.LogOut();
-        Assert.NotNull(storage.getString("SELECT EndTime FROM Session WHERE UserId=1 ORDER BY Id DESC LIMIT 1;"));
+        Assert.NotEqual("", storage.getString("SELECT EndTime FROM Session WHERE UserId=" + id + " ORDER BY Id DESC LIMIT 1;"));
     }
 
     [Fact]

@@ -86,7 +86,9 @@ namespace FlashGrow20.PrintingForms
         {
             // The font size is taken in millimetres, the same unit the filler uses to measure
             // text.
-            using (Font font = new Font(MyFontFamily, MyFontSize, GraphicsUnit.Millimeter))
+            // World units are the millimetres of the page's transform (Formulario.Draw); Mono's
+            // GDI+ draws no text measured in millimetre page units.
+            using (Font font = new Font(MyFontFamily, MyFontSize, GraphicsUnit.World))
             {
                 using (SolidBrush drawingBrush = new SolidBrush(this.MyFontColor))
                 {

@@ -27,6 +27,7 @@ namespace NewAppFG2.CustomControls
                 ContextMenuStrip menu = new ContextMenuStrip();
                 menu.Items.Add(Properties.Resources.GetImageAndProcess, null, mnuReprocessImage_Click);
                 menu.Items.Add(Properties.Resources.Export, null, mnuExport_Click);
+                menu.Items.Add("Print", null, mnuPrint_Click);
                 resultsGrid.ContextMenuStrip = menu;
                 resultsGrid.ColumnHeaderMouseClick += resultsGrid_ColumnHeaderMouseClick;
             }
@@ -94,6 +95,24 @@ namespace NewAppFG2.CustomControls
             long id = SelectedRunIds.First();
             OpeningSon(new ctrlColonyCount());
             Context.ReprocessImage(id);
+        }
+
+        /// <summary>
+        /// Shows the report of the selected run (Reports/CountReport.xml beside the program) in
+        /// a print preview.
+        /// </summary>
+        void mnuPrint_Click(object sender, EventArgs e)
+        {
+            if (!SelectedRunIds.Any())
+                return;
+            var form = _modelView.ReportForm(SelectedRunIds.First(), System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Reports", "CountReport.xml"));
+            using (var document = new System.Drawing.Printing.PrintDocument())
+            using (var preview = new PrintPreviewDialog { Document = document })
+            {
+                document.DefaultPageSettings.Landscape = form.Orientation == "landscape";
+                document.PrintPage += (s, page) => form.Draw(page.Graphics);
+                preview.ShowDialog(this);
+            }
         }
 
         void mnuExport_Click(object sender, EventArgs e)

@@ -137,6 +137,30 @@ namespace NewAppFG2.CustomControls.ModelViews
             return count;
         }
 
+        /// <summary>
+        /// The report of a stored run laid out on a template (FormReader): the run's values of
+        /// view 0 fill its tables and properties and replace their "{Column}" keys in texts, and
+        /// "{CapturedImage}" is the run's captured image, written to a temporary file.
+        /// </summary>
+        public FlashGrow20.PrintingForms.Formulario ReportForm(long runId, string template)
+        {
+            DataTable table = ViewAdapter.getData(0, Context.viewsData.storage, Context.MethodContext.Storage, Context);
+            foreach (DataRow other in table.Select("Id <> " + runId))
+                table.Rows.Remove(other);
+            var replacements = new Dictionary<string, string>();
+            if (table.Rows.Count > 0)
+                foreach (DataColumn column in table.Columns)
+                    replacements["{" + column.ColumnName + "}"] = table.Rows[0][column].ToString();
+            string image = Context.SettingsData.storage.getString("SELECT CapturedImage FROM ColonyCountRun WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", runId.ToString() } });
+            using (System.Drawing.Bitmap bitmap = string.IsNullOrEmpty(image) ? null : Context.ImageHandler.ReadImage(image))
+            {
+                string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "report-" + runId + ".png");
+                bitmap?.Save(path);
+                replacements["{CapturedImage}"] = path;
+            }
+            return FlashGrow20.PrintingForms.FormReader.getForm(template, table, replacements);
+        }
+
         public void ButtonClose()
         {
             Context.State = ProcessContext.ProcessState.Other;
