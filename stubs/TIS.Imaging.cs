@@ -1,6 +1,7 @@
 // Stand-in for the camera SDK TIS.Imaging, a device's library that is not available here. It has
-// only the members that IcTools.IcManager and ProcessContext call, and it finds no camera: the
-// device list is empty, so capture works only from a file.
+// only the members that IcTools.IcManager and ProcessContext call. It finds no camera, so capture
+// works only from a file, unless the environment variable FLASHGROW_CAMERA_IMAGE names an image
+// file: then it finds one camera (a 72BUC02, serial CAM-STANDIN) whose snapped frame is that image.
 using System;
 using System.Drawing;
 
@@ -31,7 +32,12 @@ namespace TIS.Imaging
 
     public class ICImagingControl : IDisposable
     {
-        public Device[] Devices { get { return new Device[0]; } }
+        static string FrameFile { get { return Environment.GetEnvironmentVariable("FLASHGROW_CAMERA_IMAGE"); } }
+
+        public Device[] Devices
+        {
+            get { return System.IO.File.Exists(FrameFile ?? "") ? new[] { new Device("DFK 72BUC02", "CAM-STANDIN") } : new Device[0]; }
+        }
         public Device DeviceCurrent { get; private set; }
         public bool DeviceValid { get { return DeviceCurrent != null; } }
         public bool LiveVideoRunning { get; private set; }
@@ -60,6 +66,8 @@ namespace TIS.Imaging
         public void MemorySnapImage(int timeoutMs)
         {
             CheckDevice();
+            using (Bitmap frame = new Bitmap(FrameFile))
+                ImageActiveBuffer.Bitmap = new Bitmap(frame);
         }
 
         void CheckDevice()

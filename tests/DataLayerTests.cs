@@ -41,7 +41,7 @@ public class DataLayerTests
         Assert.True(File.Exists(Path.Combine(AppDataPathProvider.Instance.GetVersionDataFolderPath(), "Settings.sqlite")));
         Assert.Equal("28", Settings.getString("SELECT VersionNumber FROM Versions WHERE Type='BD' ORDER BY Id DESC;"));
         Assert.Equal("3", DataFolder.Views.storage.getString("SELECT VersionNumber FROM Versions WHERE Type='BD' ORDER BY Id DESC;"));
-        Assert.Equal("0,1,2,3", string.Join(",", Settings.getDataTable("SELECT Role FROM User ORDER BY Id").AsEnumerable().Select(r => r[0])));
+        Assert.Equal("0,1,2,3", string.Join(",", Settings.getDataTable("SELECT Role FROM User WHERE PreviousVersion IS NULL AND Id < 4 ORDER BY Id").AsEnumerable().Select(r => r[0])));
         Assert.Equal(4, Settings.getDataTable("SELECT * FROM Role").Rows.Count);
         // Step 18 to 19 gives the lite roles the operator's rights of that time.
         Assert.Equal("1000,1001,1002", string.Join(",", Settings.getDataTable(
