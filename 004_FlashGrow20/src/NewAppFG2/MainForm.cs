@@ -87,7 +87,7 @@ namespace NewAppFG2
             };
             tabBar.Items.Add(logOut);
             tabBar.Items.Add(about);
-            lblUser.Text = context.SettingsData.storage.getString("SELECT Name FROM User WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", context.UserID.ToString() } });
+            lblUser.Text = context.UserName;
             ShowHome();
             AskForCalibrationOrVerification();
         }

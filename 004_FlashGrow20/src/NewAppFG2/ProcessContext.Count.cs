@@ -46,8 +46,17 @@ namespace NewAppFG2
         public void RunCountOperation()
         {
             PlateOperation.ClearCountResults();
+            Count(PlateOperation.PrcStep.Shot);
+        }
+
+        /// <summary>
+        /// Counts the plate from the step and keeps the result as the automatic one, before any
+        /// manual correction.
+        /// </summary>
+        void Count(PlateOperation.PrcStep fromStep)
+        {
             automaticResults = null;
-            PlateOperation.RunCount(PlateOperation.PrcStep.Shot);
+            PlateOperation.RunCount(fromStep);
             GenerateCountResults();
             automaticResults = CountResults;
             automaticExcludedFraction = ExcludedFraction;
@@ -205,8 +214,9 @@ namespace NewAppFG2
             int storedId = method.Id;
             // A protected method (a template) stays as it is: its changes make a new method, named
             // after it with the next free number unless the user gave another name.
-            bool fromTemplate = MethodContext.checkIfProtectedMethod(MethodContext.StoredMethodName(storedId));
-            if (fromTemplate && method.name == MethodContext.StoredMethodName(storedId))
+            string storedName = MethodContext.StoredMethodName(storedId);
+            bool fromTemplate = MethodContext.checkIfProtectedMethod(storedName);
+            if (fromTemplate && method.name == storedName)
                 method.name = MethodContext.FreeMethodName(method.name);
             string refusal = MethodContext.MethodNameRefusal(method.name, storedId);
             if (refusal != null)

@@ -31,10 +31,7 @@ namespace NewAppFG2
             MethodContext.PlateId = run["Name"].ToString();
             PlateOperation.SetPrimaryBitmap(image);
             image.Dispose();
-            PlateOperation.RunCount(PlateOperation.PrcStep.ScaledMap);
-            GenerateCountResults();
-            automaticResults = CountResults;
-            automaticExcludedFraction = ExcludedFraction;
+            Count(PlateOperation.PrcStep.ScaledMap);
             MethodContext.IsReprocessed = true;
         }
 

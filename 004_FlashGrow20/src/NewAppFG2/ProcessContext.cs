@@ -146,6 +146,14 @@ namespace NewAppFG2
         }
 
         /// <summary>
+        /// The name of the logged-in user.
+        /// </summary>
+        public string UserName
+        {
+            get { return SettingsData.storage.getString("SELECT Name FROM User WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", UserID.ToString() } }); }
+        }
+
+        /// <summary>
         /// The password as the User table keeps it: SHA1 of its UTF-8 bytes, in base64.
         /// </summary>
         public static string PasswordHash(string password)

@@ -15,6 +15,18 @@ namespace NewAppFG2.CustomControls
 
         public ProcessContext Context { get { return context; } set { context = value; } }
 
+        /// <summary>
+        /// Whether the user's role may use the resource; when not, says so as the screens do (with
+        /// the lite-mode notice when the key is not valid).
+        /// </summary>
+        protected bool Allowed(string resource)
+        {
+            if (context.Permission.AccessPermissionCurrentUser(resource))
+                return true;
+            MessageBox.Show(Properties.Resources.NotEnoughtPermissions + (context.ValidKey ? "" : "\n" + Properties.Resources.ModeLiteActive), "SphereFlash®", MessageBoxButtons.OK);
+            return false;
+        }
+
         public virtual void SetBindings() { }
         public virtual void ClearBindings() { }
 

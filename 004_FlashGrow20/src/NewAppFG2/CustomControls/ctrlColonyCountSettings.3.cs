@@ -215,7 +215,7 @@ namespace NewAppFG2.CustomControls
             PlateOperation.vs.countCircleY = null;
             context.RefreshOperation(PlateOperation.PrcStep.ScaledMap);
             // The advanced (SAT) parameters are for the service user only.
-            if (Context.SettingsData.storage.getString("SELECT Name FROM User WHERE Id=@Id;", new System.Collections.Generic.Dictionary<string, string> { { "@Id", Context.UserID.ToString() } }) != Resources.UsrSAT)
+            if (Context.UserName != Resources.UsrSAT)
             {
                 tabControlParent.TabPages.Remove(tabAdvanced1);
                 tabControlParent.TabPages.Remove(tabAdvanced2);

@@ -87,17 +87,15 @@ namespace NewAppFG2.CustomControls
         /// </summary>
         void Allowed(string resource, Func<string> action)
         {
-            if (Context.Permission.AccessPermissionCurrentUser(resource))
+            if (Allowed(resource))
                 Show(action());
-            else
-                MessageBox.Show(Resources.NotEnoughtPermissions + (Context.ValidKey ? "" : "\n" + Resources.ModeLiteActive), "SphereFlash®", MessageBoxButtons.OK);
         }
 
         void RefreshUsers()
         {
             DataTable table = _modelView.Users;
             if (!Context.Permission.AccessPermissionCurrentUser("ctrl_btnViewOtherUsers"))
-                foreach (DataRow row in table.Select("Name <> '" + _modelView.UserName.Replace("'", "''") + "'"))
+                foreach (DataRow row in table.Select("Name <> '" + Context.UserName.Replace("'", "''") + "'"))
                     table.Rows.Remove(row);
             users.DataSource = table;
         }

@@ -74,17 +74,6 @@ namespace NewAppFG2.CustomControls
         }
 
         /// <summary>
-        /// Refuses an action the user's role lacks, as the other buttons of this screen do.
-        /// </summary>
-        bool Allowed(string resource)
-        {
-            if (Context.Permission.AccessPermissionCurrentUser(resource))
-                return true;
-            MessageBox.Show(Properties.Resources.NotEnoughtPermissions + (Context.ValidKey ? "" : "\n" + Properties.Resources.ModeLiteActive), "SphereFlash®", MessageBoxButtons.OK);
-            return false;
-        }
-
-        /// <summary>
         /// Opens the count screen over this one and counts the stored image of the selected run
         /// again.
         /// </summary>

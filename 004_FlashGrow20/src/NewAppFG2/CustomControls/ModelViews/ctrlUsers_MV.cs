@@ -28,7 +28,6 @@ namespace NewAppFG2.CustomControls.ModelViews
 
         SQLiteStorage_Settings Storage { get { return (SQLiteStorage_Settings)Context.SettingsData.storage; } }
 
-        public string UserName { get { return Storage.getString("SELECT Name FROM User WHERE Id=@Id;", new Dictionary<string, string> { { "@Id", Context.UserID.ToString() } }); } }
 
         public DataTable Users
         {
@@ -59,7 +58,7 @@ namespace NewAppFG2.CustomControls.ModelViews
 
         public string ChangeOwnPassword(string currentPassword, string newPassword)
         {
-            string name = UserName;
+            string name = Context.UserName;
             if (Storage.getString("SELECT count(*) FROM User WHERE Name=@Name AND Password=@Password AND DiscardedBy IS NULL;",
                 new Dictionary<string, string> { { "@Name", name }, { "@Password", ProcessContext.PasswordHash(currentPassword) } }) == "0")
                 return "Wrong password.";
