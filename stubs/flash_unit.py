@@ -65,6 +65,7 @@ def main():
         tty.setraw(fd)
         termios.tcflush(fd, termios.TCIOFLUSH)
         writers.append(lambda data: os.write(fd, data))
+        print("listening", flush=True)
         serve(lambda: os.read(fd, 256), writers[0], args.refuse)
         return
     server = socket.socket(socket.AF_INET, socket.SOCK_STREAM)

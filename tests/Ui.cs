@@ -13,25 +13,27 @@ static class Ui
     public static void PickFile(string path, int times = 1)
     {
         Timer timer = new Timer { Interval = 300 };
-        Form answered = null;
+        var seen = new System.Collections.Generic.Dictionary<Form, DateTime>();
         timer.Tick += (s, e) =>
         {
             foreach (Form form in Application.OpenForms)
             {
-                if (form == answered)
-                    continue;
                 var controls = CountTests.Descendants(form).ToList();
                 var name = controls.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
                 var open = controls.OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Open");
-                if (name != null && open != null)
-                {
-                    answered = form;
-                    if (--times == 0)
-                        timer.Stop();
-                    name.Text = path;
-                    open.PerformClick();
+                if (name == null || open == null || !open.CanSelect)
+                    continue;
+                // Mono's file dialog fills its list on a thread; Open pressed meanwhile can lock it.
+                if (!seen.ContainsKey(form))
+                    seen[form] = DateTime.Now;
+                if (DateTime.Now - seen[form] < TimeSpan.FromSeconds(1))
                     return;
-                }
+                seen.Remove(form);
+                if (--times == 0)
+                    timer.Stop();
+                name.Text = path;
+                open.PerformClick();
+                return;
             }
         };
         timer.Start();
@@ -42,7 +44,7 @@ static class Ui
         Timer timer = new Timer { Interval = 200 };
         timer.Tick += (s, e) =>
         {
-            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal && (which == null || which(f)));
+            T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Modal && f.Visible && (which == null || which(f)));
             if (form == null)
                 return;
             timer.Stop();

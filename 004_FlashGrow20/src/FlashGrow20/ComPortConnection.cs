@@ -82,6 +82,7 @@ namespace FlashGrow20
             serialPort.WriteTimeout = 500;
             Thread.Sleep(10);
             serialPort.Open();
+            SerialPortEvents.Watch(serialPort, serialPort_DataReceived);
          }
 
         public void Close()
@@ -100,6 +101,7 @@ namespace FlashGrow20
             if (!serialPort.IsOpen)
             {
                 serialPort.Open();
+                SerialPortEvents.Watch(serialPort, serialPort_DataReceived);
             }
             serialPort.Write(message);
         }

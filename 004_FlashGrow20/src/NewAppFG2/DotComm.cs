@@ -55,6 +55,7 @@ namespace NewAppFG2
             SerialComm = new SerialPort(PortName, 9600, Parity.None, 8, StopBits.One);
             SerialComm.DataReceived += new SerialDataReceivedEventHandler(SerialComm_DataReceived);
             SerialComm.Open();
+            SerialPortEvents.Watch(SerialComm, SerialComm_DataReceived);
             SerialComm.DiscardInBuffer();
             SerialComm.DiscardOutBuffer();
         }
@@ -133,15 +134,22 @@ namespace NewAppFG2
             string manufacturer = "FTDI";
             string deviceIds = "VID_0403+PID_6001";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
-                "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\" AND Manufacturer=\"" + manufacturer + "\"");
-
-            foreach (ManagementObject device in searcher.Get())
+            try
             {
-                if (device["PNPDeviceID"].ToString().Contains(deviceIds))
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
+                    "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\" AND Manufacturer=\"" + manufacturer + "\"");
+                foreach (ManagementObject device in searcher.Get())
                 {
-                    candidates.Add(device["Name"].ToString());
+                    if (device["PNPDeviceID"].ToString().Contains(deviceIds))
+                    {
+                        candidates.Add(device["Name"].ToString());
+                    }
                 }
+            }
+            catch (NotImplementedException)
+            {
+                // Without WMI (Mono) every serial port is a candidate; TestPort finds the counter.
+                candidates.AddRange(SerialPort.GetPortNames());
             }
             return candidates;
         }

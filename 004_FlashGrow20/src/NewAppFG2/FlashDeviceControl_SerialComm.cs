@@ -129,16 +129,21 @@ namespace NewAppFG2
         private string[] GetJalmenoPorts()
         {
             //Get PORT Names
-            ManagementClass mcPnPEntity = new ManagementClass("Win32_SerialPort");
-            mcPnPEntity.GetInstances();
             List<string> _candidates = new List<string>();
-
-            foreach (ManagementObject manageObj in mcPnPEntity.GetInstances())
+            try
             {
-                if ((string)manageObj["Description"] == "JALMENO Instruments Flash Control V1.1")
+                ManagementClass mcPnPEntity = new ManagementClass("Win32_SerialPort");
+                foreach (ManagementObject manageObj in mcPnPEntity.GetInstances())
                 {
-                    _candidates.Add((string)manageObj["DeviceId"]);
+                    if ((string)manageObj["Description"] == "JALMENO Instruments Flash Control V1.1")
+                    {
+                        _candidates.Add((string)manageObj["DeviceId"]);
+                    }
                 }
+            }
+            catch (NotImplementedException)
+            {
+                // Without WMI (Mono) no port is described as the unit: its port is named in the settings.
             }
             return _candidates.ToArray();
         }

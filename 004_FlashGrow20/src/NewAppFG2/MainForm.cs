@@ -33,6 +33,7 @@ namespace NewAppFG2
             new Tab { Resource = "workSheetBar", Text = Properties.Resources.Worksheet, Image = Properties.Resources.newProcess_petit, Create = c => new DeleteMeWorksheet_Dialog(c) },
             new Tab { Resource = "calibrationBar", Text = Properties.Resources.Calibrate, Image = Properties.Resources.CalibrationBar1, Create = c => new ctrlCalibration() },
             new Tab { Resource = "verifyBar", Text = Properties.Resources.Verify, Image = Properties.Resources.VerifyBar1, Create = c => new ctrlVerification() },
+            new Tab { Resource = "environmentBar", Text = Properties.Resources.EnvironmentOptions, Image = Properties.Resources.EnvironmentBar1, Create = c => new ctrlEnvironment() },
             new Tab { Resource = "usersBar", Text = Properties.Resources.User, Image = Properties.Resources.DataManager1, Create = c => new ctrlUsers() },
         };
 

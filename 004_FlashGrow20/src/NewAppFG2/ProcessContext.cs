@@ -107,6 +107,43 @@ namespace NewAppFG2
             }
         }
 
+        /// <summary>
+        /// The languages of the Language table (Id, Name, Code).
+        /// </summary>
+        public DataTable AvailableLanguages
+        {
+            get { return SettingsData.storage.getDataTable("SELECT Id,Name,Code FROM Language ORDER BY Id;"); }
+        }
+
+        static readonly System.Globalization.CultureInfo systemCulture = Thread.CurrentThread.CurrentCulture;
+
+        /// <summary>
+        /// Applies the environment's language to the texts, and to the formats the system's
+        /// culture with the custom separators of the System options and the latest date and time
+        /// format.
+        /// </summary>
+        public void setLanguage()
+        {
+            string code = SettingsData.storage.getString("SELECT Code FROM Language WHERE Id=@Id;",
+                new Dictionary<string, string> { { "@Id", ImageCaptureContext.SelectedLanguage.ToString() } });
+            System.Globalization.CultureInfo culture = (System.Globalization.CultureInfo)systemCulture.Clone();
+            SystemContext system = ImageCaptureContext.SystemContext;
+            if (!system.UseSystemDecimalSeparator && !string.IsNullOrEmpty(system.DecimalSeparator))
+                culture.NumberFormat.NumberDecimalSeparator = system.DecimalSeparator;
+            if (!system.UseSystemListSeparator && !string.IsNullOrEmpty(system.ListSeparator))
+                culture.TextInfo.ListSeparator = system.ListSeparator;
+            DataTable format = SettingsData.storage.getDataTable("SELECT * FROM DateAndTimeFormat ORDER BY UpdatedTime DESC LIMIT 1;");
+            if (format.Rows.Count > 0)
+            {
+                culture.DateTimeFormat.ShortDatePattern = format.Rows[0]["DateSorting"].ToString();
+                culture.DateTimeFormat.DateSeparator = format.Rows[0]["DateSeparator"].ToString();
+                culture.DateTimeFormat.TimeSeparator = format.Rows[0]["TimeSeparator"].ToString();
+                culture.DateTimeFormat.LongTimePattern = format.Rows[0]["TimeFormat"].ToString();
+            }
+            Thread.CurrentThread.CurrentCulture = culture;
+            Thread.CurrentThread.CurrentUICulture = code == string.Empty ? culture : System.Globalization.CultureInfo.GetCultureInfo(code);
+        }
+
         #endregion
 
         #region Log-in and session

@@ -34,6 +34,7 @@ namespace NewAppFG2
             context.WorksheetContext = new WorksheetContext(settings);
             context.Permission = new Permission(settings, context);
             context.LoadValueLimits();
+            context.setLanguage();
             context.ImageManager = new ImageManager();
             context.PlateOperation = new PlateOperation(context, context.ImageManager);
             context.ImageCaptureContext.PlateOperation = context.PlateOperation;

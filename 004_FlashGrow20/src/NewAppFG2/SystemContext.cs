@@ -69,7 +69,8 @@ namespace NewAppFG2
         }
 
         /// <summary>
-        /// Writes the values as a new System row that points to the current one, and returns its Id.
+        /// Writes the values as a new System row that points to the current one, which it becomes, and
+        /// returns its Id.
         /// </summary>
         public int SaveNew(IStorage storage)
         {
@@ -87,6 +88,7 @@ namespace NewAppFG2
                     { "@UseSystemListSep", Bit(UseSystemListSeparator) }, { "@CharListSeparator", ListSeparator }, { "@UseSystemDecimalSep", Bit(UseSystemDecimalSeparator) },
                     { "@CharDecimalSeparator", DecimalSeparator }, { "@ExportResults", Bit(ExportResults) }, { "@ExportResultsFolder", ExportResultsFolder },
                     { "@RemoteInputFolder", RemoteInputFolder }, { "@DaysToLapsePwd", DaysToLapsePwd.ToString() }, { "@IncludeImages", Bit(IncludeImages) } }, true);
+            Id = newId;
             return newId;
         }
 

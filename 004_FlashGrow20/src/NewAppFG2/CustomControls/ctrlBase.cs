@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -25,6 +26,22 @@ namespace NewAppFG2.CustomControls
                 return true;
             MessageBox.Show(Properties.Resources.NotEnoughtPermissions + (context.ValidKey ? "" : "\n" + Properties.Resources.ModeLiteActive), "SphereFlash®", MessageBoxButtons.OK);
             return false;
+        }
+
+        /// <summary>
+        /// A labelled row of a screen laid out in code.
+        /// </summary>
+        protected static void Row(TableLayoutPanel layout, string text, Control control)
+        {
+            layout.Controls.Add(new Label { Text = text ?? string.Empty, AutoSize = true, Anchor = AnchorStyles.Left });
+            layout.Controls.Add(control);
+        }
+
+        protected static Button Button(string text, Action click)
+        {
+            Button button = new Button { Text = text, AutoSize = true };
+            button.Click += (s, e) => click();
+            return button;
         }
 
         public virtual void SetBindings() { }

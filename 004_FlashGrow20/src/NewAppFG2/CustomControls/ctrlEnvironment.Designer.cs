@@ -29,6 +29,7 @@ namespace NewAppFG2.CustomControls
             this.btnDateTimeFormat = new System.Windows.Forms.Label();
             this.btnBarcodeReader = new System.Windows.Forms.Label();
             this.btnSystem = new System.Windows.Forms.Label();
+            this.btnImagingDevice = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
             this.LanguageLabel = new System.Windows.Forms.Label();
             this.SysLabel = new System.Windows.Forms.Label();
@@ -107,6 +108,14 @@ namespace NewAppFG2.CustomControls
             this.btnSystem.Size = new System.Drawing.Size(15, 15);
             this.btnSystem.TabIndex = 186;
             this.btnSystem.Click += new System.EventHandler(this.btnSystem_Click);
+            // 
+            // btnImagingDevice
+            // 
+            this.btnImagingDevice.Image = global::NewAppFG2.Properties.Resources.newProcess_petit;
+            this.btnImagingDevice.Location = new System.Drawing.Point(156, 191);
+            this.btnImagingDevice.Name = "btnImagingDevice";
+            this.btnImagingDevice.Size = new System.Drawing.Size(15, 15);
+            this.btnImagingDevice.Click += new System.EventHandler(this.btnImagingDevice_Click);
             // 
             // label2
             // 
@@ -261,6 +270,7 @@ namespace NewAppFG2.CustomControls
             this.Controls.Add(this.cmbLanguage);
             this.Controls.Add(this.cmbBarcodeReader);
             this.Controls.Add(this.btnDateTimeFormat);
+            this.Controls.Add(this.btnImagingDevice);
             this.Controls.Add(this.btnBarcodeReader);
             this.Controls.Add(this.btnSystem);
             this.Controls.Add(this.label2);
@@ -286,6 +296,7 @@ namespace NewAppFG2.CustomControls
         private System.Windows.Forms.Label btnBarcodeReader;
         private System.Windows.Forms.Label btnSystem;
         private System.Windows.Forms.Label btnDateTimeFormat;
+        private System.Windows.Forms.Label btnImagingDevice;
         private System.Windows.Forms.ComboBox cmbLanguage;
         private System.Windows.Forms.ComboBox cmbBarcodeReader;
         private System.Windows.Forms.Label lblEnvironmentSettings;

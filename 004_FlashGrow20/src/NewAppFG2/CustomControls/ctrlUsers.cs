@@ -58,19 +58,6 @@ namespace NewAppFG2.CustomControls
             };
         }
 
-        static void Row(TableLayoutPanel layout, string text, Control control)
-        {
-            layout.Controls.Add(new Label { Text = text ?? string.Empty, AutoSize = true, Anchor = AnchorStyles.Left });
-            layout.Controls.Add(control);
-        }
-
-        static Button Button(string text, Action click)
-        {
-            Button button = new Button { Text = text, AutoSize = true };
-            button.Click += (s, e) => click();
-            return button;
-        }
-
         void Show(string refusal)
         {
             Context.reInitSessionTimer();
