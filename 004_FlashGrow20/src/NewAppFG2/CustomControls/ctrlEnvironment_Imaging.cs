@@ -45,6 +45,7 @@ namespace NewAppFG2.CustomControls
             Row(layout, "Offset Y (mm)", offsetY);
             Row(layout, "Lighting", lightingMode);
             Row(layout, "Resolution", imageResolution);
+            layout.Controls.Add(new Label());   // the last row takes the rest of the height
             Controls.Add(layout);
             device.SelectionChangeCommitted += (s, e) => Context.ImageCaptureContext.ImagingDevice = (ImagingDevice)device.SelectedItem;
         }
