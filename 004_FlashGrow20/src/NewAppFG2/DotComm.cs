@@ -155,31 +155,26 @@ namespace NewAppFG2
         }
 
         /// <summary>
-        /// Appends data to receivedStream and acts only when the buffer ends with "\r\n". Only the
-        /// first complete line is handled per event; later lines are kept, but they are not
-        /// processed until more data arrives.
+        /// Appends data to receivedStream and handles each complete line ending in "\r\n"; the
+        /// rest of a line is kept until more data arrives.
         /// </summary>
         private void SerialComm_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
             string received = ((SerialPort)sender).ReadExisting();
-            string message = string.Empty;
             receivedStream += received;
 
-            // Wait until a whole line has been received
-            if (!receivedStream.Contains(separator[0]) || receivedStream.Substring(receivedStream.Length - 2).CompareTo("\r\n") != 0)
-                return;
-
-            string[] lines = receivedStream.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-            if (lines.Length == 0) return;
-
-            message = lines[0];
-            receivedStream = string.Empty;
-            for (int i = 1; i < lines.Length; i++)
+            int end;
+            while ((end = receivedStream.IndexOf(separator[0])) >= 0)
             {
-                receivedStream += lines[i];
-                if (i < lines.Length - 1) receivedStream += separator[0];
+                string line = receivedStream.Substring(0, end);
+                receivedStream = receivedStream.Substring(end + separator[0].Length);
+                if (line.Length > 0)
+                    HandleLine(line);
             }
+        }
 
+        private void HandleLine(string message)
+        {
             // READY is matched case-insensitively, and it is checked before the other answers.
             if (message.ToUpper().Contains(READY_TO_READ))
             {

@@ -29,6 +29,7 @@ namespace NewAppFG2
         public static readonly List<Tab> Tabs = new List<Tab>
         {
             new Tab { Resource = "colonyCountBar", Text = Properties.Resources.ColonyCount, Image = Properties.Resources.newProcess1, Create = c => new ctrlColonyCount() },
+            new Tab { Resource = "ExternalCounter", Text = Properties.Resources.ManualColonyCounter, Image = Properties.Resources.newProcess1, Create = c => new ctrlColonyCountExternalCounter() },
             new Tab { Resource = "resultsViewBar", Text = Properties.Resources.ViewResults, Image = Properties.Resources.DataManager1, Create = c => new ctrlViewResults() },
             new Tab { Resource = "workSheetBar", Text = Properties.Resources.Worksheet, Image = Properties.Resources.newProcess_petit, Create = c => new DeleteMeWorksheet_Dialog(c) },
             new Tab { Resource = "calibrationBar", Text = Properties.Resources.Calibrate, Image = Properties.Resources.CalibrationBar1, Create = c => new ctrlCalibration() },

@@ -152,9 +152,18 @@ namespace NewAppFG2
         {
             if (PlateOperation == null || !PlateOperation.ResultValid)
                 return -1;
+            return SaveRun(PlateOperation.processedView.GetViewImage(true));
+        }
+
+        /// <summary>
+        /// Stores CountResults as a run of the current plate and method. Without a processed image
+        /// the count was made by hand (the external counter): no images and no excluded area.
+        /// </summary>
+        internal int SaveRun(Bitmap processed)
+        {
             Method method = MethodContext.CurrentMethod;
             string plateId = MethodContext.PlateId;
-            Bitmap processed = PlateOperation.processedView.GetViewImage(true);
+            bool plate = processed != null;
             CountRun run = new CountRun
             {
                 Id = -1,
@@ -169,11 +178,11 @@ namespace NewAppFG2
                 PlateDiameter = method.plateDiameter,
                 InoculatedVolume = method.inoculatedVolume,
                 DilutionFactor = method.dilutionFactor,
-                ExcludedFraction = ExcludedFraction,
-                ExcludedFractionFromAutomaticProcess = automaticResults != null ? automaticExcludedFraction : ExcludedFraction,
-                CapturedImage = ImageHandler.SaveImage(plateId, PlateOperation.CapturedImage, imageType.captured),
-                ProcessedImage = ImageHandler.SaveImage(plateId, processed, imageType.processed),
-                AutoProcessedImage = ImageHandler.SaveImage(plateId, PlateOperation.AutoProcessedImage ?? processed, imageType.automaticProcess),
+                ExcludedFraction = plate ? ExcludedFraction : 0,
+                ExcludedFractionFromAutomaticProcess = !plate ? 0 : automaticResults != null ? automaticExcludedFraction : ExcludedFraction,
+                CapturedImage = plate ? ImageHandler.SaveImage(plateId, PlateOperation.CapturedImage, imageType.captured) : null,
+                ProcessedImage = plate ? ImageHandler.SaveImage(plateId, processed, imageType.processed) : null,
+                AutoProcessedImage = plate ? ImageHandler.SaveImage(plateId, PlateOperation.AutoProcessedImage ?? processed, imageType.automaticProcess) : null,
             };
             var classRuns = new List<ColonyClassRun>();
             List<Colony> colonies = method.colonyClassSettings.Colonies;

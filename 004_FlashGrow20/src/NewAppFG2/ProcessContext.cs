@@ -43,6 +43,10 @@ namespace NewAppFG2
 
         public IImageHandler ImageHandler { get { return ImageCaptureContext.ImageHandler; } }
         public IFlashDeviceControl FlashDevice { get { return ImageCaptureContext.FlashDevice; } }
+        /// <summary>
+        /// The external (manual) colony counter found by the counter screen, or null.
+        /// </summary>
+        public DotComm ExternalCounter { get; set; }
 
         /// <summary>
         /// False: no licence key was accepted, so the lite roles (role + 1000) apply.
