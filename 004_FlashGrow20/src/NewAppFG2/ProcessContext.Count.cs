@@ -156,8 +156,9 @@ namespace NewAppFG2
         }
 
         /// <summary>
-        /// Stores CountResults as a run of the current plate and method. Without a processed image
-        /// the count was made by hand (the external counter): no images and no excluded area.
+        /// Stores CountResults as a run of the current plate and method, and clears the plate.
+        /// Without a processed image the count was made by hand (the external counter): no images,
+        /// no excluded area and no plate to clear.
         /// </summary>
         internal int SaveRun(Bitmap processed)
         {
@@ -208,7 +209,8 @@ namespace NewAppFG2
             SystemContext system = ImageCaptureContext.SystemContext;
             if (system.ExportResults)
                 new ResultExporter(system.ExportResultsFolder, system.IncludeImages, this).ExportResult(id);
-            ClearOperation();
+            if (plate)
+                ClearOperation();
             return id;
         }
 
