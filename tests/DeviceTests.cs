@@ -25,13 +25,21 @@ public class DeviceTests
         return unit;
     }
 
-    [Fact]
-    public void APlateIsSnappedFromTheCameraUnderTheFlashUnitsLightsAndCounted()
+    /// <summary>
+    /// The camera stand-in finds a camera whose frame is a plate of 20 colonies.
+    /// </summary>
+    static void CameraOn()
     {
         string frame = Path.Combine(DataFolder.Path, "camera-frame.png");
         ColonyCountTests.Plate(960, 20, 28).Save(frame);
-        var commands = new List<string>();
         Environment.SetEnvironmentVariable("FLASHGROW_CAMERA_IMAGE", frame);
+    }
+
+    [Fact]
+    public void APlateIsSnappedFromTheCameraUnderTheFlashUnitsLightsAndCounted()
+    {
+        CameraOn();
+        var commands = new List<string>();
         Process unit = FlashUnit(commands);
         try
         {
@@ -54,9 +62,7 @@ public class DeviceTests
         finally
         {
             Environment.SetEnvironmentVariable("FLASHGROW_CAMERA_IMAGE", null);
-            unit.Kill();
-            unit.WaitForExit();
-            unit.Dispose();
+            EnvironmentTests.Stop(unit);
         }
     }
 
@@ -78,9 +84,7 @@ public class DeviceTests
         }
         finally
         {
-            unit.Kill();
-            unit.WaitForExit();
-            unit.Dispose();
+            EnvironmentTests.Stop(unit);
         }
     }
 
@@ -106,8 +110,7 @@ public class DeviceTests
         }
         finally
         {
-            unit.Kill();
-            unit.WaitForExit();
+            EnvironmentTests.Stop(unit);
             EnvironmentTests.Unplug(cable, program, device);
         }
     }
@@ -148,9 +151,7 @@ public class DeviceTests
     [Fact]
     public void ANewImagingDeviceIsRegisteredWithTheCameraItFindsAndKeptAfterARestart()
     {
-        string frame = Path.Combine(DataFolder.Path, "camera-frame.png");
-        ColonyCountTests.Plate(960, 20, 28).Save(frame);
-        Environment.SetEnvironmentVariable("FLASHGROW_CAMERA_IMAGE", frame);
+        CameraOn();
         Process unit = FlashUnit(new List<string>());
         ProcessContext context = StartTests.LoggedIn("administrator");
         ImagingDevice old = context.ImageCaptureContext.ImagingDevice;
@@ -170,8 +171,7 @@ public class DeviceTests
         finally
         {
             Environment.SetEnvironmentVariable("FLASHGROW_CAMERA_IMAGE", null);
-            unit.Kill();
-            unit.WaitForExit();
+            EnvironmentTests.Stop(unit);
             context.ImageCaptureContext.ImagingDevice = old;
             Ui.Type("back");
             new NewAppFG2.CustomControls.ModelViews.ctrlEnvironment_MV(context).CloseAction();

@@ -24,14 +24,19 @@ public class EnvironmentTests
         return socat;
     }
 
+    internal static void Stop(Process standIn)
+    {
+        standIn.Kill();
+        standIn.WaitForExit();
+        standIn.Dispose();
+    }
+
     /// <summary>
     /// Ends the cable; its links go with it, so no later store opens a reused terminal.
     /// </summary>
     internal static void Unplug(Process cable, string program, string device)
     {
-        cable.Kill();
-        cable.WaitForExit();
-        cable.Dispose();
+        Stop(cable);
         File.Delete(program);
         File.Delete(device);
     }

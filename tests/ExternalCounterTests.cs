@@ -46,8 +46,7 @@ public class ExternalCounterTests
         finally
         {
             context.ExternalCounter.Dispose();
-            counter.Kill();
-            counter.WaitForExit();
+            EnvironmentTests.Stop(counter);
             EnvironmentTests.Unplug(cable, program, device);
         }
     }

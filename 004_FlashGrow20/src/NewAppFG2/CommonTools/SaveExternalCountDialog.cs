@@ -57,15 +57,17 @@ namespace NewAppFG2.CommonTools.ModalDialogs
             return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : (double?)null;
         }
 
+        double? Calculated { get { return Calculate(spiralMode, count, Value(volume.Text), Value(dilution.Text)); } }
+
         void ShowCount()
         {
-            result.Text = Calculate(spiralMode, count, Value(volume.Text), Value(dilution.Text))?.ToString("0.00E+000") ?? "-";
+            result.Text = Calculated?.ToString("0.00E+000") ?? "-";
         }
 
         /// <summary>
         /// The count per ml with the volume and dilution shown, or 0 when they give none.
         /// </summary>
-        public double CalculatedCount { get { return Calculate(spiralMode, count, Value(volume.Text), Value(dilution.Text)) ?? 0; } }
+        public double CalculatedCount { get { return Calculated ?? 0; } }
 
         /// <summary>
         /// The volume counted: a spread plate (mode 0) takes the inoculated volume, the other modes

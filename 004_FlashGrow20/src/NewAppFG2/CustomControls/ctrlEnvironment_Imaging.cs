@@ -32,7 +32,7 @@ namespace NewAppFG2.CustomControls
             Row(layout, Resources.ImagingDevice, device);
             FlowLayoutPanel deviceButtons = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Fill };
             deviceButtons.Controls.Add(Button(Resources.Create, () => Run(() => Context.ImageCaptureContext.RegisterDeviceDialog())));
-            deviceButtons.Controls.Add(Button("Detect", () => Run(() => { Context.ImageCaptureContext.RegisterDevice(); return true; })));
+            deviceButtons.Controls.Add(Button("Detect", () => Run(Context.ImageCaptureContext.RegisterDevice)));
             Row(layout, null, deviceButtons);
             FlowLayoutPanel exposure = new FlowLayoutPanel { AutoSize = true, Dock = DockStyle.Fill };
             exposure.Controls.Add(automaticExposure);
@@ -53,7 +53,7 @@ namespace NewAppFG2.CustomControls
         /// <summary>
         /// Runs a device action, says why it failed, and shows the device list again.
         /// </summary>
-        void Run(Func<bool> action)
+        void Run(Action action)
         {
             try
             {
