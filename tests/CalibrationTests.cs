@@ -11,20 +11,19 @@ using Xunit;
 
 public class CalibrationTests
 {
-    static float PixelsPerMm { get { return 960f / PlateOperation.vs.mmNominalHeight; } }
-
     /// <summary>
     /// A calibration target: a dark 70 mm circle on a light field, its centre moved by the offset
     /// in mm (x to the right, y upwards).
     /// </summary>
-    static string Target(string name, float offXmm, float offYmm)
+    static string Target(string name, float offXmm, float offYmm, int width = 960, int height = 960)
     {
-        float pxmm = PixelsPerMm, d = 70 * pxmm, line = 1.2f * pxmm;
-        using (Bitmap bmp = new Bitmap(960, 960))
+        float pxmm = height / PlateOperation.vs.mmNominalHeight, d = 70 * pxmm, line = 1.2f * pxmm;
+        using (Bitmap bmp = new Bitmap(width, height))
         using (Graphics g = Graphics.FromImage(bmp))
         {
             g.Clear(Color.FromArgb(190, 190, 190));
-            g.DrawEllipse(new Pen(Color.FromArgb(40, 40, 40), line), 480 + offXmm * pxmm - d / 2, 480 - offYmm * pxmm - d / 2, d, d);
+            if (name != "blank")
+                g.DrawEllipse(new Pen(Color.FromArgb(40, 40, 40), line), width / 2 + offXmm * pxmm - d / 2, height / 2 - offYmm * pxmm - d / 2, d, d);
             string path = Path.Combine(DataFolder.Path, name + ".png");
             bmp.Save(path);
             return path;
@@ -49,18 +48,30 @@ public class CalibrationTests
         return message;
     }
 
-    [Fact]
-    public void ACalibrationFromADrawnTargetIsStoredAndUsedAndAnOffCentreTargetFails()
+    /// <summary>
+    /// Shows the calibration screen in a form for the use, as the main window does.
+    /// </summary>
+    static void OnScreen(ProcessContext context, Action<ctrlCalibration> use)
     {
-        ProcessContext context = StartTests.LoggedIn("administrator");
-        ImageCaptureContext capture = context.ImageCaptureContext;
-        string storage = context.SettingsData.storage.getString("SELECT count(*) FROM CalibrationRun");
         using (Form form = new Form())
         {
             var screen = new ctrlCalibration { Context = context };
             form.Controls.Add(screen);
             form.Show();
             screen.SetBindings();
+            use(screen);
+            screen.ClearBindings();
+        }
+    }
+
+    [Fact]
+    public void ACalibrationFromADrawnTargetIsStoredAndUsedAndAnOffCentreTargetFails()
+    {
+        ProcessContext context = StartTests.LoggedIn("administrator");
+        ImageCaptureContext capture = context.ImageCaptureContext;
+        string storage = context.SettingsData.storage.getString("SELECT count(*) FROM CalibrationRun");
+        OnScreen(context, screen =>
+        {
             Assert.StartsWith(NewAppFG2.Properties.Resources.SuccessfulCalibration, Play(screen, Target("target", 0.8f, -0.5f), "Yes"));
             Assert.Equal((int.Parse(storage) + 1).ToString(), context.SettingsData.storage.getString("SELECT count(*) FROM CalibrationRun"));
             Assert.InRange(capture.CalibrationRun.OffsetX.Value, 0.65, 0.95);
@@ -73,8 +84,21 @@ public class CalibrationTests
             Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
             Assert.Equal(capture.CalibrationRun.OffsetX.Value, PlateOperation.vs.mmCalOffX);
             Assert.InRange(PlateOperation.vs.mmCalOffX, 0.65, 0.95);
-            screen.ClearBindings();
-        }
+        });
+    }
+
+    [Fact]
+    public void ALandscapeTargetGivesItsOffsetsAndABlankLandscapeImageIsRefused()
+    {
+        ProcessContext context = StartTests.LoggedIn("operator");
+        OnScreen(context, screen =>
+        {
+            Assert.StartsWith(NewAppFG2.Properties.Resources.SuccessfulCalibration, Play(screen, Target("landscape", 0.8f, -0.5f, 1280), "No"));
+            Assert.InRange(PlateOperation.vs.mmCalOffX, 0.65, 0.95);
+            Assert.InRange(PlateOperation.vs.mmCalOffY, -0.65, -0.35);
+            Assert.Equal("Bad calibration image or results out of range.", Play(screen, Target("blank", 0, 0, 2048, 1536), "OK"));
+            Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
+        });
     }
 
     /// <summary>

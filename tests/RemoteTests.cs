@@ -71,6 +71,45 @@ public class RemoteTests
     }
 
     [Fact]
+    public void DeletingTheFirstPlateInEditWorksheetStoresTheRestAndTheWorksheetTabShowsThem()
+    {
+        ProcessContext context = StartTests.LoggedIn("programmer");
+        context.ValidKey = true;
+        DataSet worksheet = new DataSet();
+        worksheet.Tables.Add(WorksheetContext.getTableWorksheet());
+        foreach (string plate in new[] { "E1", "E2", "E3" })
+            worksheet.Tables[0].Rows.Add(plate, "Default");
+        string path = Path.Combine(DataFolder.Path, "edit-plates.csv");
+        WorksheetWriter.writeToFileCSV(worksheet, path);
+        context.WorksheetContext.getWorksheetFromFile(path);
+        Assert.True(context.WorksheetContext.SaveWorksheetToDataBase());
+        using (Form form = new Form())
+        {
+            var tab = new DeleteMeWorksheet_Dialog(context);
+            form.Controls.Add(tab);
+            form.Show();
+            tab.SetBindings();
+            context.WorksheetContext.getWorksheetFromStorage("edit-plates");
+            Exception error = null;
+            Ui.Soon<NewAppFG2.CustomControls.AuxiliaryForms.EditWorksheet>(f =>
+            {
+                var grid = CountTests.Descendants(f).OfType<DataGridView>().Single();
+                grid.CurrentCell = grid.Rows[0].Cells[0];
+                var buttons = CountTests.Descendants(f).OfType<Button>().ToList();
+                try { buttons.First(b => b.Text == NewAppFG2.Properties.Resources.Delete).PerformClick(); }
+                catch (Exception e) { error = e; }
+                buttons.First(b => b.Text == NewAppFG2.Properties.Resources.OK).PerformClick();
+            });
+            Call(tab, "btnEditWorksheet_Click", null, EventArgs.Empty);
+            Assert.Null(error);
+            var shown = CountTests.Descendants(tab).OfType<DataGridView>().Single(g => g.Name == "dgWorksheet");
+            Assert.Equal(new[] { "E2", "E3" }, shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Plate_Id"].Value.ToString()));
+            Assert.Equal(new[] { "E2", "E3" }, WorksheetReader.readStorage(context.SettingsData.storage, "edit-plates").Tables["worksheet"].Rows.Cast<DataRow>().Select(r => r["Plate_Id"].ToString()));
+            tab.ClearBindings();
+        }
+    }
+
+    [Fact]
     public void APlateFileInTheRemoteInputFolderFillsTheCountScreen()
     {
         ProcessContext context = StartTests.LoggedIn("programmer");

@@ -72,6 +72,26 @@ public class ResultsTests
     }
 
     [Fact]
+    public void AnEqualFilterOnANumberColumnKeepsTheRowsOfThatNumber()
+    {
+        ProcessContext context = StartTests.LoggedIn("administrator");
+        SavedRun(context, "equal-12", 12);
+        SavedRun(context, "equal-20", 20);
+        var results = new ctrlViewResults_MV(context);
+        results.RefreshViewResults();
+        Ui.Soon<StringColumnFilterDialog>(d =>
+        {
+            var boxes = CountTests.Descendants(d).OfType<ComboBox>().ToList();
+            boxes.Single(b => b.Name == "comboBoxOperator1").SelectedItem = NewAppFG2.Properties.Resources.IsEquals;
+            boxes.Single(b => b.Name == "comboBoxValue1").Text = "20";
+            d.DialogResult = DialogResult.OK;
+        });
+        Assert.True(results.FilterColumn("Count", null));
+        Assert.Contains("equal-20", results.Results.Cast<DataRowView>().Select(r => r["Name"]));
+        Assert.All(results.Results.Cast<DataRowView>(), r => Assert.Equal(20L, r["Count"]));
+    }
+
+    [Fact]
     public void AResultsGroupIsCreatedAProtectedOneIsNotDeletedAndTheAuditTrailListsLogInsAndMethods()
     {
         ProcessContext context = StartTests.LoggedIn("administrator");

@@ -107,7 +107,7 @@ namespace ProcessTools {
             int* pBmp = (int*)bmpData.Scan0;
             try {
                 // raw gradients
-                int w2 = width / 2 - smoothing, h2 = height / 2 - smoothing;
+                int w2 = width / 2 - smoothing, h2 = height / 2 - smoothing, d2 = Math.Min(w2, h2);
                 // ptr0 is the pixel index of the image centre. The increments 1, width+1, width,
                 // width−1, −1, −width−1, −width and −width+1 step E, SE, S, SW, W, NW, N and NE,
                 // with y growing southward. This makes ray d and ray d+4 opposite and matches the
@@ -120,13 +120,13 @@ namespace ProcessTools {
                 // diagonal rays one step is sqrt2 pixels.
                 peaks0 = CollectPeaks(grad0, minGrad);
                 lines0 = GetLines(true, peaks0);
-                grad1 = GradProfile(pBmp, ptr0, width + 1, w2, smoothing, gradDen);
+                grad1 = GradProfile(pBmp, ptr0, width + 1, d2, smoothing, gradDen);
                 peaks1 = CollectPeaks(grad1, minGrad);
                 lines1 = GetLines(true, peaks1);
                 grad2 = GradProfile(pBmp, ptr0, width, h2, smoothing, gradDen);
                 peaks2 = CollectPeaks(grad2, minGrad);
                 lines2 = GetLines(true, peaks2);
-                grad3 = GradProfile(pBmp, ptr0, width - 1, h2, smoothing, gradDen);
+                grad3 = GradProfile(pBmp, ptr0, width - 1, d2, smoothing, gradDen);
                 peaks3 = CollectPeaks(grad3, minGrad);
                 lines3 = GetLines(true, peaks3);
                 // For negative increments GradProfile starts one step further out. This keeps
@@ -135,13 +135,13 @@ namespace ProcessTools {
                 grad4 = GradProfile(pBmp, ptr0, -1, w2, smoothing, gradDen);
                 peaks4 = CollectPeaks(grad4, minGrad);
                 lines4 = GetLines(true, peaks4);
-                grad5 = GradProfile(pBmp, ptr0, -width - 1, w2, smoothing, gradDen);
+                grad5 = GradProfile(pBmp, ptr0, -width - 1, d2, smoothing, gradDen);
                 peaks5 = CollectPeaks(grad5, minGrad);
                 lines5 = GetLines(true, peaks5);
                 grad6 = GradProfile(pBmp, ptr0, -width, h2, smoothing, gradDen);
                 peaks6 = CollectPeaks(grad6, minGrad);
                 lines6 = GetLines(true, peaks6);
-                grad7 = GradProfile(pBmp, ptr0, -width + 1, h2, smoothing, gradDen);
+                grad7 = GradProfile(pBmp, ptr0, -width + 1, d2, smoothing, gradDen);
                 peaks7 = CollectPeaks(grad7, minGrad);
                 lines7 = GetLines(true, peaks7);
                 // offTol is at least height/30 pixels, with integer division: 480 rows give 16. It

@@ -176,9 +176,10 @@ namespace NewAppFG2 {
                         return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value1, "", "", PropertyType));
                     }
                     else if (Operator1.Equals (Properties.Resources.IsEquals)) {
-                        // Equality uses LIKE without wildcards. EncloseValue escapes * and %, so
-                        // the pattern matches the whole value only.
-                        return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value1, "", "", PropertyType));
+                        // Equality on text uses LIKE without wildcards. EncloseValue escapes * and
+                        // %, so the pattern matches the whole value only. Numbers and dates, which
+                        // LIKE refuses, are compared with =.
+                        return string.Join (" ", EncloseName (propertyName), PropertyType == typeof (string) ? "LIKE" : "=", EncloseValue (Value1, "", "", PropertyType));
                     }
 
                     else if (Operator1.Equals (Properties.Resources.IsNot)) {
@@ -318,7 +319,7 @@ namespace NewAppFG2 {
                         return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value2, "", "", PropertyType));
                     }
                     else if (Operator2.Equals (Properties.Resources.IsEquals)) {
-                        return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value2, "", "", PropertyType));
+                        return string.Join (" ", EncloseName (propertyName), PropertyType == typeof (string) ? "LIKE" : "=", EncloseValue (Value2, "", "", PropertyType));
                     }
 
                     else if (Operator2.Equals (Properties.Resources.IsNot)) {

@@ -450,8 +450,12 @@ namespace NewAppFG2.CustomControls
                 {
                     Context.ImageCaptureContext.newBarcodeHasBeenRead -= ImageCaptureContext_newBarcodeHasBeenRead;
                     Form f = new AuxiliaryForms.EditWorksheet(Storage, Context.WorksheetContext.WorksheetName, context);
+                    // The dialog edits the table this grid shows: the grid lets it go until the
+                    // dialog closes, so that no row is removed under its selection.
+                    dgWorksheet.DataSource = null;
                     f.ShowDialog(this);
                     f.Dispose();
+                    dgWorksheet.DataSource = Context.WorksheetContext.Worksheet.Tables["worksheet"];
                 }
                 catch (Exception ex)
                 {
