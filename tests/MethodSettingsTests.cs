@@ -1,8 +1,11 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using FlashGrow20.Data;
 using NewAppFG2;
+using NewAppFG2.CustomControls;
 using NewAppFG2.CustomControls.ModelViews;
 using Xunit;
 
@@ -145,5 +148,37 @@ public class MethodSettingsTests
         screen.ButtonDeleteColonyClass();
         Assert.Single(methods.CurrentMethodColonies);
         methods.SetCurrentMethodById(id);
+    }
+
+    [Fact]
+    public void TheClassBoxesFollowTheSelectedClassAndADeletedMethodLeavesTheScreen()
+    {
+        ProcessContext context = StartTests.LoggedIn("programmer");
+        WriteTemplate(context, "Classes");
+        context.MethodContext.SetCurrentMethodByName("Classes");
+        using (Form form = new Form())
+        {
+            var screen = new ctrlColonyCountSettings { Context = context };
+            form.Controls.Add(screen);
+            form.Show();
+            screen.SetBindings();
+            Control Box(string name) => CountTests.Descendants(screen).Single(c => c.Name == name);
+            var settings = (ctrlColonyCountSettings_MV)typeof(ctrlColonyCountSettings).GetField("_modelView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
+            settings.ButtonAddColonyClass();
+            settings.MaxDiameter = 7;
+            settings.ColonyClassLowerLimit = 5;
+            settings.ButtonAddColonyClass();
+            var tabs = (TabControl)Box("tabColonyClasses");
+            tabs.SelectedIndex = 1;
+            Assert.Equal(("Class 1", 7m, "5"), (Box("txtColonyClassId").Text, ((NumericUpDown)Box("maxDiamUpDown")).Value, Box("lowerLimitBox").Text));
+            tabs.SelectedIndex = 0;
+            Assert.Equal(("Colony", (decimal)context.MethodContext.CurrentColony.maxDiameter, ""), (Box("txtColonyClassId").Text, ((NumericUpDown)Box("maxDiamUpDown")).Value, Box("lowerLimitBox").Text));
+
+            Ui.Press("Yes");
+            screen.GetType().GetMethod("btnDelete_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { null, EventArgs.Empty });
+            Assert.Equal("Default", Box("txtMethodName").Text);
+            Assert.Equal(context.MethodContext.CurrentMethodColonies.Select(c => c.name), tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
+            screen.ClearBindings();
+        }
     }
 }

@@ -19,10 +19,10 @@ namespace NewAppFG2
         public int UserId { get; set; }
 
         Method currentMethod;
-        public Method CurrentMethod { get { return currentMethod; } set { currentMethod = value; NotifyPropertyChanged(nameof(CurrentMethod)); } }
+        public Method CurrentMethod { get { return currentMethod; } set { currentMethod = value; NotifyPropertyChanged(nameof(CurrentMethod)); NotifyPropertyChanged("CurrentMethodName"); } }
 
         Colony currentColony;
-        public Colony CurrentColony { get { return currentColony; } set { currentColony = value; NotifyPropertyChanged(nameof(CurrentColony)); } }
+        public Colony CurrentColony { get { return currentColony; } set { currentColony = value; NotifyPropertyChanged("CurrentColonyName"); } }
 
         public List<Colony> CurrentMethodColonies { get { return CurrentMethod?.colonyClassSettings?.Colonies; } }
 

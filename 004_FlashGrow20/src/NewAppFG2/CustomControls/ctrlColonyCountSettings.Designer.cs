@@ -79,8 +79,9 @@ namespace NewAppFG2.CustomControls
             gbColonyClasses.Dock = DockStyle.Fill;
             gbColonyClasses.Size = new Size(390, 330);
             Rows(gbColonyClasses, 16, new Control[] { lblColonyClassId, txtColonyClassId, lblAddColony, lblRemoveColony },
-                new Control[] { lblClassMarkColor, scbClassMarkColor, btnSelectClassMarkColor }, new Control[] { lblMinDiameter, minDiamUpDown, lblMaxDiameter, maxDiamUpDown },
-                new Control[] { lblLowerLimit, lblLower, lowerLimitBox, lblUpper, UpperLimitBox }, new Control[] { lblCFULimits, lblCFUWarning, CFUWarnLimitBox, lblCFUAlarm, CFUAlarmLimitBox },
+                new Control[] { lblClassMarkColor, scbClassMarkColor, btnSelectClassMarkColor }, new Control[] { lblMinDiameter, minDiamUpDown },
+                new Control[] { lblMaxDiameter, maxDiamUpDown }, new Control[] { lblLowerLimit, lblLower, lowerLimitBox }, new Control[] { null, lblUpper, UpperLimitBox },
+                new Control[] { lblCFULimits, lblCFUWarning, CFUWarnLimitBox }, new Control[] { null, lblCFUAlarm, CFUAlarmLimitBox },
                 new Control[] { twinColorBox });
             lblAddColony.Text = "+";
             lblRemoveColony.Text = "-";
@@ -93,8 +94,8 @@ namespace NewAppFG2.CustomControls
                 diameter.Maximum = 100;
             }
 
-            Rows(tabImageCapture, 8, new Control[] { gbViewMode }, new Control[] { lightingModeLabel, cmbLigthingMode }, new Control[] { chkAutomaticExposureTime, btnPerformAutoexposureAndAplyValue },
-                new Control[] { exposureLabel, exposureUpDown }, new Control[] { plateDiameterLabel, plateDiameterUpDown }, new Control[] { imageDiameterLabel, imageDiameterUpDown },
+            Rows(tabImageCapture, 8, new Control[] { gbViewMode }, new Control[] { lightingModeLabel, cmbLigthingMode }, new Control[] { chkAutomaticExposureTime },
+                new Control[] { exposureLabel, exposureUpDown, btnPerformAutoexposureAndAplyValue }, new Control[] { plateDiameterLabel, plateDiameterUpDown }, new Control[] { imageDiameterLabel, imageDiameterUpDown },
                 new Control[] { offXLabel, offXUpDown }, new Control[] { offYLabel, offYUpDown });
             btnPerformAutoexposureAndAplyValue.Text = "Auto";
             exposureUpDown.Maximum = 10000;
@@ -150,7 +151,7 @@ namespace NewAppFG2.CustomControls
 
         /// <summary>
         /// Places the rows of controls in the container from the top, each row's controls side by
-        /// side; labels size to their text.
+        /// side; labels size to their text. A null leaves a label's place empty.
         /// </summary>
         static void Rows(Control container, int top, params Control[][] rows)
         {
@@ -160,6 +161,11 @@ namespace NewAppFG2.CustomControls
                 int x = 8, height = 0;
                 foreach (Control control in row)
                 {
+                    if (control == null)
+                    {
+                        x += 126;
+                        continue;
+                    }
                     if (control is Label || control is CheckBox)
                         control.AutoSize = true;
                     else if (control is TextBox || control is ComboBox || control is NumericUpDown || control is DialogTools.SingleColorBox)

@@ -467,7 +467,8 @@ namespace NewAppFG2.CustomControls.ModelViews
         /// <summary>
         /// Maps MethodContext property names to this class's binding names. Some names differ:
         /// LevelThreshold goes to ColorDifThr, GradThreshold to GradientThr. A change of class name
-        /// also refreshes both diameter limits, because they belong to the newly selected class.
+        /// also refreshes both diameter limits and the count and CFU/ml limits, because they belong
+        /// to the newly selected class.
         /// </summary>
         private void MethodContext_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -492,6 +493,10 @@ namespace NewAppFG2.CustomControls.ModelViews
                     NotifyPropertyChanged("CurrentColonyClassName");
                     NotifyPropertyChanged("MinDiameter");
                     NotifyPropertyChanged("MaxDiameter");
+                    NotifyPropertyChanged("ColonyClassLowerLimit");
+                    NotifyPropertyChanged("ColonyClassUpperLimit");
+                    NotifyPropertyChanged("ColonyClassCFUWarning");
+                    NotifyPropertyChanged("ColonyClassCFUAlarm");
                     break;  
                 case "ColonyClassMarkColor":
                     NotifyPropertyChanged("CurrentColonyClassMarkColor");
