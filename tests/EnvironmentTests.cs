@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using NewAppFG2;
 using NewAppFG2.CustomControls.ModelViews;
 using Xunit;
@@ -106,6 +108,25 @@ public class EnvironmentTests
         {
             context.ImageCaptureContext.barcodeConn.Close();
             Unplug(cable, program, device);
+        }
+    }
+
+    [Fact]
+    public void TheChosenLanguageIsKeptAcrossAReturnFromTheSystemOptions()
+    {
+        ProcessContext context = StartTests.LoggedIn("administrator");
+        using (Form form = new Form())
+        {
+            var screen = new NewAppFG2.CustomControls.ctrlEnvironment { Context = context };
+            form.Controls.Add(screen);
+            form.Show();
+            screen.SetBindings();
+            var language = (ComboBox)CountTests.Descendants(screen).Single(c => c.Name == "cmbLanguage");
+            language.SelectedIndex = 1;
+            screen.GetType().GetMethod("btnSystem_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { null, EventArgs.Empty });
+            ((NewAppFG2.CustomControls.ctrlBase)form.Controls[0]).Closing();
+            Assert.Equal(("Español", 1L), (language.Text, context.ImageCaptureContext.SelectedLanguage));
+            screen.ClearBindings();
         }
     }
 }

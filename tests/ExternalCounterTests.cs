@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
+using System.Linq;
+using System.Windows.Forms;
 using NewAppFG2;
 using NewAppFG2.CommonTools.ModalDialogs;
 using NewAppFG2.CustomControls;
@@ -34,9 +36,9 @@ public class ExternalCounterTests
             Assert.True(counts.TryTake(out Tuple<int, string> count, 10000));
             Assert.Equal(7, screen.CountValue);
             Assert.True(screen.SetCount(count.Item1, count.Item2));
-            Ui.Soon<SaveExternalCountDialog>(d => d.DialogResult = System.Windows.Forms.DialogResult.OK);
+            Ui.Soon<SaveExternalCountDialog>(d => d.DialogResult = DialogResult.OK);
             using (var dialog = new SaveExternalCountDialog(context.MethodContext.CurrentMethod.spiralMode, screen.CountValue, 0.1, 100, context))
-                Assert.Equal(System.Windows.Forms.DialogResult.OK, dialog.ShowDialog());
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
             screen.BtnSave();
 
             var run = context.SettingsData.storage.getDataTable("SELECT c.Count, c.CFUml, r.CapturedImage FROM ColonyCountRun r JOIN ColonyClassRun c ON c.ColonyCountRun = r.Id WHERE r.Name = 'manual-1';").Rows[0];
@@ -52,16 +54,34 @@ public class ExternalCounterTests
     }
 
     [Fact]
-    public void TheCounterScreenSaysSoWhenNoCounterAnswers()
+    public void TheCounterScreenSaysSoWhenNoCounterAnswersAndShowsTheDialogsValuesAndTheCountPerMl()
     {
         ProcessContext context = StartTests.LoggedIn("operator");
         string said = null;
         Ui.Press("OK", message => said = message);
-        using (var screen = new ctrlColonyCountExternalCounter { Context = context })
+        using (Form form = new Form())
         {
+            var screen = new ctrlColonyCountExternalCounter { Context = context };
+            form.Controls.Add(screen);
+            form.Show();
+            context.OwnerForm = form;
             screen.SetBindings();
             Assert.Equal(NewAppFG2.Properties.Resources.ThereIsNotExternalCounter, said);
             Assert.Null(context.ExternalCounter);
+
+            context.MethodContext.PlateId = "manual-2";
+            Ui.Soon<SaveExternalCountDialog>(d =>
+            {
+                var boxes = CountTests.Descendants(d).OfType<TextBox>().ToList();
+                boxes[0].Text = "0.5";
+                boxes[1].Text = "100";
+                d.DialogResult = DialogResult.OK;
+            });
+            object Call(string method, int count) => screen.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { count, "s" + count, 0, "" });
+            Call("ExternalCounterCount", 7);
+            Call("ExternalCounterNow", 5);
+            string Box(string name) => CountTests.Descendants(screen).Single(c => c.Name == name).Text;
+            Assert.Equal(("0.5", "100", "1.00E+003"), (Box("txtInoculatedVolume"), Box("txtDilutionFactor"), Box("txtCFUml")));
             screen.ClearBindings();
         }
     }

@@ -65,6 +65,10 @@ public class RemoteTests
             Assert.Equal("W1", context.MethodContext.PlateId);
             Assert.Equal(100, context.MethodContext.CurrentDilutionFactor);
             Assert.Equal(0.5, context.MethodContext.CurrentMethod.inoculatedVolume);
+            string Box(string name) => CountTests.Descendants(screen).Single(c => c.Name == name).Text;
+            Assert.Equal(("100", "0.5"), (Box("txtDilutionFactor"), Box("txtInoculatedVolume")));
+            context.MethodContext.CurrentInoculationMode = 22;
+            Assert.Equal("Total count", Box("cmbInoculationMode"));
             screen.ClearBindings();
         }
         context.RemoteInput = false;

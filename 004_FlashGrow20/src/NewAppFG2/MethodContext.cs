@@ -45,6 +45,12 @@ namespace NewAppFG2
             set { CurrentMethod.dilutionFactor = value; NotifyPropertyChanged(nameof(CurrentDilutionFactor)); }
         }
 
+        public double? CurrentInoculatedVolume
+        {
+            get { return CurrentMethod?.inoculatedVolume; }
+            set { CurrentMethod.inoculatedVolume = value; NotifyPropertyChanged(nameof(CurrentInoculatedVolume)); }
+        }
+
         /// <summary>
         /// The inoculation (spiral) mode of the current method; setting it reads the mode's volumes.
         /// </summary>

@@ -93,8 +93,8 @@ namespace NewAppFG2.CommonTools.ModalDialogs
         {
             if (DialogResult == DialogResult.OK)
             {
-                context.MethodContext.CurrentMethod.inoculatedVolume = Value(volume.Text);
-                context.MethodContext.CurrentMethod.dilutionFactor = Value(dilution.Text);
+                context.MethodContext.CurrentInoculatedVolume = Value(volume.Text);
+                context.MethodContext.CurrentDilutionFactor = Value(dilution.Text);
             }
             base.OnFormClosing(e);
         }

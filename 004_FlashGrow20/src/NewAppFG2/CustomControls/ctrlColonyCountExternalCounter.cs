@@ -78,6 +78,7 @@ namespace NewAppFG2.CustomControls
             cmbInoculationMode.SelectedIndexChanged -= cmbInoculationMode_SelectedIndexChanged;
 
             txtCount.DataBindings.Clear();
+            txtCFUml.DataBindings.Clear();
 
             if (Context.ExternalCounter != null)
             {
@@ -191,6 +192,7 @@ namespace NewAppFG2.CustomControls
             lblInfoExternalCounter.DataBindings.Add("Text", _modelView, "ConnectionInfo", true, DataSourceUpdateMode.OnPropertyChanged);
 
             txtCount.DataBindings.Add("Text", _modelView, "CountValue", true, DataSourceUpdateMode.OnPropertyChanged);
+            txtCFUml.DataBindings.Add("Text", _modelView, "CFUml", true, DataSourceUpdateMode.Never, string.Empty, "0.00E+000");
 
             lblDilutionFactor.DataBindings.Add("Visible", _modelView, "DilutionFactorIsVisible", true, DataSourceUpdateMode.OnPropertyChanged);
 

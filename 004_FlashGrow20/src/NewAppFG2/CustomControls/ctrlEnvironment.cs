@@ -63,9 +63,14 @@ namespace NewAppFG2.CustomControls
 
             _modelView.PropertyChanged += new PropertyChangedEventHandler(_modelView_PropertyChanged);
 
-            cmbLanguage.DataSource = Context.AvailableLanguages;
-            cmbLanguage.DisplayMember = "Name";
-            cmbLanguage.ValueMember = "Id";
+            // The list is set once: set again on a return from a child screen, the combo would
+            // go back to its first language and the binding below would store it.
+            if (cmbLanguage.DataSource == null)
+            {
+                cmbLanguage.DataSource = Context.AvailableLanguages;
+                cmbLanguage.DisplayMember = "Name";
+                cmbLanguage.ValueMember = "Id";
+            }
             // Binds the selected language id both ways, writing back on every selection change.
             cmbLanguage.DataBindings.Add("SelectedValue", Context.ImageCaptureContext, "SelectedLanguage", true, DataSourceUpdateMode.OnPropertyChanged);
 

@@ -21,10 +21,24 @@ namespace NewAppFG2.CustomControls.ModelViews
             {
                 if (e.PropertyName == nameof(PlateId))
                     IsPlateIdValid = !string.IsNullOrWhiteSpace(PlateId);
+                if (e.PropertyName == nameof(CountValue) || e.PropertyName == nameof(CurrentDilutionFactor) || e.PropertyName == nameof(CurrentInoculatedVolume) || e.PropertyName == nameof(SpiralModeSelectedItem))
+                    NotifyPropertyChanged(nameof(CFUml));
             };
         }
 
         public int CountValue { get { return countValue; } set { countValue = value; NotifyPropertyChanged(nameof(CountValue)); } }
+
+        /// <summary>
+        /// The count per ml of the count shown, with the method's volume and dilution.
+        /// </summary>
+        public double? CFUml
+        {
+            get
+            {
+                var method = Context.MethodContext.CurrentMethod;
+                return SaveExternalCountDialog.Calculate(method.spiralMode, CountValue, method.inoculatedVolume, method.dilutionFactor);
+            }
+        }
 
         /// <summary>
         /// The counter the screen talks to, or that there is none.
@@ -72,7 +86,7 @@ namespace NewAppFG2.CustomControls.ModelViews
             Context.reInitSessionTimer();
             var method = Context.MethodContext.CurrentMethod;
             double? volume = SaveExternalCountDialog.CountedVolume(method.spiralMode, method.inoculatedVolume);
-            double? perMl = SaveExternalCountDialog.Calculate(method.spiralMode, CountValue, method.inoculatedVolume, method.dilutionFactor);
+            double? perMl = CFUml;
             Context.CountResults = new List<CountResult> { new CountResult { Name = method.colonyClassSettings.Colonies[0].name, Count = CountValue,
                 CountFromAutomaticProcess = CountValue, CFUml = perMl, CFUmlFromAutomaticProcess = perMl, CountVol = volume, CountVolFromAutomaticProcess = volume } };
             if (Context.SaveRun(null) < 0)

@@ -46,6 +46,16 @@ namespace NewAppFG2.CustomControls.ModelViews
                 case nameof(MethodContext.IsReprocessed):
                     NotifyPropertyChanged(nameof(MethodContext.IsReprocessed));
                     break;
+                // Another model view, a command or a dialog may change the plate's values: each
+                // screen's boxes follow them here.
+                case nameof(MethodContext.CurrentDilutionFactor):
+                case nameof(MethodContext.CurrentInoculatedVolume):
+                    NotifyPropertyChanged(e.PropertyName);
+                    break;
+                case nameof(MethodContext.CurrentInoculationMode):
+                    foreach (string name in new[] { nameof(SpiralModeSelectedItem), nameof(CurrentInoculatedVolume), nameof(DilutionFactorIsVisible), nameof(InoculatedVolumeIsVisible) })
+                        NotifyPropertyChanged(name);
+                    break;
                 case nameof(MethodContext.CurrentMethod):
                     foreach (string name in new[] { nameof(MethodSelectedItem), nameof(MethodDescription), nameof(SelectedResultGroup), nameof(SpiralModeSelectedItem),
                         nameof(CurrentDilutionFactor), nameof(CurrentInoculatedVolume), nameof(PlateDiameter), nameof(ThrToBack), nameof(Smoothing),
@@ -153,10 +163,6 @@ namespace NewAppFG2.CustomControls.ModelViews
                 if (value == Method.spiralMode.id)
                     return;
                 Context.MethodContext.CurrentInoculationMode = (int)value;
-                NotifyPropertyChanged(nameof(SpiralModeSelectedItem));
-                NotifyPropertyChanged(nameof(CurrentInoculatedVolume));
-                NotifyPropertyChanged(nameof(DilutionFactorIsVisible));
-                NotifyPropertyChanged(nameof(InoculatedVolumeIsVisible));
             }
         }
 
@@ -168,7 +174,6 @@ namespace NewAppFG2.CustomControls.ModelViews
                 if (value == Context.MethodContext.CurrentDilutionFactor)
                     return;
                 Context.MethodContext.CurrentDilutionFactor = value;
-                NotifyPropertyChanged(nameof(CurrentDilutionFactor));
             }
         }
 
@@ -179,8 +184,7 @@ namespace NewAppFG2.CustomControls.ModelViews
             {
                 if (value == Method.inoculatedVolume)
                     return;
-                Method.inoculatedVolume = value;
-                NotifyPropertyChanged(nameof(CurrentInoculatedVolume));
+                Context.MethodContext.CurrentInoculatedVolume = value;
             }
         }
 
