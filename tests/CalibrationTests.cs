@@ -30,11 +30,6 @@ public class CalibrationTests
         }
     }
 
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, args);
-    }
-
     /// <summary>
     /// Plays the calibration screen on the target (picked for both lights) and answers its
     /// message; returns the message.
@@ -44,7 +39,7 @@ public class CalibrationTests
         string message = null;
         Ui.PickFile(target, 2);
         Ui.Press(answer, m => message = m);
-        Call(screen, "lblPlay_Click", null, EventArgs.Empty);
+        Ui.Call(screen, "lblPlay_Click", null, EventArgs.Empty);
         return message;
     }
 
@@ -81,7 +76,7 @@ public class CalibrationTests
 
             Assert.StartsWith(NewAppFG2.Properties.Resources.calibration_error_offset_X_too_high, Play(screen, Target("off-centre", 3f, 0), "OK"));
             Assert.False(context.PlateOperation.CalibrationResultValid);
-            Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
+            Ui.Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
             Assert.Equal(capture.CalibrationRun.OffsetX.Value, PlateOperation.vs.mmCalOffX);
             Assert.InRange(PlateOperation.vs.mmCalOffX, 0.65, 0.95);
         });
@@ -97,7 +92,7 @@ public class CalibrationTests
             Assert.InRange(PlateOperation.vs.mmCalOffX, 0.65, 0.95);
             Assert.InRange(PlateOperation.vs.mmCalOffY, -0.65, -0.35);
             Assert.Equal("Bad calibration image or results out of range.", Play(screen, Target("blank", 0, 0, 2048, 1536), "OK"));
-            Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
+            Ui.Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
         });
     }
 

@@ -113,11 +113,6 @@ public class CountTests
         timer.Start();
     }
 
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, args);
-    }
-
     static bool Refused(NewAppFG2.CustomControls.ctrlColonyCount screen, string box, string text, bool messageExpected)
     {
         var textBox = (TextBox)screen.GetType().GetField(box, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
@@ -125,7 +120,7 @@ public class CountTests
         if (messageExpected)
             ClickOkSoon();
         var e = new System.ComponentModel.CancelEventArgs();
-        Call(screen, box + "_Validating", textBox, e);
+        Ui.Call(screen, box + "_Validating", textBox, e);
         return e.Cancel;
     }
 
@@ -148,10 +143,10 @@ public class CountTests
             Assert.True(Refused(screen, "txtInoculatedVolume", "6", true));
 
             var shown = new ConvertEventArgs(12.3456f, typeof(string));
-            Call(screen, "FloatTo2Dec", null, shown);
+            Ui.Call(screen, "FloatTo2Dec", null, shown);
             Assert.Equal(12.35.ToString("0.00") + " %", shown.Value);
             var read = new ConvertEventArgs(shown.Value, typeof(float));
-            Call(screen, "_2DecToFloat", null, read);
+            Ui.Call(screen, "_2DecToFloat", null, read);
             Assert.Equal(12.35f, (float)read.Value, 3);
             screen.ClearBindings();
         }

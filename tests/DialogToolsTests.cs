@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Reflection;
 using System.Windows.Forms;
 using DialogTools;
 using Xunit;
 
 public class DialogToolsTests
 {
-    static void Call(object target, string method, params object[] args) =>
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-
     [Fact]
     public void NumberBoxRaisesValueChangedOnlyForANewValidValue()
     {
@@ -20,10 +16,10 @@ public class DialogToolsTests
         box.Value = "5";
         Assert.Equal("5.0", box.Text);
         box.AppendText("7");
-        Call(box, "OnValidating", new CancelEventArgs());
-        Call(box, "OnValidated", EventArgs.Empty);
-        Call(box, "OnValidating", new CancelEventArgs());
-        Call(box, "OnValidated", EventArgs.Empty);
+        Ui.Call(box, "OnValidating", new CancelEventArgs());
+        Ui.Call(box, "OnValidated", EventArgs.Empty);
+        Ui.Call(box, "OnValidating", new CancelEventArgs());
+        Ui.Call(box, "OnValidated", EventArgs.Empty);
         Assert.Equal(1, raised);
         Assert.Equal("5.07", box.Text);
         box.Value = "seven";
@@ -44,8 +40,8 @@ public class DialogToolsTests
         ColorJointBox accept = twin.acceptColorsBox;
         ToolStripItemCollection Menu(ColorJointBox box, int x)
         {
-            Call(box, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, 5, 0));
-            Call(box.ContextMenuStrip, "OnOpening", new CancelEventArgs());
+            Ui.Call(box, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, 5, 0));
+            Ui.Call(box.ContextMenuStrip, "OnOpening", new CancelEventArgs());
             return box.ContextMenuStrip.Items;
         }
         void Click(ToolStripItemCollection items, string text)

@@ -123,7 +123,7 @@ public class EnvironmentTests
             screen.SetBindings();
             var language = (ComboBox)CountTests.Descendants(screen).Single(c => c.Name == "cmbLanguage");
             language.SelectedIndex = 1;
-            screen.GetType().GetMethod("btnSystem_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { null, EventArgs.Empty });
+            Ui.Call(screen, "btnSystem_Click", null, EventArgs.Empty);
             ((NewAppFG2.CustomControls.ctrlBase)form.Controls[0]).Closing();
             Assert.Equal(("Español", 1L), (language.Text, context.ImageCaptureContext.SelectedLanguage));
             screen.ClearBindings();

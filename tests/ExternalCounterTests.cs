@@ -77,9 +77,8 @@ public class ExternalCounterTests
                 boxes[1].Text = "100";
                 d.DialogResult = DialogResult.OK;
             });
-            object Call(string method, int count) => screen.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { count, "s" + count, 0, "" });
-            Call("ExternalCounterCount", 7);
-            Call("ExternalCounterNow", 5);
+            Ui.Call(screen, "ExternalCounterCount", 7, "s7", 0, "");
+            Ui.Call(screen, "ExternalCounterNow", 5, "s5", 0, "");
             string Box(string name) => CountTests.Descendants(screen).Single(c => c.Name == name).Text;
             Assert.Equal(("0.5", "100", "1.00E+003"), (Box("txtInoculatedVolume"), Box("txtDilutionFactor"), Box("txtCFUml")));
             screen.ClearBindings();

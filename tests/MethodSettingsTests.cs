@@ -175,7 +175,7 @@ public class MethodSettingsTests
             Assert.Equal(("Colony", (decimal)context.MethodContext.CurrentColony.maxDiameter, ""), (Box("txtColonyClassId").Text, ((NumericUpDown)Box("maxDiamUpDown")).Value, Box("lowerLimitBox").Text));
 
             Ui.Press("Yes");
-            screen.GetType().GetMethod("btnDelete_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(screen, new object[] { null, EventArgs.Empty });
+            Ui.Call(screen, "btnDelete_Click", null, EventArgs.Empty);
             Assert.Equal("Default", Box("txtMethodName").Text);
             Assert.Equal(context.MethodContext.CurrentMethodColonies.Select(c => c.name), tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
             screen.ClearBindings();

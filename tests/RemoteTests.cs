@@ -14,11 +14,6 @@ using Xunit;
 
 public class RemoteTests
 {
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, args);
-    }
-
     /// <summary>
     /// The count screen, bound, in a shown form, with remote input on in the given mode.
     /// </summary>
@@ -60,8 +55,8 @@ public class RemoteTests
         using (Form form = new Form())
         {
             ctrlColonyCount screen = CountScreen(context, form, ProcessContext.eRemoteInputMode.eWorksheet);
-            Call(screen, "LoadWorksheet", "plates-xlsx");
-            Call(screen, "HandlePlateIdOrRemoteChanged");
+            Ui.Call(screen, "LoadWorksheet", "plates-xlsx");
+            Ui.Call(screen, "HandlePlateIdOrRemoteChanged");
             Assert.Equal("W1", context.MethodContext.PlateId);
             Assert.Equal(100, context.MethodContext.CurrentDilutionFactor);
             Assert.Equal(0.5, context.MethodContext.CurrentMethod.inoculatedVolume);
@@ -104,7 +99,7 @@ public class RemoteTests
                 catch (Exception e) { error = e; }
                 buttons.First(b => b.Text == NewAppFG2.Properties.Resources.OK).PerformClick();
             });
-            Call(tab, "btnEditWorksheet_Click", null, EventArgs.Empty);
+            Ui.Call(tab, "btnEditWorksheet_Click", null, EventArgs.Empty);
             Assert.Null(error);
             var shown = CountTests.Descendants(tab).OfType<DataGridView>().Single(g => g.Name == "dgWorksheet");
             Assert.Equal(new[] { "E2", "E3" }, shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Plate_Id"].Value.ToString()));

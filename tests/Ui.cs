@@ -39,6 +39,14 @@ static class Ui
         timer.Start();
     }
 
+    /// <summary>
+    /// Calls a control's private handler, as its button or event does.
+    /// </summary>
+    public static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, args);
+    }
+
     public static void Soon<T>(Action<T> answer, Func<T, bool> which = null) where T : Form
     {
         Timer timer = new Timer { Interval = 200 };
