@@ -26,6 +26,20 @@ public class DeviceTests
     }
 
     /// <summary>
+    /// The stand-in prints a command before it answers, but its lines are read on another thread:
+    /// waits up to 5 s for the count of commands seen.
+    /// </summary>
+    static void Received(List<string> commands, int count)
+    {
+        for (int wait = 0; wait < 100; wait++)
+        {
+            lock (commands)
+                if (commands.Count >= count) return;
+            System.Threading.Thread.Sleep(50);
+        }
+    }
+
+    /// <summary>
     /// The camera stand-in finds a camera whose frame is a plate of 20 colonies.
     /// </summary>
     static void CameraOn()
@@ -52,6 +66,7 @@ public class DeviceTests
             context.State = ProcessContext.ProcessState.CountRun;
             context.RunCountOperation();
             Assert.Equal(20, context.CountResults[0].Count);
+            Received(commands, 2);
             lock (commands)
             {
                 Assert.Contains(commands, c => c == "D;" || c == "G;");
@@ -103,6 +118,7 @@ public class DeviceTests
             context.ImageCaptureContext.ImagingDevice.PortName = program;
             context.FlashDevice.DevicePortInit();
             context.FlashDevice.SetLight(false, true);
+            Received(commands, 2);
             lock (commands)
                 Assert.Equal(new[] { "H;", "G;" }, commands);
             Assert.True(pressed.WaitOne(5000));
