@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -151,7 +152,7 @@ public class MethodSettingsTests
     }
 
     [Fact]
-    public void TheClassBoxesFollowTheSelectedClassAndADeletedMethodLeavesTheScreen()
+    public void TheClassBoxesFollowTheSelectedClassAlsoAfterASaveAndADeletedMethodLeavesTheScreen()
     {
         ProcessContext context = StartTests.LoggedIn("programmer");
         WriteTemplate(context, "Classes");
@@ -173,6 +174,11 @@ public class MethodSettingsTests
             Assert.Equal(("Class 1", 7m, "5"), (Box("txtColonyClassId").Text, ((NumericUpDown)Box("maxDiamUpDown")).Value, Box("lowerLimitBox").Text));
             tabs.SelectedIndex = 0;
             Assert.Equal(("Colony", (decimal)context.MethodContext.CurrentColony.maxDiameter, ""), (Box("txtColonyClassId").Text, ((NumericUpDown)Box("maxDiamUpDown")).Value, Box("lowerLimitBox").Text));
+            tabs.SelectedIndex = 2;
+            Ui.Type("three classes");
+            Assert.True(settings.ButtonSave());
+            Assert.Equal(context.MethodContext.ColonyClassName, tabs.SelectedTab.Text);
+            Assert.Single(tabs.SelectedTab.Controls);
 
             Ui.Press("Yes");
             Ui.Call(screen, "btnDelete_Click", null, EventArgs.Empty);
@@ -180,5 +186,29 @@ public class MethodSettingsTests
             Assert.Equal(context.MethodContext.CurrentMethodColonies.Select(c => c.name), tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
             screen.ClearBindings();
         }
+    }
+
+    [Fact]
+    public void DeletingTheLastMethodNotProtectedLeavesAProtectedOneForTheScreenAndTheNextStart()
+    {
+        ProcessContext context = StartTests.LoggedIn("programmer");
+        MethodContext methods = context.MethodContext;
+        context.State = ProcessContext.ProcessState.CountSettings;
+        var screen = new ctrlColonyCountSettings_MV(context);
+        var deleted = new List<int>();
+        while (!methods.checkIfProtectedMethod(methods.CurrentMethod.name))
+        {
+            deleted.Add(methods.CurrentMethod.Id);
+            screen.ButtonDeleteMethod();
+        }
+        Assert.Equal(methods.CurrentMethod.name, StartTests.LoggedIn().MethodContext.CurrentMethod.name);
+
+        // the deleted methods back, for the other tests
+        var store = (SQLiteStorage_Settings)methods.Storage;
+        foreach (int id in deleted)
+            store.ExecuteNonQuery("UPDATE CountSettings SET DiscardedBy=NULL, DiscardedTime=NULL, UTCDiscardedTime=NULL WHERE Id=@Id;" +
+                "UPDATE ColonyClassSettings SET DiscardedBy=NULL, DiscardedTime=NULL, UTCDiscardedTime=NULL WHERE CountSettings=@Id;",
+                new Dictionary<string, string> { { "@Id", id.ToString() } }, true);
+        Assert.Equal("Default", methods.DefaultMethodName);
     }
 }

@@ -193,9 +193,10 @@ namespace NewAppFG2
 
         /// <summary>
         /// The oldest active method that is not protected (a template or a verification method),
-        /// the one chosen at the start and when the current one goes.
+        /// or the oldest protected one when only those are left: the one chosen at the start and
+        /// when the current one goes.
         /// </summary>
-        public string DefaultMethodName { get { return Storage.getString("SELECT Name FROM CountSettings WHERE DiscardedTime IS NULL AND Name NOT IN (SELECT Name FROM ProtectedMethods) ORDER BY Id LIMIT 1;"); } }
+        public string DefaultMethodName { get { return Storage.getString("SELECT Name FROM CountSettings WHERE DiscardedTime IS NULL ORDER BY Name IN (SELECT Name FROM ProtectedMethods), Id LIMIT 1;"); } }
 
         public bool checkIfProtectedMethod(string name)
         {

@@ -77,16 +77,17 @@ namespace NewAppFG2.CustomControls
 		}
 
 		/// <summary>
-		/// Updates the selected colony tab and the twin colour box to the current class. The tab
-		/// handler is detached during the update so that changing the tab here does not fire the
-		/// user-selection path. It is reattached before the grid is read and the indicator is
-		/// refreshed. It is not detached inside try/finally, so an exception here leaves the
-		/// handler detached.
+		/// Updates the selected colony tab, which gets the class boxes, and the twin colour box to
+		/// the current class. The tab handler is detached during the update so that changing the
+		/// tab here does not fire the user-selection path. It is reattached before the grid is read
+		/// and the indicator is refreshed. It is not detached inside try/finally, so an exception
+		/// here leaves the handler detached.
 		/// </summary>
 		private void RefreshCurrentColonyClass()
 		{
 			tabColonyClasses.SelectedIndexChanged -= tabColonyClasses_SelectedIndexChanged;
 			SelectCurrentClass();
+			AddControlsToTabpage(tabColonyClasses.SelectedTab);
 			SetTwinColorBoxDataSource();
 			tabColonyClasses.SelectedIndexChanged += tabColonyClasses_SelectedIndexChanged;
 			dataDialogPanel1.Read();

@@ -25,7 +25,7 @@ namespace NewAppFG2.CustomControls
                 field.SetValue(this, control);
             }
             SuspendLayout();
-            Size = new Size(440, 780);
+            Size = new Size(440, 810);
             BackColor = Color.White;
 
             tableLayoutPanel1.Dock = DockStyle.Fill;
@@ -53,12 +53,12 @@ namespace NewAppFG2.CustomControls
             gbMethodDefinition.Dock = DockStyle.Fill;
             PanelMain.Controls.Add(gbMethodDefinition);
             Rows(gbMethodDefinition, 16, new Control[] { lblMethodName, txtMethodName }, new Control[] { lblMethodDescription, txtMethodDescription }, new Control[] { btnDelete });
-            tabControlParent.SetBounds(6, 110, 410, 390);
+            tabControlParent.SetBounds(6, 110, 410, 420);
             tabControlParent.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             tabControlParent.TabPages.AddRange(new[] { tabPageColonyClasses, tabImageCapture, tabOptionsSettings, tabAdvanced1, tabAdvanced2 });
-            gbCommonValues.SetBounds(6, 504, 410, 200);
+            gbCommonValues.SetBounds(6, 534, 410, 200);
             gbCommonValues.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-            tableLayoutPanel2.SetBounds(6, 708, 410, 44);
+            tableLayoutPanel2.SetBounds(6, 738, 410, 44);
             tableLayoutPanel2.ColumnCount = 3;
             for (int i = 0; i < 3; i++)
                 tableLayoutPanel2.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 33.3f));
@@ -94,6 +94,7 @@ namespace NewAppFG2.CustomControls
                 diameter.Maximum = 100;
             }
 
+            gbViewMode.Size = new Size(380, 44);
             Rows(tabImageCapture, 8, new Control[] { gbViewMode }, new Control[] { lightingModeLabel, cmbLigthingMode }, new Control[] { chkAutomaticExposureTime },
                 new Control[] { exposureLabel, exposureUpDown, btnPerformAutoexposureAndAplyValue }, new Control[] { plateDiameterLabel, plateDiameterUpDown }, new Control[] { imageDiameterLabel, imageDiameterUpDown },
                 new Control[] { offXLabel, offXUpDown }, new Control[] { offYLabel, offYUpDown });
@@ -108,8 +109,10 @@ namespace NewAppFG2.CustomControls
                 offset.Maximum = 50;
                 offset.DecimalPlaces = 2;
             }
-            gbViewMode.Size = new Size(380, 44);
-            Rows(gbViewMode, 16, new Control[] { lblViewModeBasin, lblViewModeArea, lblViewModeRegion, lblViewModeCluster });
+            Label[] viewModes = { lblViewModeBasin, lblViewModeArea, lblViewModeRegion, lblViewModeCluster };
+            for (int i = 0; i < viewModes.Length; i++)
+                viewModes[i].SetBounds(8 + 92 * i, 18, 86, 20);
+            gbViewMode.Controls.AddRange(viewModes);
             lblViewModeBasin.Text = "Basin";
             lblViewModeArea.Text = "Area";
             lblViewModeRegion.Text = "Region";
@@ -151,31 +154,46 @@ namespace NewAppFG2.CustomControls
 
         /// <summary>
         /// Places the rows of controls in the container from the top, each row's controls side by
-        /// side; labels size to their text. A null leaves a label's place empty.
+        /// side; labels size to their text, and their row is placed again when they do. A null
+        /// leaves a label's place empty.
         /// </summary>
         static void Rows(Control container, int top, params Control[][] rows)
         {
             int y = top;
             foreach (Control[] row in rows)
             {
-                int x = 8, height = 0;
+                int rowTop = y, height = 0;
                 foreach (Control control in row)
                 {
                     if (control == null)
-                    {
-                        x += 126;
                         continue;
-                    }
                     if (control is Label || control is CheckBox)
+                    {
                         control.AutoSize = true;
+                        control.SizeChanged += (sender, e) => Place(row, rowTop);
+                    }
                     else if (control is TextBox || control is ComboBox || control is NumericUpDown || control is DialogTools.SingleColorBox)
-                        control.Width = control is DialogTools.SingleColorBox ? 40 : 110;
-                    control.Location = new Point(x, y + 2);
+                        control.Width = control is DialogTools.SingleColorBox ? 160 : 110;
                     container.Controls.Add(control);
-                    x += Math.Max(control.Width, control is Label || control is CheckBox ? 120 : 0) + 6;
                     height = Math.Max(height, control.Height);
                 }
+                Place(row, rowTop);
                 y += height + 6;
+            }
+        }
+
+        static void Place(Control[] row, int y)
+        {
+            int x = 8;
+            foreach (Control control in row)
+            {
+                if (control == null)
+                {
+                    x += 126;
+                    continue;
+                }
+                control.Location = new Point(x, y + 2);
+                x += Math.Max(control.Width, control is Label || control is CheckBox ? 120 : 0) + 6;
             }
         }
 

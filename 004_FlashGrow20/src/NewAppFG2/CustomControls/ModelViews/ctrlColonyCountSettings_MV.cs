@@ -132,6 +132,8 @@ namespace NewAppFG2.CustomControls.ModelViews
                 if (Context.MethodContext.ColonyClassName != value)
                 {
                     Context.MethodContext.ColonyClassName = value;
+                    // The results list shows the class names of the count results.
+                    Context.GenerateCountResults();
                     NotifyPropertyChanged("CurrentColonyClassName");
                 }
             }
@@ -467,8 +469,8 @@ namespace NewAppFG2.CustomControls.ModelViews
         /// <summary>
         /// Maps MethodContext property names to this class's binding names. Some names differ:
         /// LevelThreshold goes to ColorDifThr, GradThreshold to GradientThr. A change of class name
-        /// also refreshes both diameter limits and the count and CFU/ml limits, because they belong
-        /// to the newly selected class.
+        /// also refreshes the mark colour, both diameter limits and the count and CFU/ml limits,
+        /// because they belong to the newly selected class.
         /// </summary>
         private void MethodContext_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -482,6 +484,7 @@ namespace NewAppFG2.CustomControls.ModelViews
                     break;
                 case "CurrentMethodName":
                     NotifyPropertyChanged("MethodName");
+                    NotifyPropertyChanged("MethodDescription");
                     break;
                 case "BlobColors":
                     NotifyPropertyChanged("BlobColors");
@@ -491,6 +494,7 @@ namespace NewAppFG2.CustomControls.ModelViews
                     break;
                 case "CurrentColonyName":
                     NotifyPropertyChanged("CurrentColonyClassName");
+                    NotifyPropertyChanged("CurrentColonyClassMarkColor");
                     NotifyPropertyChanged("MinDiameter");
                     NotifyPropertyChanged("MaxDiameter");
                     NotifyPropertyChanged("ColonyClassLowerLimit");
