@@ -72,7 +72,7 @@ public class ResultsTests
     }
 
     [Fact]
-    public void AnEqualFilterOnANumberColumnKeepsTheRowsOfThatNumber()
+    public void AnEqualFilterOnANumberColumnKeepsTheRowsOfThatNumberAndAFilterTheTableRefusesKeepsThemToo()
     {
         ProcessContext context = StartTests.LoggedIn("administrator");
         SavedRun(context, "equal-12", 12);
@@ -89,6 +89,14 @@ public class ResultsTests
         Assert.True(results.FilterColumn("Count", null));
         Assert.Contains("equal-20", results.Results.Cast<DataRowView>().Select(r => r["Name"]));
         Assert.All(results.Results.Cast<DataRowView>(), r => Assert.Equal(20L, r["Count"]));
+
+        var kept = results.Results.Cast<DataRowView>().Select(r => r["Name"]).ToList();
+        Ui.Soon<StringColumnFilterDialog>(d => { d.ColumnFilter = "[Count] LIKE '2*'"; d.DialogResult = DialogResult.OK; });
+        string said = null;
+        Ui.Press("OK", m => said = m);
+        Assert.False(results.FilterColumn("Count", null));
+        Assert.Contains("Like", said);
+        Assert.Equal(kept, results.Results.Cast<DataRowView>().Select(r => r["Name"]));
     }
 
     [Fact]

@@ -28,6 +28,12 @@ namespace NewAppFG2.CustomControls
                 menu.Items.Add(Properties.Resources.GetImageAndProcess, null, mnuReprocessImage_Click);
                 menu.Items.Add(Properties.Resources.Export, null, mnuExport_Click);
                 menu.Items.Add("Print", null, mnuPrint_Click);
+                // Over a column header a right-click opens the column's filter, not this menu.
+                menu.Opening += (s, e) =>
+                {
+                    System.Drawing.Point at = resultsGrid.PointToClient(Cursor.Position);
+                    e.Cancel = resultsGrid.HitTest(at.X, at.Y).RowIndex < 0;
+                };
                 resultsGrid.ContextMenuStrip = menu;
                 resultsGrid.ColumnHeaderMouseClick += resultsGrid_ColumnHeaderMouseClick;
             }

@@ -94,7 +94,8 @@ namespace NewAppFG2.CustomControls.ModelViews
 
         /// <summary>
         /// Asks for the filter of one column (StringColumnFilterDialog) and applies it with the
-        /// filters of the other columns.
+        /// filters of the other columns. A filter that the table refuses (a text on a number
+        /// column, Like on a number) is reported, and the previous filter stays.
         /// </summary>
         public bool FilterColumn(string column, IWin32Window owner)
         {
@@ -107,7 +108,17 @@ namespace NewAppFG2.CustomControls.ModelViews
                     return false;
                 filters[column] = dialog.ColumnFilter;
             }
-            Results.RowFilter = RowFilter;
+            try
+            {
+                Results.RowFilter = RowFilter;
+            }
+            catch (InvalidExpressionException refused)
+            {
+                filters[column] = current ?? string.Empty;
+                Results.RowFilter = RowFilter;
+                MessageBox.Show(owner, refused.Message, Properties.Resources.ColumnFilter, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return false;
+            }
             NotifyPropertyChanged(nameof(Results));
             return true;
         }
