@@ -70,7 +70,7 @@ public class RemoteTests
     }
 
     [Fact]
-    public void DeletingTheFirstPlateInEditWorksheetStoresTheRestAndTheWorksheetTabShowsThem()
+    public void DeletingAPlateInEditWorksheetStoresTheRestOnOKOnlyAndTheWorksheetTabShowsWhatIsStored()
     {
         ProcessContext context = StartTests.LoggedIn("programmer");
         context.ValidKey = true;
@@ -90,20 +90,30 @@ public class RemoteTests
             tab.SetBindings();
             context.WorksheetContext.getWorksheetFromStorage("edit-plates");
             Exception error = null;
-            Ui.Soon<NewAppFG2.CustomControls.AuxiliaryForms.EditWorksheet>(f =>
+            // deletes the first plate in the dialog, then presses OK or closes the dialog
+            void Edit(bool ok)
             {
-                var grid = CountTests.Descendants(f).OfType<DataGridView>().Single();
-                grid.CurrentCell = grid.Rows[0].Cells[0];
-                var buttons = CountTests.Descendants(f).OfType<Button>().ToList();
-                try { buttons.First(b => b.Text == NewAppFG2.Properties.Resources.Delete).PerformClick(); }
-                catch (Exception e) { error = e; }
-                buttons.First(b => b.Text == NewAppFG2.Properties.Resources.OK).PerformClick();
-            });
-            Ui.Call(tab, "btnEditWorksheet_Click", null, EventArgs.Empty);
+                Ui.Soon<NewAppFG2.CustomControls.AuxiliaryForms.EditWorksheet>(f =>
+                {
+                    var grid = CountTests.Descendants(f).OfType<DataGridView>().Single();
+                    grid.CurrentCell = grid.Rows[0].Cells[0];
+                    var buttons = CountTests.Descendants(f).OfType<Button>().ToList();
+                    try { buttons.First(b => b.Text == NewAppFG2.Properties.Resources.Delete).PerformClick(); }
+                    catch (Exception e) { error = e; }
+                    if (ok)
+                        buttons.First(b => b.Text == NewAppFG2.Properties.Resources.OK).PerformClick();
+                    else
+                        f.Close();
+                });
+                Ui.Call(tab, "btnEditWorksheet_Click", null, EventArgs.Empty);
+            }
+            string[] Shown() => CountTests.Descendants(tab).OfType<DataGridView>().Single(g => g.Name == "dgWorksheet").Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Plate_Id"].Value.ToString()).ToArray();
+            Edit(true);
             Assert.Null(error);
-            var shown = CountTests.Descendants(tab).OfType<DataGridView>().Single(g => g.Name == "dgWorksheet");
-            Assert.Equal(new[] { "E2", "E3" }, shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Plate_Id"].Value.ToString()));
+            Assert.Equal(new[] { "E2", "E3" }, Shown());
             Assert.Equal(new[] { "E2", "E3" }, WorksheetReader.readStorage(context.SettingsData.storage, "edit-plates").Tables["worksheet"].Rows.Cast<DataRow>().Select(r => r["Plate_Id"].ToString()));
+            Edit(false);
+            Assert.Equal(new[] { "E2", "E3" }, Shown());
             tab.ClearBindings();
         }
     }

@@ -235,6 +235,7 @@ namespace NewAppFG2.CustomControls
             txtDilutionFactor.Validating -= new CancelEventHandler(txtDilutionFactor_Validating);
             txtInoculatedVolume.Validating -= new CancelEventHandler(txtInoculatedVolume_Validating);
             srcWorksheet.PositionChanged -= new EventHandler(srcWorksheet_PositionChanged);
+            srcWorksheet.DataSourceChanged -= new EventHandler(srcWorksheet_DataSourceChanged);
 
             Context.EnableShowSelectedImage = false;
 
@@ -380,6 +381,7 @@ namespace NewAppFG2.CustomControls
             chkRemoteInputMode.DataBindings.Add("Checked", _modelView_Worksheet, "RemoteInput", false, DataSourceUpdateMode.OnPropertyChanged);
             lblWorksheetName.DataBindings.Add("Text", Context.WorksheetContext, "WorksheetName", true, DataSourceUpdateMode.OnPropertyChanged);
             srcWorksheet.PositionChanged += new EventHandler(srcWorksheet_PositionChanged);
+            srcWorksheet.DataSourceChanged += new EventHandler(srcWorksheet_DataSourceChanged);
             btnPlay.DataBindings.Add("Enabled", _modelView, "IsPlayEnabled", false, DataSourceUpdateMode.OnPropertyChanged);
 
             _modelView.PropertyChanged += new PropertyChangedEventHandler(ModelView_PropertyChanged);
@@ -1955,6 +1957,10 @@ namespace NewAppFG2.CustomControls
 
         private void srcWorksheet_DataSourceChanged(object sender, EventArgs e)
         {
+            // Mono's grid makes its columns when it is bound, not when its binding source gets
+            // another list.
+            dgWorksheet.DataSource = null;
+            dgWorksheet.DataSource = srcWorksheet;
             HandlePlateIdOrRemoteChanged();
         }
     }

@@ -36,7 +36,12 @@ namespace NewAppFG2.CustomControls.AuxiliaryForms
                 worksheet.WorksheetName = worksheetName;
             }
             else
+            {
                 worksheet.getWorksheetFromStorage(worksheetName);
+                // The plates are deleted from the table that the worksheet screens show; closed
+                // without OK, the worksheet is read again as stored.
+                FormClosed += (s, e) => { if (DialogResult != DialogResult.OK) worksheet.getWorksheetFromStorage(worksheetName); };
+            }
 
             Text = Properties.Resources.Worksheet + " " + worksheet.WorksheetName;
             StartPosition = FormStartPosition.CenterParent;
