@@ -45,6 +45,7 @@ public class MethodSettingsTests
     public void AMethodChangedAndSavedWithAReasonIsReadBackAndUsedByTheNextCount()
     {
         ProcessContext context = StartTests.LoggedIn("programmer");
+        string name = context.MethodContext.CurrentMethod.name;
         Assert.Equal(24, Count(context));
         context.State = ProcessContext.ProcessState.CountSettings;
         var screen = new ctrlColonyCountSettings_MV(context);
@@ -59,7 +60,7 @@ public class MethodSettingsTests
         var filler = new MethodFiller_Storage(saved.Id);
         Method read = filler.fillMethod(context.MethodContext.Storage);
         var colonies = filler.fillColonies(read, context.MethodContext.Storage).Colonies;
-        Assert.Equal("Default", read.name);
+        Assert.Equal(name, read.name);
         Assert.Equal(10, read.dilutionFactor);
         Assert.Equal(2, colonies[0].minDiameter);
         Assert.Equal(new[] { "Colony", "Class 1" }, colonies.Select(c => c.name));
@@ -118,7 +119,7 @@ public class MethodSettingsTests
         Assert.Contains("TEMPLATE_Sharp", methods.ExistingCountSettings.Select(m => m.name));
         methods.SetCurrentMethodByName("Sharp");
         screen.ButtonDeleteMethod();
-        Assert.Equal("Default", methods.CurrentMethod.name);
+        Assert.Equal(methods.DefaultMethodName, methods.CurrentMethod.name);
         Assert.DoesNotContain("Sharp", methods.ExistingCountSettings.Select(m => m.name));
     }
 
@@ -128,7 +129,7 @@ public class MethodSettingsTests
         ProcessContext context = StartTests.LoggedIn("programmer");
         MethodContext methods = context.MethodContext;
         int id = methods.CurrentMethod.Id;
-        Assert.Null(methods.MethodNameRefusal("Default", id));
+        Assert.Null(methods.MethodNameRefusal(methods.CurrentMethod.name, id));
         Assert.Null(methods.MethodNameRefusal("Another", id));
         Assert.NotNull(methods.MethodNameRefusal(" ", id));
         Assert.NotNull(methods.MethodNameRefusal("Default", -1));
@@ -182,7 +183,7 @@ public class MethodSettingsTests
 
             Ui.Press("Yes");
             Ui.Call(screen, "btnDelete_Click", null, EventArgs.Empty);
-            Assert.Equal("Default", Box("txtMethodName").Text);
+            Assert.Equal(context.MethodContext.DefaultMethodName, Box("txtMethodName").Text);
             Assert.Equal(context.MethodContext.CurrentMethodColonies.Select(c => c.name), tabs.TabPages.Cast<TabPage>().Select(t => t.Text));
             screen.ClearBindings();
         }
@@ -193,6 +194,7 @@ public class MethodSettingsTests
     {
         ProcessContext context = StartTests.LoggedIn("programmer");
         MethodContext methods = context.MethodContext;
+        string first = methods.DefaultMethodName;
         context.State = ProcessContext.ProcessState.CountSettings;
         var screen = new ctrlColonyCountSettings_MV(context);
         var deleted = new List<int>();
@@ -209,6 +211,6 @@ public class MethodSettingsTests
             store.ExecuteNonQuery("UPDATE CountSettings SET DiscardedBy=NULL, DiscardedTime=NULL, UTCDiscardedTime=NULL WHERE Id=@Id;" +
                 "UPDATE ColonyClassSettings SET DiscardedBy=NULL, DiscardedTime=NULL, UTCDiscardedTime=NULL WHERE CountSettings=@Id;",
                 new Dictionary<string, string> { { "@Id", id.ToString() } }, true);
-        Assert.Equal("Default", methods.DefaultMethodName);
+        Assert.Equal(first, methods.DefaultMethodName);
     }
 }
