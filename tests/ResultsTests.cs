@@ -100,6 +100,34 @@ public class ResultsTests
     }
 
     [Fact]
+    public void TheRowMenuIsRefusedOnlyWhenTheRightClickThatOpensItWasOnAColumnHeader()
+    {
+        ProcessContext context = StartTests.LoggedIn("administrator");
+        context.ValidKey = true;
+        SavedRun(context, "menu", 12);
+        using (Form form = new Form())
+        {
+            var screen = new NewAppFG2.CustomControls.ctrlViewResults { Context = context };
+            form.Controls.Add(screen);
+            form.Controls.Add(context.ImageManager.Panel);
+            form.Show();
+            screen.SetBindings();
+            var grid = (DataGridView)screen.GetType().GetField("resultsGrid", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
+            bool Refused(int? rightClickAt)
+            {
+                if (rightClickAt != null)
+                    Ui.Call(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, rightClickAt.Value, 0));
+                var opening = new System.ComponentModel.CancelEventArgs();
+                Ui.Call(grid.ContextMenuStrip, "OnOpening", opening);
+                return opening.Cancel;
+            }
+            int header = grid.ColumnHeadersHeight / 2, row = grid.GetRowDisplayRectangle(0, false).Y + 2;
+            Assert.Equal((true, false, false), (Refused(header), Refused(null), Refused(row)));
+            screen.ClearBindings();
+        }
+    }
+
+    [Fact]
     public void AResultsGroupIsCreatedAProtectedOneIsNotDeletedAndTheAuditTrailListsLogInsAndMethods()
     {
         ProcessContext context = StartTests.LoggedIn("administrator");

@@ -19,6 +19,7 @@ namespace NewAppFG2.CustomControls
             Name = "resultsGrid", Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AllowUserToDeleteRows = false,
             SelectionMode = DataGridViewSelectionMode.FullRowSelect, RowHeadersVisible = false,
         };
+        DataGridViewHitTestType rightClickOn;
 
         void ShowResultsGrid()
         {
@@ -28,11 +29,12 @@ namespace NewAppFG2.CustomControls
                 menu.Items.Add(Properties.Resources.GetImageAndProcess, null, mnuReprocessImage_Click);
                 menu.Items.Add(Properties.Resources.Export, null, mnuExport_Click);
                 menu.Items.Add("Print", null, mnuPrint_Click);
-                // Over a column header a right-click opens the column's filter, not this menu.
+                // A right-click on a column header opens the column's filter, not this menu.
+                resultsGrid.MouseDown += (s, e) => { if (e.Button == MouseButtons.Right) rightClickOn = resultsGrid.HitTest(e.X, e.Y).Type; };
                 menu.Opening += (s, e) =>
                 {
-                    System.Drawing.Point at = resultsGrid.PointToClient(Cursor.Position);
-                    e.Cancel = resultsGrid.HitTest(at.X, at.Y).RowIndex < 0;
+                    e.Cancel = rightClickOn == DataGridViewHitTestType.ColumnHeader;
+                    rightClickOn = DataGridViewHitTestType.None;
                 };
                 resultsGrid.ContextMenuStrip = menu;
                 resultsGrid.ColumnHeaderMouseClick += resultsGrid_ColumnHeaderMouseClick;
