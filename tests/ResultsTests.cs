@@ -112,7 +112,7 @@ public class ResultsTests
             form.Controls.Add(context.ImageManager.Panel);
             form.Show();
             screen.SetBindings();
-            var grid = (DataGridView)screen.GetType().GetField("resultsGrid", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(screen);
+            var grid = CountTests.Descendants(form).OfType<DataGridView>().Single(g => g.Name == "resultsGrid");
             bool Refused(int? rightClickAt)
             {
                 if (rightClickAt != null)
