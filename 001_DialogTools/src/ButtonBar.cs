@@ -259,8 +259,8 @@ namespace DialogTools
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
-            // clickable is only true while hoverIndex >= 0, so the index below is in range.
-            if (e.Button != MouseButtons.Left || clickable == false)
+            // hoverIndex may be stale after the visible buttons changed, so it is checked against the list.
+            if (e.Button != MouseButtons.Left || clickable == false || hoverIndex < 0 || hoverIndex >= visibleButtonList.Count)
                 return;
             OnEvent(EventId.ButtonClick, visibleButtonList[hoverIndex]);
             // The click handler may have changed the buttons. Asking ButtonHover again keeps
