@@ -172,12 +172,13 @@ namespace DialogTools
 
         public void Write()
         {
-            for (int i = 0; i < Controls.Count; i++)
+            for (int i = 0; i < DataSource.Rows.Count; i++)
             {
-                LineBox lineBox = Controls[i] as LineBox;
+                LineBox lineBox = Controls[Controls.Count - 2 - i] as LineBox;
                 DataRow dataRow = DataSource.Rows[i];
-                dataRow[1] = (lineBox.Controls[1] as NumberBox).Text;
-                dataRow[2] = (lineBox.Controls[2] as NumberBox).Text;
+                dataRow[2] = (lineBox.Controls[1] as NumberBox).Text;
+                string concentrationText = (lineBox.Controls[2] as NumberBox).Text;
+                dataRow[4] = string.IsNullOrEmpty(concentrationText) ? (object)DBNull.Value : concentrationText;
             }
         }
 
