@@ -44,8 +44,9 @@ namespace DialogTools
 			base.OnKeyPress(e);
 			if (e.KeyChar == '\r') {
 				// pass Enter to next box
-				Parent.SelectNextControl(this, true, false, false, true);
-				Focus();
+				if (!Parent.SelectNextControl(this, true, false, false, true)) {
+					Focus();
+				}
 			}
 		}
 
