@@ -332,6 +332,11 @@ namespace DialogTools {
 			SplitLayout layout = new SplitLayout();
 			if (Controls.Count <= 2) {
 				layout.visible = Controls.Count > 0 && Controls[0].Visible;
+				layout.name = Caption;
+				layout.scale = scale;
+				layout.debug = debug;
+				layout.centerX = centerX;
+				layout.centerY = centerY;
 			} else {
 				layout.docking = Controls[1].Dock;
 				layout.fraction = (Controls[1] as FractionSplitter).fraction;
@@ -369,8 +374,10 @@ namespace DialogTools {
 		}
 
 		public void ClearContents() {
-			while (Controls.Count > 2) {
-				Controls.Remove(Controls[0]);
+			if (Controls.Count > 2) {
+				while (Controls.Count > 1) {
+					Controls.Remove(Controls[0]);
+				}
 			}
 		}
 
