@@ -45,7 +45,7 @@ public class CalibrationGrid : ImageItem
     paintGraphics.DrawEllipse(pen, center.X - diameter * 3 / 16, center.Y - diameter * 3 / 16, diameter * 3 / 8, diameter * 3 / 8);
     paintGraphics.DrawEllipse(pen, center.X - diameter * 2 / 16, center.Y - diameter * 2 / 16, diameter * 2 / 8, diameter * 2 / 8);
     paintGraphics.DrawEllipse(pen, center.X - diameter * 1 / 16, center.Y - diameter * 1 / 16, diameter * 1 / 8, diameter * 1 / 8);
-    Font font = new Font(new FontFamily("Arial"), fontSize);
+    Font font = new Font("Arial", fontSize);
     StringFormat sf = new StringFormat();
     Brush brush = new SolidBrush(pen.Color);
     sf.Alignment = StringAlignment.Center; 
@@ -57,38 +57,42 @@ public class CalibrationGrid : ImageItem
     float y = -diameter * 8 / 16 + center.Y; 
     paintGraphics.DrawString("80", font, brush, new PointF(x, y), sf);
     y = -diameter * 7 / 16 + center.Y;
-    paintGraphics.DrawString("70", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("70", font, brush, new PointF(x, y), sf);
     y = -diameter * 6 / 16 + center.Y;
-    paintGraphics.DrawString("60", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("60", font, brush, new PointF(x, y), sf);
     y = -diameter * 5 / 16 + center.Y;
-    paintGraphics.DrawString("50", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("50", font, brush, new PointF(x, y), sf);
     y = -diameter * 4 / 16 + center.Y;
-    paintGraphics.DrawString("40", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("40", font, brush, new PointF(x, y), sf);
     y = -diameter * 3 / 16 + center.Y;
-    paintGraphics.DrawString("30", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("30", font, brush, new PointF(x, y), sf);
     y = -diameter * 2 / 16 + center.Y;
-    paintGraphics.DrawString("20", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("20", font, brush, new PointF(x, y), sf);
     y = -diameter * 1 / 16 + center.Y;
-    paintGraphics.DrawString("10", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("10", font, brush, new PointF(x, y), sf);
     // Far alignment makes the lower labels end at the ring, so they mirror the upper ones inside
     // the circle.
     sf.LineAlignment = StringAlignment.Far;
     y = diameter * 8 / 16 + center.Y;
     paintGraphics.DrawString("80", font, brush, new PointF(x, y), sf);
     y = diameter * 7 / 16 + center.Y;
-    paintGraphics.DrawString("70", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("70", font, brush, new PointF(x, y), sf);
     y = diameter * 6 / 16 + center.Y;
-    paintGraphics.DrawString("60", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("60", font, brush, new PointF(x, y), sf);
     y = diameter * 5 / 16 + center.Y;
-    paintGraphics.DrawString("50", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("50", font, brush, new PointF(x, y), sf);
     y = diameter * 4 / 16 + center.Y;
-    paintGraphics.DrawString("40", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("40", font, brush, new PointF(x, y), sf);
     y = diameter * 3 / 16 + center.Y;
-    paintGraphics.DrawString("30", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("30", font, brush, new PointF(x, y), sf);
     y = diameter * 2 / 16 + center.Y;
-    paintGraphics.DrawString("20", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("20", font, brush, new PointF(x, y), sf);
     y = diameter * 1 / 16 + center.Y;
-    paintGraphics.DrawString("10", font, new SolidBrush(color), new PointF(x, y), sf);
+    paintGraphics.DrawString("10", font, brush, new PointF(x, y), sf);
+    brush.Dispose();
+    sf.Dispose();
+    font.Dispose();
+    pen.Dispose();
   }
   internal override bool GetInteraction(PointF cPoint) 
   { double x, y;
