@@ -78,6 +78,7 @@ namespace GraphicTools {
 			// Moving inside the same region does not restart the timer.
 			if(reg != overReg) {
 				overReg = reg;
+				selectionTry = false;
 				mouseMoveTimer.Start();
 				cursor = selectCursor;
 			}
