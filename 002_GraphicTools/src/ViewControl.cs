@@ -326,9 +326,9 @@ namespace GraphicTools
 				float cy = newScrollPosY + ClientSize.Height / 2f;
 
 				float vx = cx / (pixelScale * r) - currentView.viewSize.Width / 2;
-				// Both axes subtract half the view width here, the same way MouseToCPoint and
-				// MoveToPixel treat y.
-				float vy = cy / (pixelScale * r) - currentView.viewSize.Width / 2;
+				// Each axis subtracts half the view size along that axis, the same way
+				// MouseToCPoint and MoveToPixel treat it.
+				float vy = cy / (pixelScale * r) - currentView.viewSize.Height / 2;
 				//視線中心
 				viewCenter = new PointF(vx, vy);
 
@@ -338,15 +338,15 @@ namespace GraphicTools
 			protected PointF MouseToCPoint(int mouseX, int mouseY)
 			{
 				float w = currentView.viewSize.Width / 2f;
-				// The x and y results are both offset and clamped by half the view width, never by
-				// half the height. A canvas point is therefore symmetric about the center only for
-				// square views.
+				float h = currentView.viewSize.Height / 2f;
+				// The x result is offset and clamped by half the view width, and the y result by
+				// half the view height.
 				float x = (mouseX + scrollPosX) / pixelScale - w + 0.5f;
-				float y = (mouseY + scrollPosY) / pixelScale - w + 0.5f;
+				float y = (mouseY + scrollPosY) / pixelScale - h + 0.5f;
 				x = x < -w ? -w : x;
 				x = x > +w ? +w : x;
-				y = y < -w ? -w : y;
-				y = y > +w ? +w : y;
+				y = y < -h ? -h : y;
+				y = y > +h ? +h : y;
 				return new PointF(x, y);
 			}
 
@@ -899,7 +899,7 @@ namespace GraphicTools
 			if (disp < 0 || currentView == null) return;
 			// ピクセル番号から視点中心を算出する。
 			float x = (disp % currentView.viewSize.Width) - currentView.viewSize.Width / 2;
-			float y = (disp / currentView.viewSize.Width) - currentView.viewSize.Width / 2;
+			float y = (disp / currentView.viewSize.Width) - currentView.viewSize.Height / 2;
 			viewPanel.viewCenter = new PointF(x, y);
 			// This zooms in to at least 32. Otherwise the current scale is set again only to rerun
 			// UpdateScrollers, which scrolls to the new viewCenter.
