@@ -154,10 +154,9 @@ namespace ProcessTools {
       public override bool Equals(object obj)                  { return obj is Angle && this == (Angle)obj; }
       public override string ToString()                        { return String.Format("{0} rad", Rad); }
       /// <summary>
-      /// Uses reference identity while == compares coordinates, so equal angles may hash
-      /// differently.
+      /// Hashes the coordinates compared by ==, so equal angles hash alike.
       /// </summary>
-      public override int GetHashCode()                        { return base.GetHashCode(); }
+      public override int GetHashCode()                        { return (x == 0 ? 0f : x).GetHashCode() * 31 + (y == 0 ? 0f : y).GetHashCode(); }
       //
       public PointF UnitVector(){return new PointF(Cos, Sin);}
       public static implicit operator Angle (float rad)        { return FromRad(rad);}
