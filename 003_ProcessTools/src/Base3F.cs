@@ -57,9 +57,9 @@ namespace ProcessTools {
 
       public static Base3F FromColumns(Point3F u, Point3F v, Point3F w) {
          return new Base3F(
-             new Point3F(u.X, v.X, w.X), 
-             new Point3F(u.Y, v.Y, w.Y), 
-             new Point3F(u.Z, v.Z, w.Z));}
+             new Point3F(u.X, u.Y, u.Z), 
+             new Point3F(v.X, v.Y, v.Z), 
+             new Point3F(w.X, w.Y, w.Z));}
       //
       public Base3F Inverse => new Base3F(X, Y, Z);
       public override bool Equals(object obj) {
