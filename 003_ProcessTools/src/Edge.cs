@@ -593,7 +593,7 @@ namespace ProcessTools
 			{
 				// Unlike Edge.NextEdgel, this one also compares dir1, because a joint that closes
 				// on itself can pass through disp1 in another direction.
-				if (edgel.disp1 == disp1 && edgel.dir1 == dir1)
+				if (edgel.disp1 == disp1 && edgel.dir0 == dir1)
 					return null;
 				if (edgel.frontRightArea != edgel.rightArea)
 				{
