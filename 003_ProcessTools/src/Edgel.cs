@@ -303,7 +303,7 @@ namespace ProcessTools
                     if (ip.pMark[disp0 + ip.nodeToRightPxl[dir1]] != 0)
                         return new Edgel(disp0 - ip.dir4Inc[(dir0 + 1) & 3], (dir0 + 1) & 3);
                     else if (ip.pMark[disp0 + ip.nodeToLeftPxl[dir1]] == 0)
-                        return new Edgel(disp1 - ip.dir4Inc[(dir0 - 1) & 3], (dir0 - 1) & 3);
+                        return new Edgel(disp0 - ip.dir4Inc[(dir0 - 1) & 3], (dir0 - 1) & 3);
                     else
                         return new Edgel(disp0 - ip.dir4Inc[dir0], dir0);
                 }
