@@ -165,7 +165,7 @@ namespace ProcessTools
             public void ReinitClusters()
             {
                 foreach (HistBin bin in binList.Values)
-                    bin.clusterIdx = 0;
+                    bin.clusterIdx = -1;
             }
             public void AddRegion(Region reg)
             {
@@ -252,7 +252,7 @@ namespace ProcessTools
                     key = binList.Keys[sortPos[sp]];
                     HistBin bin = binList[key];
                     // Clustering only works if every bin's clusterIdx is negative beforehand.
-                    // ReinitClusters sets them to 0, which makes this loop skip every bin.
+                    // ReinitClusters sets them to -1, so this loop can assign every bin again.
                     if (bin.clusterIdx >= 0)
                         continue;
                     Cluster clus = new Cluster(this, clusterList.Count);
