@@ -135,6 +135,8 @@ namespace ProcessTools
                     {
                         distNE = new Point(pDist[pxl]);
                         distSW = new Point(pDistW[pxl]);
+                        angleNW_E = 0;
+                        angleNW_N = 0;
                         if (distSW != Point.Empty)
                         {
                             if (distNE.X <= 0 || distSW.X >= 0)
@@ -677,7 +679,7 @@ namespace ProcessTools
             // The side count wraps around the list end. With Count 10, first 8 and last 1 it gives
             // -6 + 10 = 4 sides (8, 9, 0, 1), and 5 points if the contour is open.
             var nn = last + 1 - first;
-            if (nn < 0)
+            if (nn <= 0)
                 nn += ctrList.Count;
             // An open contour adds the last side's end point as one more point.
             if (!isClosed)
