@@ -679,10 +679,10 @@ namespace ProcessTools {
     //======================   MATH UTILITIES   =========================
     public static int Packed(short low, short high) {
       short unpacked = low;
-      // Shifts high into the upper 16 bits. low is sign-extended, so a negative low sets all the
+      // Shifts high into the upper 16 bits. low is masked to 16 bits, so its sign does not reach the
       // upper bits; callers unpack with a (short) cast and an arithmetic shift.
       uint packed = (uint)(high << sGradDir);
-      return unpacked | (int)packed;
+      return (unpacked & 0xffff) | (int)packed;
     }
 
 
