@@ -767,7 +767,7 @@ namespace ProcessTools {
                 }
                 byteArrayShift(shift, 2);
                 count = byteArrayCopy(result);
-                byteArrayAdd(result, shift);
+                byteArrayAdd(count, shift);
             }
             return result;
         }
