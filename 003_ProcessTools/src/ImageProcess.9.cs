@@ -151,9 +151,8 @@ namespace ProcessTools
                 get
                 {
                     // Variance as mean of squares minus squared means. sqrSum covers only flagged
-                    // pixels but is divided by pxlCount, so it matches the flat means only when
-                    // every pixel is flagged.
-                    return (int)(sqrSum / pxlCount - redAvg * redAvg - greenAvg * greenAvg - blueAvg * blueAvg);
+                    // pixels and is divided by flatPxlCount, so it matches the flat means.
+                    return (int)(sqrSum / flatPxlCount - redAvg * redAvg - greenAvg * greenAvg - blueAvg * blueAvg);
                 }
             }
             public int stdDev
