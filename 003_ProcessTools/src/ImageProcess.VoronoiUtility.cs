@@ -285,7 +285,7 @@ namespace ProcessTools
                float lenC = deltaOriginDirectrix.ModuleSqr();
                if (lenB < 0)
                   throw testEx;
-               this.splitDist1 = lenB - (float)Math.Sqrt(lenB * lenB - lenA * lenC);
+               this.splitDist1 = lenC / (lenB + (float)Math.Sqrt(lenB * lenB - lenA * lenC));
                split0 = new Bisector(this.splitPoint, this.frontSide, this.side1);
                split0.pre0Bisec = this;
                split1 = new Bisector(this.splitPoint, this.side0, this.frontSide);
