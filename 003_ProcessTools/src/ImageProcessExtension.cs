@@ -1308,7 +1308,7 @@ namespace ProcessTools
                     testBisec.SetCrossNeighbor();
                     if (testBisec.id == 28)
                     {
-                        break;
+                        continue;
                     }
                 }
                 time2 = DateTime.Now - time;
