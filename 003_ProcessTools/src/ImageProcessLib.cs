@@ -226,10 +226,11 @@ namespace ProcessTools
 
         public unsafe void PointerEnabledRun (ObjectHandler process, object data)
         {
-			// A nested call returns at once without running process, so the outer call keeps the
+			// A nested call runs process directly and returns, so the outer call keeps the
 			// pins and the bitmap lock it already holds.
 			if (pointerProcessing)
-			{	return;
+			{	process (data);
+				return;
 			}
             pointerProcessing = true;
             // The pointers set below are only valid inside this fixed block; keeping them after it
