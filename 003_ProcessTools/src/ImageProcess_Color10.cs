@@ -514,7 +514,7 @@ public partial class ImageProcess
 		/// ascending in spite of its name.
 		/// </summary>
 		public static int			AscendingHue(Color10 color0,Color10 color1)
-			=> color1.H - color0.H;
+			=> color0.H - color1.H;
 		public static int			DescendingIntensity(Color10 color0,Color10 color1)
 			=> color0.I - color1.I;
 
