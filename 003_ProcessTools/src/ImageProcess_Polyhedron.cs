@@ -750,8 +750,8 @@ namespace ProcessTools
 					peak = -1;
 				// TryParse accepts the space after each comma, and fields that fail to parse are
 				// skipped.
-				foreach (string clrStr in clrStrArray0)
-					if(Int32.TryParse(clrStr, out pt))
+				for (int idx = 1; idx < clrStrArray0.Length; idx++)
+					if(Int32.TryParse(clrStrArray0[idx], out pt))
 						AddRgb8(pt);
 			}
 //----------------------------------------------------------------------------------
