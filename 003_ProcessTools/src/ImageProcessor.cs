@@ -97,10 +97,15 @@ namespace ProcessTools
                     Point p1 = new Point(pxl1 % ip.width, pxl1 / ip.width);
                     int pxl2 = circleList[i].X;
                     Point p2 = new Point(pxl2 % ip.width, pxl2 / ip.width);
-                    // A point that fails the convexity test removes the last hull point instead of
-                    // being added.
+                    // A point that fails the convexity test removes the last hull point and is
+                    // tested again against the shorter hull.
                     if (IsConvex(p0, p1, p2)) convexList.Add(circleList[i]);
-                    else convexList.RemoveAt(convexList.Count - 1);
+                    else
+                    {
+                        convexList.RemoveAt(convexList.Count - 1);
+                        if (convexList.Count < 2) convexList.Add(circleList[i]);
+                        else i--;
+                    }
                 }
                 return convexList;
             }
