@@ -275,8 +275,8 @@ namespace ProcessTools
             // clamped at 0 above.
             curLen = (Math.Min(mapSize.Width, (int) (mapSize.Width / 2.0 + curX + 0.5)) - curDspX);
             // If the rectangle falls completely above or below the map, the product is zero or
-            // negative. A negative size makes the array allocation throw.
-            ListSize = (endDspY-dspY)*2;
+            // negative, and the list is left empty.
+            ListSize = Math.Max(0, (endDspY-dspY)*2);
             this.runList = new int[ListSize];
             for (int   index=0; index<ListSize; index++)
             {
@@ -286,7 +286,7 @@ namespace ProcessTools
                 this.runList[++index] = curLen;
             }
             // The first gap is absolute: the row offset plus the left column.
-            this.runList[0] = dspY*mapSize.Width+curDspX;
+            if (ListSize > 0) this.runList[0] = dspY*mapSize.Width+curDspX;
        }
 
         /// <summary>
@@ -950,9 +950,12 @@ namespace ProcessTools
             //
             int             lstCnt = RunList.Length;
             int[]         lst2 = orRegion.RunList;
-            // A list of fewer than three entries leaves this region unchanged, and that includes a
-            // single gap/length pair.
-            if (lst2.Length < 3) return;
+            // An empty list on either side gives an empty intersection.
+            if (lst2.Length == 0 || lstCnt == 0)
+            {
+                runList = new int[0];
+                return;
+            }
             //
             int             lst2Cnt = lst2.Length;
             int[]           tmpR = new int[lstCnt + lst2Cnt];
@@ -1316,10 +1319,10 @@ namespace ProcessTools
 
         public void AndNotRegionToRegion(ImageROI orRegion)
         {
-            // The subtracted outline is appended to this path only when it exists. A null own
+            // The subtracted outline is appended to this path only when both paths exist. A null own
             // RegionPath still needs a run list that already exists, because RunList builds one
             // only from a path.
-            if (orRegion.RegionPath != null)
+            if (orRegion.RegionPath != null && RegionPath != null)
             {
                 RegionPath.AddPath(orRegion.RegionPath, false);
             }
@@ -1963,9 +1966,9 @@ namespace ProcessTools
 
         public static unsafe int[] RunListFromColor(Size mapSize, Bitmap bmp, Color color)
         {
-            // There is room for Height*10 entries, which is five gap/length pairs per row on
-            // average.
-            int[]                   tmpList = new int[mapSize.Height * 10];
+            // There is room for Width+1 entries per bitmap row, the most that alternating pixels
+            // can produce.
+            int[]                   tmpList = new int[bmp.Height * (bmp.Width + 1)];
             int                     frmWid = bmp.Width;
             int                     frmHgt = bmp.Height;
             int                     tmpWid = mapSize.Width;
