@@ -22,6 +22,12 @@ namespace ProcessTools
                 gradSortedList = new SortedList<int, Edge>();
                 ctrList.Add(new List<Edge>());
             }
+            private void RemoveFromGradList(Edge e)
+            {
+                int i = gradSortedList.IndexOfValue(e);
+                if (i >= 0)
+                    gradSortedList.RemoveAt(i);
+            }
             /// <summary>
             /// Rebuilds the state from one merged-basin edge: a single contour holding the whole
             /// loop, and every edge with leftMark above zero indexed by minGrad.
@@ -82,12 +88,11 @@ namespace ProcessTools
                         break;
                 }
                 // A contour made only of merged edges is gone: its indexed edges leave the
-                // gradient list and the contour is dropped; every edge must have a key or
-                // IndexOfValue gives -1.
+                // gradient list and the contour is dropped; edges without a key are skipped.
                 if (idx == ctr.Count)   // all are merged edge
                 {
                     for (idx = 0; idx < ctr.Count; idx++)
-                        gradSortedList.RemoveAt(gradSortedList.IndexOfValue(ctr[idx]));
+                        RemoveFromGradList(ctr[idx]);
                     ctrList.RemoveAt(cidx);
                     return;
                 }
@@ -115,7 +120,7 @@ namespace ProcessTools
                     // the gradient index.
                     while (ctr[idx].isMergedBasin)
                     {
-                        gradSortedList.RemoveAt(gradSortedList.IndexOfValue(ctr[idx]));
+                        RemoveFromGradList(ctr[idx]);
                         ctr.RemoveAt(idx);
                         if (idx == ctr.Count)
                             idx = 0;
@@ -146,7 +151,7 @@ namespace ProcessTools
                                 if (!nextEdge.isMergedBasin)
                                     newChain.Insert(0, nextEdge);
                                 else
-                                    gradSortedList.RemoveAt(gradSortedList.IndexOfValue(nextEdge));
+                                    RemoveFromGradList(nextEdge);
                                 if (nextEdge.disp0 == first)
                                 {
                                     nextEdge = newChain[newChain.Count - 1];
