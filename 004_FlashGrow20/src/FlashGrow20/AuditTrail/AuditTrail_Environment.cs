@@ -263,6 +263,20 @@ namespace FlashGrow20.AuditTrail
             // Traverse all environment configurations 
             foreach (DataRow row in environmentHistory.Rows)
             {
+                // A version discarded with no later version gives a discard event, dated by its
+                // discard time.
+                if (row["DiscardedTime"] != DBNull.Value && row["IdSon"] == DBNull.Value)
+                {
+                    DateTime discarded = row.Field<DateTime>("DiscardedTime");
+                    if (dtFrom <= discarded &&
+                        dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) >= discarded)
+                    {
+                        DataRow discardEvent = environmentEvents.NewRow();
+                        this.FillDiscardedEnvironmentEvent(ref discardEvent, row);
+                        environmentEvents.Rows.Add(discardEvent);
+                    }
+                }
+
                 // Check date Range:
                 DateTime fecha = row.Field<DateTime>("CreatedTime");
                 // The date test uses CreatedTime, so a version is listed only when it was created
