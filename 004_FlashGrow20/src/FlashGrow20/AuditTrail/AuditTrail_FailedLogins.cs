@@ -153,15 +153,10 @@ namespace FlashGrow20.AuditTrail
                     {
                         // New Row to include in the failedLoginsEvents table
                         DataRow machineEvent = failedLoginsEvents.NewRow();
-                        // dtTo is a date at midnight, so this holds only when the range ends on a
-                        // future day; ending today or earlier lists no rows.
-                        if (dtTo >= DateTime.Now)
-                        {
-                            // Copy by position; if the stored row has more values than the three
-                            // columns, this throws and RefreshDataGrid returns null.
-                            machineEvent.ItemArray = row.ItemArray;
-                            failedLoginsEvents.Rows.Add(machineEvent);
-                        }
+                        // Copy by position; if the stored row has more values than the three
+                        // columns, this throws and RefreshDataGrid returns null.
+                        machineEvent.ItemArray = row.ItemArray;
+                        failedLoginsEvents.Rows.Add(machineEvent);
 
                     }
                 }
