@@ -263,19 +263,17 @@ namespace FlashGrow20.AuditTrail
                     {
                         if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x1) != 0) { values1[0] = true; } else { values1[0] = false; }
                         if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x2) != 0) { values1[1] = true; } else { values1[1] = false; }
-                        // The third flag is tested with mask 0x3, so it is true whenever either of
-                        // the two lowest bits is set. For example, a value of 1 gives true for the
-                        // first and third flags.
-                        if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x3) != 0) { values1[2] = true; } else { values1[2] = false; }
-                        if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x4) != 0) { values1[3] = true; } else { values1[3] = false; }
+                        // The third flag is tested with mask 0x4 and the fourth with mask 0x8.
+                        if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x4) != 0) { values1[2] = true; } else { values1[2] = false; }
+                        if ((int.Parse(diffRow.Field<string>("PreviousValue")) & 0x8) != 0) { values1[3] = true; } else { values1[3] = false; }
                     }
 
                     if (diffRow["CurrentValue"] != DBNull.Value)
                     {
                         if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x1) != 0) { values2[0] = true; } else { values2[0] = false; }
                         if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x2) != 0) { values2[1] = true; } else { values2[1] = false; }
-                        if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x3) != 0) { values2[2] = true; } else { values2[2] = false; }
-                        if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x4) != 0) { values2[3] = true; } else { values2[3] = false; }
+                        if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x4) != 0) { values2[2] = true; } else { values2[2] = false; }
+                        if ((int.Parse(diffRow.Field<string>("CurrentValue")) & 0x8) != 0) { values2[3] = true; } else { values2[3] = false; }
                     }
 
                     for (int i = 0; i < 4; i++)
