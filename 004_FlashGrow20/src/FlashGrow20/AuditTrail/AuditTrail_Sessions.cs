@@ -78,13 +78,13 @@ namespace FlashGrow20.AuditTrail
                         {                               //però devo visualizzare solo se la data selezionata del To è la corrente oppure futura 
                             // A session still open has no EndTime. It is listed only when the
                             // range reaches the current moment.
-                            if (this.dtTo >= DateTime.Now)
+                            if (this.dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) >= DateTime.Now)
                             {
                                 newEvent.ItemArray = row.ItemArray;
                                 sessionsEvents.Rows.Add(newEvent);
                             }
                         }
-                        else if ((DateTime)row["EndTime"] <= this.dtTo)
+                        else if ((DateTime)row["EndTime"] <= this.dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)))
                         {
                             newEvent.ItemArray = row.ItemArray;
                             sessionsEvents.Rows.Add(newEvent);
