@@ -130,6 +130,7 @@ namespace FlashGrow20
                 waitControl = true;
                 if (!controlReceived.WaitOne(timeout, false))
                 {
+                    waitControl = false;
                     throw new ApplicationException("Command acknowledge timeout");
                 }
             }
@@ -149,6 +150,7 @@ namespace FlashGrow20
                 controlReceived.Reset();
                 if (!controlReceived.WaitOne(timeout, false))
                 {
+                    waitToken = false;
                     throw new ApplicationException("Command answer timeout");
                 }
             }
