@@ -51,6 +51,7 @@ namespace FlashGrow20.Data
                 barcodeReader.PreviousVersion = null;
             }
             barcodeReader.StopBits = (int)table.Rows[0].Field<Int64>("StopBits");
+            barcodeReader.DataBits = (int)table.Rows[0].Field<Int64>("DataBits");
             barcodeReader.CreatedBy = table.Rows[0].Field<Int64>("CreatedBy");
 
 
