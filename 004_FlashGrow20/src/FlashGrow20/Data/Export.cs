@@ -52,12 +52,12 @@ namespace FlashGrow20.Data
                                 break;
                             case "System.DateTime":
                                 // Written quoted with milliseconds in the yyyy-MM-dd HH:mm:ss.fff
-                                // form.
-                                val = "\'" + ((DateTime)cell.Value).ToString("yyyy-MM-dd HH:mm:ss.fff") + "\'";
+                                // form, or as NULL when the cell is empty.
+                                val = (cell.Value == null || cell.Value == DBNull.Value) ? "NULL" : "\'" + ((DateTime)cell.Value).ToString("yyyy-MM-dd HH:mm:ss.fff") + "\'";
                                 break;
                             default:
                                 // Other types are written unquoted from the raw value.
-                                val = cell.Value.ToString();
+                                val = (cell.Value == null || cell.Value == DBNull.Value) ? "NULL" : cell.Value.ToString();
                                 break;
                         }
                         values.Add(val);
