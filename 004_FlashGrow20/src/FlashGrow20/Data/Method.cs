@@ -73,8 +73,7 @@ namespace FlashGrow20.Data
                 // new value.
                 if (_absoluteMinDiameter is null)
                 {
-                    // If Colonies is empty the cache stays null and reading Value below throws
-                    // InvalidOperationException.
+                    // If Colonies is empty the cache stays null and 0 is returned below.
                     foreach(Colony colony in colonyClassSettings.Colonies)
                     {
                         if(_absoluteMinDiameter is null)
@@ -87,7 +86,7 @@ namespace FlashGrow20.Data
                         }
                     }
                 }
-                return _absoluteMinDiameter.Value;
+                return _absoluteMinDiameter.GetValueOrDefault();
             }
             set
             {
