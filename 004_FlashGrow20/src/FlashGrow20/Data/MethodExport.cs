@@ -4,6 +4,7 @@ using System.Text;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Security;
 using GraphicTools;
 
 namespace FlashGrow20.Data
@@ -91,7 +92,7 @@ namespace FlashGrow20.Data
         /// <returns>The XML text to be exported</returns>
         public string getXMLMethodText(int Id)
         {
-            // Builds one <method> element. Values go into the text verbatim, and the element order
+            // Builds one <method> element. Name and description are escaped, other values go into the text verbatim, and the element order
             // here is the order the file is written in.
             StringBuilder XML = new StringBuilder("<method>\r\n");
             Trace.Assert(true);
@@ -116,9 +117,9 @@ namespace FlashGrow20.Data
             {
                 return null;
             }
-            XML.Append("<name>" + CountSettings.Rows[0].Field<string>("Name") + "</name>\r\n");
+            XML.Append("<name>" + SecurityElement.Escape(CountSettings.Rows[0].Field<string>("Name")) + "</name>\r\n");
             XML.Append("<DBVersion>" + DBVersion.Rows[0].Field<string>("VersionNumber") + "</DBVersion>\r\n");
-            XML.Append("<description>" + CountSettings.Rows[0].Field<string>("Description") + "</description>\r\n");
+            XML.Append("<description>" + SecurityElement.Escape(CountSettings.Rows[0].Field<string>("Description")) + "</description>\r\n");
             XML.Append("<exposureTime>" + CountSettings.Rows[0].Field<double>("ExposureTime").ToString() + "</exposureTime>\r\n");
             XML.Append("<lightingMode>\r\n");
             // This id comes from CountSettings, not from the LightingMode row, while the other
