@@ -477,7 +477,7 @@ namespace FlashGrow20.Data
                         try
                         {
                             
-                            query = "DELETE FROM \"" + r.Table.TableName + "\" WHERE ID=" + r.Field<int>(0) + ";";
+                            query = "DELETE FROM \"" + r.Table.TableName + "\" WHERE ID=" + r.Field<int>(0, DataRowVersion.Original) + ";";
 
                             Trace.Assert(false, "One row will be deleted. " + query);
 
