@@ -5,6 +5,7 @@ using System.Text;
 using System.Drawing;
 using System.Data;
 using System.Data.SQLite;
+using System.Globalization;
 using System.Windows.Forms;
 using NewAppFG2;
 using Properties = NewAppFG2.Properties;
@@ -1816,7 +1817,7 @@ namespace FlashGrow20.Data
                 }
                     
                 sqlFields.Append("ExposureTime,");
-                sqlValues.Append(method.exposureTime.ToString() + ",");
+                sqlValues.Append(method.exposureTime.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("LightingMode,");
                 sqlValues.Append(method.lightingMode.id.ToString() + ",");
@@ -1825,16 +1826,16 @@ namespace FlashGrow20.Data
                 sqlValues.Append(method.imageResolution.id.ToString() + ",");
 
                 sqlFields.Append("PlateDiameter,");
-                sqlValues.Append(method.plateDiameter.ToString() + ",");
+                sqlValues.Append(method.plateDiameter.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("ImageDiameter,");
-                sqlValues.Append(method.imageDiameter.ToString() + ",");
+                sqlValues.Append(method.imageDiameter.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("OffsetX,");
-                sqlValues.Append(method.offsetX.ToString() + ",");
+                sqlValues.Append(method.offsetX.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("OffsetY,");
-                sqlValues.Append(method.offsetY.ToString() + ",");
+                sqlValues.Append(method.offsetY.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("Smoothing,");
                 sqlValues.Append(method.smoothing.ToString() + ",");
@@ -1907,13 +1908,13 @@ namespace FlashGrow20.Data
                 sqlValues.Append(method.spiralMode.id.ToString() + ",");
 
                 sqlFields.Append("InoculatedVolume,");
-                sqlValues.Append((method.inoculatedVolume.HasValue ? method.inoculatedVolume.Value.ToString() : "NULL") + ",");
+                sqlValues.Append((method.inoculatedVolume.HasValue ? method.inoculatedVolume.Value.ToString(CultureInfo.InvariantCulture) : "NULL") + ",");
 
                 sqlFields.Append("DilutionFactor,");
-                sqlValues.Append((method.dilutionFactor.HasValue ? method.dilutionFactor.Value.ToString() : "NULL") + ",");
+                sqlValues.Append((method.dilutionFactor.HasValue ? method.dilutionFactor.Value.ToString(CultureInfo.InvariantCulture) : "NULL") + ",");
 
                 sqlFields.Append("LineWidth,");
-                sqlValues.Append(method.lineWidth.ToString() + ",");
+                sqlValues.Append(method.lineWidth.ToString(CultureInfo.InvariantCulture) + ",");
 
                 sqlFields.Append("PlateLimitsColor,");
                 sqlValues.Append(method.plateLimitsColor.ToString() + ",");
@@ -2025,10 +2026,10 @@ namespace FlashGrow20.Data
             sqlValues.Append(this.getString("Select id from ShapeStyle where Name='" + c.shapeStyleName?.Replace("'", "''") + "';") + ",");
 
             sqlFields.Append("MinDiameter,");
-            sqlValues.Append(c.minDiameter.ToString() + ",");
+            sqlValues.Append(c.minDiameter.ToString(CultureInfo.InvariantCulture) + ",");
 
             sqlFields.Append("MaxDiameter,");
-            sqlValues.Append(c.maxDiameter.ToString() + ",");
+            sqlValues.Append(c.maxDiameter.ToString(CultureInfo.InvariantCulture) + ",");
 
             sqlFields.Append("CreatedTime,");
             sqlValues.Append("'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + "',");
@@ -2076,7 +2077,7 @@ namespace FlashGrow20.Data
             }
             else
             {
-                sqlValues.Append(c.CFUWarning.ToString() + ",");
+                sqlValues.Append(c.CFUWarning.Value.ToString(CultureInfo.InvariantCulture) + ",");
             }
 
             sqlFields.Append("CFUAlarm");
@@ -2086,7 +2087,7 @@ namespace FlashGrow20.Data
             }
             else
             {
-                sqlValues.Append(c.CFUAlarm.ToString());
+                sqlValues.Append(c.CFUAlarm.Value.ToString(CultureInfo.InvariantCulture));
             }
 
             sqlFields.Append(")");
