@@ -158,6 +158,7 @@ namespace FlashGrow20.Data
         public override void clear()
         {
             createDataTables();
+            changesFromVersion0to1();
         }
 
 
