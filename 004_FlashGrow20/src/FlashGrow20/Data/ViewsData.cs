@@ -228,6 +228,10 @@ namespace FlashGrow20.Data
             foreach (DataRow itemViews in storage.getDataTable("Select * from Views Where Name='" + EscapeSql(view.ViewName) + "';").Rows)
             {
                 int viewId = int.Parse(itemViews["Id"].ToString());
+                if (viewId <= 1)
+                {
+                    continue;
+                }
                 foreach (DataRow rowColumn in storage.getDataTable("Select * from Columns Where View=" + viewId.ToString() + ";").Rows)
                 {
                     storage.DeleteItems("Columns", int.Parse(rowColumn["Id"].ToString()));
