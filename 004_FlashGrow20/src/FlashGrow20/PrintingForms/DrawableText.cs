@@ -45,8 +45,7 @@ namespace FlashGrow20.PrintingForms
         }
 
         /// <summary>
-        /// stringFormat is accepted but not stored, so Alignments stays null unless it is set
-        /// later.
+        /// stringFormat is stored in Alignments and used when the text is drawn.
         /// </summary>
         public DrawableText(string value, string myFontFamily, float myFontSize, double width, double height, PointF InsertPoint, StringFormat stringFormat)
         {
@@ -56,6 +55,7 @@ namespace FlashGrow20.PrintingForms
             this.Width = width;
             this.Height = height;
             this.InsertPoint = InsertPoint;
+            this.Alignments = stringFormat;
         }
 
         private RectangleF GetRectangle()
