@@ -812,14 +812,14 @@ namespace FlashGrow20.PrintingForms {
         }
 
         /// <summary>
-        /// The configuration value must hold the whole layout XML. The first child node of the
+        /// The configuration value must hold the whole layout XML. The root element of the
         /// parsed document is taken as the form root.
         /// </summary>
         public static Formulario getForm(SimpleConfiguration configuration, string key, IStorage storage, Dictionary<string, string> replacements) {
             var formDocument = new XmlDocument();
             var reader = new StringReader(configuration.GetValue(key));
             formDocument.Load(reader);
-            return getForm(formDocument.ChildNodes[0], storage, replacements);
+            return getForm(formDocument.DocumentElement, storage, replacements);
         }
 
         public static Formulario getForm(string path, IStorage storage, Dictionary<string, string> replacements) {
@@ -828,7 +828,7 @@ namespace FlashGrow20.PrintingForms {
             // because the text is decoded before the parser sees it.
             var reader = new StringReader(File.ReadAllText(path, Encoding.UTF8));
             formDocument.Load(reader);
-            return getForm(formDocument.ChildNodes[0], storage, replacements);
+            return getForm(formDocument.DocumentElement, storage, replacements);
         }
         /// <summary>
         /// This reads the same configuration-held XML as the store overload, but fills the form
@@ -838,14 +838,14 @@ namespace FlashGrow20.PrintingForms {
             var formDocument = new XmlDocument();
             var reader = new StringReader(configuration.GetValue(key));
             formDocument.Load(reader);
-            return getForm(formDocument.ChildNodes[0], dt, replacements);
+            return getForm(formDocument.DocumentElement, dt, replacements);
         }
 
         public static Formulario getForm(string path, DataTable dt, Dictionary<string, string> replacements) {
             var formDocument = new XmlDocument();
             var reader = new StringReader(File.ReadAllText(path, Encoding.UTF8));
             formDocument.Load(reader);
-            return getForm(formDocument.ChildNodes[0], dt, replacements);
+            return getForm(formDocument.DocumentElement, dt, replacements);
         }
     }
 }
