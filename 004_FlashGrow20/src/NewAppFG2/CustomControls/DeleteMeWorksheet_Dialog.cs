@@ -60,6 +60,18 @@ namespace NewAppFG2.CustomControls
             spiralModeCombo.SelectedIndexChanged -= spiralModeCombo_SelectedIndexChanged;
 
             lblWorksheetName.DataBindings.Clear ();
+            txtCurrentPlateId.DataBindings.Clear ();
+            txtCurrentMethodName.DataBindings.Clear ();
+            resultsGroupCombo.DataBindings.Clear ();
+            spiralModeCombo.DataBindings.Clear ();
+            inoculatedVolumeLabel.DataBindings.Clear ();
+            txtInoculatedVolume.DataBindings.Clear ();
+            dilutionFactorLabel.DataBindings.Clear ();
+            txtDilutionFactor.DataBindings.Clear ();
+            txtValidArea.DataBindings.Clear ();
+            dgWorksheet.SelectionChanged -= dgWorksheet_SelectionChanged;
+            txtValidArea.Enter -= txtValidArea_Enter;
+            _modelView.PropertyChanged -= ModelView_PropertyChanged;
             _modelView.ResultSaved -= NextRowInWorksheet;
 
             context.ExtTrigger -= ExternTrigger;
@@ -213,8 +225,8 @@ namespace NewAppFG2.CustomControls
             if (e.PropertyName == "WorksheetName")
             {
                 // A new worksheet name always rebinds the grid to the "worksheet" table of the
-                // current data set.
-                dgWorksheet.DataSource = Context.WorksheetContext.Worksheet.Tables["worksheet"];
+                // current data set, or clears it when no data set is loaded.
+                dgWorksheet.DataSource = Context.WorksheetContext.Worksheet == null ? null : Context.WorksheetContext.Worksheet.Tables["worksheet"];
                 _modelView.WorksheetName = Context.WorksheetContext.WorksheetName;
             }
         }
@@ -256,6 +268,8 @@ namespace NewAppFG2.CustomControls
                     Form f = new AuxiliaryForms.EditWorksheet(Storage, null, context);
                     if (string.IsNullOrWhiteSpace (context.WorksheetContext.WorksheetName))
                     {
+                        f.Dispose ();
+                        Context.ImageCaptureContext.newBarcodeHasBeenRead += ImageCaptureContext_newBarcodeHasBeenRead;
                         return;
                     }
                     f.ShowDialog(this);
