@@ -44,7 +44,7 @@ namespace NewAppFG2.CustomControls.ModelViews
                     return string.Empty;
                 // Format is a one-letter code, optionally followed by a precision. For "F2" this
                 // returns "F", and SelectedItemPrecision returns 2.
-                if (SelectedItem.Format.Length == 1)
+                if (string.IsNullOrEmpty(SelectedItem.Format) || SelectedItem.Format.Length == 1)
                     return SelectedItem.Format;
                 else
                     return SelectedItem.Format.Substring(0, 1);
@@ -58,7 +58,7 @@ namespace NewAppFG2.CustomControls.ModelViews
                 if (SelectedItem == null)
                     return 0;
                 // A single-letter format carries no digits, so the precision is reported as 0.
-                if (SelectedItem.Format.Length == 1)
+                if (string.IsNullOrEmpty(SelectedItem.Format) || SelectedItem.Format.Length == 1)
                     return 0;
                 else
                     return int.Parse(SelectedItem.Format.Substring(1));
@@ -428,6 +428,7 @@ namespace NewAppFG2.CustomControls.ModelViews
             {
                 // The new layout takes its data source from the view with Id 0.
                 Context.CreateCustomView(new CustomView(ViewName, List2, Context.viewsData.storage.getString($"Select DataSource from Views Where Id = 0;")));
+                _existingViewNames = Context.viewsData.storage.getDataTable("Select * from Views;");
                 res = 0;
             }
             else
