@@ -85,6 +85,18 @@ namespace NewAppFG2.CustomControls
       this.context.State = ProcessContext.ProcessState.Other;
       this.context.ExtTrigger -= new Action(this.ExternTrigger);
       this.context.PlateOperation.CalibrationResultValid = false;
+      this.txtLastCalibrationDate.DataBindings.Clear();
+      this.txtDueCalibrationDate.DataBindings.Clear();
+      this.txtOffsetX.DataBindings.Clear();
+      this.txtOffsetY.DataBindings.Clear();
+      this.txtOffsetZ.DataBindings.Clear();
+      this.txtReflectedIntensity.DataBindings.Clear();
+      this.txtTransmittedIntensity.DataBindings.Clear();
+      this.txtReflectedBlueLevel.DataBindings.Clear();
+      this.txtTransmittedBlueLevel.DataBindings.Clear();
+      this.txtReflectedRedLevel.DataBindings.Clear();
+      this.txtTransmittedRedLevel.DataBindings.Clear();
+      this.txtCircularity.DataBindings.Clear();
     }
 
     /// <summary>
