@@ -587,8 +587,7 @@ namespace NewAppFG2.CustomControls
             try
             {
                 // Parsing uses the invariant culture, so a decimal comma such as "1,5" is
-                // rejected. The Format handler below writes with the current culture, so under a
-                // comma culture a shown value can fail re-validation.
+                // rejected. The Format handler below writes with the invariant culture as well.
                 value = double.Parse(txtDilutionFactor.Text, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
@@ -642,8 +641,8 @@ namespace NewAppFG2.CustomControls
                     e.Value = string.Empty;
                     return;
                 }
-                // The current culture is used here, unlike the invariant parse.
-                e.Value = value.Value.ToString();
+                // The invariant culture is used here, matching the invariant parse.
+                e.Value = value.Value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -701,7 +700,7 @@ namespace NewAppFG2.CustomControls
                     e.Value = string.Empty;
                     return;
                 }
-                e.Value = value.Value.ToString();
+                e.Value = value.Value.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -968,11 +967,10 @@ namespace NewAppFG2.CustomControls
             }
 
             float volume;
-            // Unparseable numbers are skipped silently, while parsed values of zero or less raise
-            // an out-of-limits error.
-            if (!string.IsNullOrWhiteSpace(inoculatedVolume) && float.TryParse(inoculatedVolume, out volume))
+            // Unparseable numbers and parsed values of zero or less raise an out-of-limits error.
+            if (!string.IsNullOrWhiteSpace(inoculatedVolume))
             {
-                if (volume > 0f)
+                if (float.TryParse(inoculatedVolume, out volume) && volume > 0f)
                 {
                     _modelView.CurrentInoculatedVolume = (double)volume;
                 }
@@ -983,9 +981,9 @@ namespace NewAppFG2.CustomControls
             }
 
             float dilution;
-            if (!string.IsNullOrWhiteSpace(dilutionFactor) && float.TryParse(dilutionFactor, out dilution))
+            if (!string.IsNullOrWhiteSpace(dilutionFactor))
             {
-                if (dilution > 0f)
+                if (float.TryParse(dilutionFactor, out dilution) && dilution > 0f)
                 {
                     _modelView.CurrentDilutionFactor = (double)dilution;
                 }
