@@ -296,7 +296,7 @@ namespace NewAppFG2.CustomControls
         }
 
         /// <summary>
-        /// Null is shown as an empty box. Other values are shown with the current culture's
+        /// Null is shown as an empty box. Other values are shown with the invariant culture's
         /// ToString.
         /// </summary>
         private void txtDilutionFactorBinding_Format(object sender, ConvertEventArgs e)
@@ -312,7 +312,7 @@ namespace NewAppFG2.CustomControls
                     return;
                 }
 
-                e.Value = doublleValue.Value.ToString();
+                e.Value = doublleValue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -396,7 +396,7 @@ namespace NewAppFG2.CustomControls
                     return;
                 }
 
-                e.Value = doublleValue.Value.ToString();
+                e.Value = doublleValue.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
@@ -482,8 +482,7 @@ namespace NewAppFG2.CustomControls
         /// <summary>
         /// The class tab whose text equals the current class name is selected and all tab titles
         /// are refreshed. If no tab matches, for example after a class was deleted and nothing is
-        /// selected, the tabs are rebuilt from the model and the search runs again. Every call
-        /// after that repeats this until a tab name matches.
+        /// selected, the tabs are rebuilt from the model and the search runs once more.
         /// </summary>
         private void SelectCurrentClass()
         {
@@ -497,10 +496,17 @@ namespace NewAppFG2.CustomControls
                 }
             }
             /// it would happen when when delete a class, tabColonyClasses.SelectedIndex == -1
-            if (tabColonyClasses.SelectedTab.Text != _modelView.CurrentColonyClassName)
+            if (tabColonyClasses.SelectedTab == null || tabColonyClasses.SelectedTab.Text != _modelView.CurrentColonyClassName)
             {
                 FillColonyTabs();
-                SelectCurrentClass();
+                foreach (TabPage tabP in tabColonyClasses.TabPages)
+                {
+                    if (tabP.Text == _modelView.CurrentColonyClassName)
+                    {
+                        tabColonyClasses.SelectedTab = tabP;
+                        break;
+                    }
+                }
             }
         }
 
@@ -713,17 +719,18 @@ namespace NewAppFG2.CustomControls
         /// </summary>
         private void _2DecToFloat(object sender, ConvertEventArgs cevent)
         {
+            string text = cevent.Value.ToString().Replace("%", string.Empty).Trim();
             if (cevent.DesiredType == typeof(float))
             {
-                cevent.Value = float.Parse(cevent.Value.ToString());
+                cevent.Value = float.Parse(text);
             }
             else if (cevent.DesiredType == typeof(int))
             {
-                cevent.Value = int.Parse(cevent.Value.ToString());
+                cevent.Value = int.Parse(text);
             }
             else
             {
-                cevent.Value = double.Parse(cevent.Value.ToString());
+                cevent.Value = double.Parse(text);
             }
         }
 
