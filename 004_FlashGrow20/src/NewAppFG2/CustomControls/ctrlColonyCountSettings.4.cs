@@ -140,13 +140,13 @@ namespace NewAppFG2.CustomControls
 				switch (e.PropertyName)
 				{
 					case "ExposureTime":
-						if (tabControlParent.SelectedTab.Name == "tabImageCapture")
+						if (tabControlParent.SelectedTab.Name != "tabImageCapture")
 						{
 							Context.RefreshOperation(FlashGrow20.PlateOperation.PrcStep.Shot);
 						}
 						break;
 					case "lightingMode":
-						if (tabControlParent.SelectedTab.Name == "tabImageCapture")
+						if (tabControlParent.SelectedTab.Name != "tabImageCapture")
 						{
 							Context.RefreshOperation(FlashGrow20.PlateOperation.PrcStep.Shot);
 						}
