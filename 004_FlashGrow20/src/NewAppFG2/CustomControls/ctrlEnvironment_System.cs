@@ -57,11 +57,29 @@ namespace NewAppFG2.CustomControls
         #region Methods
 
         /// <summary>
-        /// Clears only the two verification bindings. If SetBindings runs again, the other controls
-        /// get a second binding on the same property, and WinForms throws on that.
+        /// Clears every binding made in SetBindings, so SetBindings can run again.
         /// </summary>
         public override void ClearBindings()
         {
+            this.screenPpiBox.DataBindings.Clear();
+            this.chkForceChangePasswordAfterExpired.DataBindings.Clear();
+            this.chkAdmitOnlyStrongPasswords.DataBindings.Clear();
+            this.chkForceNewCalibration.DataBindings.Clear();
+            this.txtTimeUntilSuspendByInactivity.DataBindings.Clear();
+            this.chkUseSystemDecimalSeparator.DataBindings.Clear();
+            this.chkUseSystemListSeparator.DataBindings.Clear();
+            this.txtDecimalSeparator.DataBindings.Clear();
+            this.txtListSeparator.DataBindings.Clear();
+            this.txtExportResultsFolder.DataBindings.Clear();
+            this.txtCalibrationInterval.DataBindings.Clear();
+            this.txtRemoteInputFolderPath.DataBindings.Clear();
+            this.chkExportResults.DataBindings.Clear();
+            this.chkIncludeImages.DataBindings.Clear();
+            this.txtInoculatedVolumeLowerLimit.DataBindings.Clear();
+            this.txtInoculatedVolumeUpperLimit.DataBindings.Clear();
+            this.txtDilutionFactorLowerLimit.DataBindings.Clear();
+            this.txtDilutionFactorUpperLimit.DataBindings.Clear();
+            this.txtPwdExpirationTime.DataBindings.Clear();
             this.txtVerificationsInterval.DataBindings.Clear();
             this.chkForceVerifications.DataBindings.Clear();
         }
@@ -74,8 +92,8 @@ namespace NewAppFG2.CustomControls
             if (_modelView == null)
                 _modelView = new ctrlEnvironment_System_MV(Context);
 
-            // Every binding uses OnPropertyChanged, so each keystroke is pushed to the model view
-            // and goes through any Parse handler at once.
+            // Nearly every binding uses OnPropertyChanged, so each keystroke is pushed to the model
+            // view and goes through any Parse handler at once.
             this.screenPpiBox.DataBindings.Add("Text", _modelView, "ScreenPpi", true, DataSourceUpdateMode.OnPropertyChanged);
 
             this.chkForceChangePasswordAfterExpired.DataBindings.Add("Checked", _modelView, "ForceChangePassword", true, DataSourceUpdateMode.OnPropertyChanged);
@@ -112,7 +130,7 @@ namespace NewAppFG2.CustomControls
             InoculatedVolumeLowerLimit.Parse += this.binding_txtInoculatedVolumeLowerLimit_Parse;
             txtInoculatedVolumeLowerLimit.DataBindings.Add(InoculatedVolumeLowerLimit);
 
-            Binding InoculatedVolumeUpperLimit = new Binding("Text", _modelView, "InoculatedVolumeUpperLimit", true, DataSourceUpdateMode.OnPropertyChanged);
+            Binding InoculatedVolumeUpperLimit = new Binding("Text", _modelView, "InoculatedVolumeUpperLimit", true, DataSourceUpdateMode.OnValidation);
             InoculatedVolumeUpperLimit.Parse += this.binding_txtInoculatedVolumeUpperLimit_Parse;
             txtInoculatedVolumeUpperLimit.DataBindings.Add(InoculatedVolumeUpperLimit);
 
@@ -120,7 +138,7 @@ namespace NewAppFG2.CustomControls
             DilutionFactorLowerLimit.Parse += this.binding_txtDilutionFactorLowerLimit_Parse;
             txtDilutionFactorLowerLimit.DataBindings.Add(DilutionFactorLowerLimit);
 
-            Binding DilutionFactorUpperLimit = new Binding("Text", _modelView, "DilutionFactorUpperLimit", true, DataSourceUpdateMode.OnPropertyChanged);
+            Binding DilutionFactorUpperLimit = new Binding("Text", _modelView, "DilutionFactorUpperLimit", true, DataSourceUpdateMode.OnValidation);
             DilutionFactorUpperLimit.Parse += this.binding_txtDilutionFactorUpperLimit_Parse;
             txtDilutionFactorUpperLimit.DataBindings.Add(DilutionFactorUpperLimit);
 
