@@ -15,6 +15,9 @@ namespace NewAppFG2.CustomControls
             // starting runs here.
             context.State = ProcessContext.ProcessState.Other;
             context.ExtTrigger -= ExternTrigger;
+            _modelView.PropertyChanged -= ModelView_PropertyChanged;
+            rbBlackOnWhite.CheckedChanged -= rbBlackOnWhite_CheckedChanged;
+            rbWhiteOnBlack.CheckedChanged -= rbWhiteOnBlack_CheckedChanged;
         }
 
         public override void SetBindings()
@@ -29,6 +32,10 @@ namespace NewAppFG2.CustomControls
 
             _modelView.PropertyChanged += ModelView_PropertyChanged;
 
+            lastCalibrationBox.DataBindings.Clear();
+            nextCalibrationBox.DataBindings.Clear();
+            txtLastVerificationDate.DataBindings.Clear();
+            txtNextVerificationDate.DataBindings.Clear();
             lastCalibrationBox.DataBindings.Add("Text", _modelView, "LastCalibrationTime", true, DataSourceUpdateMode.OnValidation);
             nextCalibrationBox.DataBindings.Add("Text", _modelView, "NextCalibrationTime", true, DataSourceUpdateMode.OnValidation);
 
@@ -43,6 +50,9 @@ namespace NewAppFG2.CustomControls
             dataDialogPanel1.Read();
             context.SendToHome();
 
+            lblAdmissible1mm.DataBindings.Clear();
+            lblAdmissible2mm.DataBindings.Clear();
+            lblAdmissible3mm.DataBindings.Clear();
             lblAdmissible1mm.DataBindings.Add("Text", _modelView, "AdmissibleResults_1mm", true, DataSourceUpdateMode.OnValidation);
             lblAdmissible2mm.DataBindings.Add("Text", _modelView, "AdmissibleResults_2mm", true, DataSourceUpdateMode.OnValidation);
             lblAdmissible3mm.DataBindings.Add("Text", _modelView, "AdmissibleResults_3mm", true, DataSourceUpdateMode.OnValidation);
@@ -91,6 +101,7 @@ namespace NewAppFG2.CustomControls
             }
             finally
             {
+                context.ExtTrigger -= ExternTrigger;
                 context.ExtTrigger += ExternTrigger;
             }
         }
