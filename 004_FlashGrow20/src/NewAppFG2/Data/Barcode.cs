@@ -38,8 +38,9 @@ namespace NewAppFG2.Data
                 this.Description = dt.Rows[0]["Description"].ToString();
                 this.PortName = dt.Rows[0]["PortName"].ToString();
                 // Parse goes through ToString, so a NULL column (empty string) throws
-                // FormatException. Parity is not read here and stays 0 from ClearValues.
+                // FormatException.
                 this.BaudRate = int.Parse(dt.Rows[0]["BaudRate"].ToString());
+                this.Parity = int.Parse(dt.Rows[0]["Parity"].ToString());
                 this.DataBits = int.Parse(dt.Rows[0]["DataBits"].ToString());
                 this.StopBits = int.Parse(dt.Rows[0]["StopBits"].ToString());
                 this.CreatedTime = (DateTime?)dt.Rows[0]["CreatedTime"];
