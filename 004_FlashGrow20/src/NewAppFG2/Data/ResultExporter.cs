@@ -87,8 +87,9 @@ namespace NewAppFG2.Data
                         // Add images inside the export file
                         foreach (string field in fields)
                         {
-                            // A null image path fails the string cast, and any unreadable image
+                            // A null image path is skipped, and any unreadable image
                             // aborts the whole file.
+                            if (dataRowReports.IsNull(field)) continue;
                             AppendImageElementToXmlDocument(Context.ImageHandler.ReadImage((string)dataRowReports[field]), field, xmlDocument);
                         }
                     }
