@@ -1,6 +1,7 @@
 using FlashGrow20.Data;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace NewAppFG2.Data
@@ -65,15 +66,15 @@ namespace NewAppFG2.Data
             fields.Append("SpiralMode,");
             values.Append(countRunRow.SpiralMode.ToString() + ",");
             fields.Append("InoculatedVolume,");
-            // Null values become the SQL keyword NULL. Doubles use the current culture's ToString,
-            // so a comma decimal separator would break the column list.
-            values.Append((countRunRow.InoculatedVolume.HasValue ? countRunRow.InoculatedVolume.Value.ToString() : "NULL") + ",");
+            // Null values become the SQL keyword NULL. Numbers are written with the invariant culture,
+            // so the decimal separator is always a point and cannot break the column list.
+            values.Append((countRunRow.InoculatedVolume.HasValue ? Convert.ToString(countRunRow.InoculatedVolume.Value, CultureInfo.InvariantCulture) : "NULL") + ",");
             fields.Append("DilutionFactor,");
-            values.Append((countRunRow.DilutionFactor.HasValue ? countRunRow.DilutionFactor.Value.ToString() : "NULL") + ",");
+            values.Append((countRunRow.DilutionFactor.HasValue ? Convert.ToString(countRunRow.DilutionFactor.Value, CultureInfo.InvariantCulture) : "NULL") + ",");
             fields.Append("ExcludedFraction,");
-            values.Append(countRunRow.ExcludedFraction.ToString() + ",");
+            values.Append(Convert.ToString(countRunRow.ExcludedFraction, CultureInfo.InvariantCulture) + ",");
             fields.Append("ExcludedFractionFromAutomaticProcess,");
-            values.Append(countRunRow.ExcludedFractionFromAutomaticProcess.ToString() + ",");
+            values.Append(Convert.ToString(countRunRow.ExcludedFractionFromAutomaticProcess, CultureInfo.InvariantCulture) + ",");
             blobs.Add("@ColonyCountRunCapturedImage", countRunRow.CapturedImage);
             fields.Append("CapturedImage,");
             values.Append("@ColonyCountRunCapturedImage,");
@@ -84,9 +85,9 @@ namespace NewAppFG2.Data
             fields.Append("AutoProcessedImage,");
             values.Append("@ColonyCountRunAutoProcessedImage,");
             fields.Append("ThrToBack,");
-            values.Append(countRunRow.ThrToBack).Append(",");
+            values.Append(Convert.ToString(countRunRow.ThrToBack, CultureInfo.InvariantCulture)).Append(",");
             fields.Append("PlateDiameter,");
-            values.Append(countRunRow.PlateDiameter).Append(",");
+            values.Append(Convert.ToString(countRunRow.PlateDiameter, CultureInfo.InvariantCulture)).Append(",");
             fields.Append("CreatedTime,");
             values.Append("'" + countRunRow.CreatedTime.ToString("yyyy-MM-dd HH:mm:ss.fff") + "',");
             // This is the last field, so it has no trailing comma. The closing parentheses follow.
@@ -120,9 +121,9 @@ namespace NewAppFG2.Data
                     fields.Append("ColonyClassSettings,");
                     values.Append(row.ColonyClassSettings.ToString() + ",");
                     fields.Append("CountedVolume,");
-                    values.Append((row.CountedVolume.HasValue ? row.CountedVolume.Value.ToString() : "NULL") + ",");
+                    values.Append((row.CountedVolume.HasValue ? Convert.ToString(row.CountedVolume.Value, CultureInfo.InvariantCulture) : "NULL") + ",");
                     fields.Append("CountedVolumeFromAutomaticProcess,");
-                    values.Append((row.CountedVolumeFromAutomaticProcess.HasValue ? row.CountedVolumeFromAutomaticProcess.Value.ToString() : "NULL") + ",");
+                    values.Append((row.CountedVolumeFromAutomaticProcess.HasValue ? Convert.ToString(row.CountedVolumeFromAutomaticProcess.Value, CultureInfo.InvariantCulture) : "NULL") + ",");
                     fields.Append("Count,");
                     values.Append(row.Count.ToString() + ",");
                     fields.Append("CountFromAutomaticProcess,");
@@ -130,15 +131,15 @@ namespace NewAppFG2.Data
                     fields.Append("ResultsGroup,");
                     values.Append(row.ResultsGroup.ToString() + ",");
                     fields.Append("CFUml,");
-                    values.Append((row.CFUml.HasValue ? row.CFUml.Value.ToString() : "NULL") + ",");
+                    values.Append((row.CFUml.HasValue ? Convert.ToString(row.CFUml.Value, CultureInfo.InvariantCulture) : "NULL") + ",");
                     fields.Append("MinDiameter,");
-                    values.Append(row.MinDiameter.ToString() + ",");
+                    values.Append(Convert.ToString(row.MinDiameter, CultureInfo.InvariantCulture) + ",");
                     fields.Append("MaxDiameter");
-                    values.Append(row.MaxDiameter);
+                    values.Append(Convert.ToString(row.MaxDiameter, CultureInfo.InvariantCulture));
                     // This column follows MaxDiameter with a leading comma, because MaxDiameter is
                     // appended without one.
                     fields.Append(",CFUmlFromAutomaticProcess");
-                    values.Append("," + (row.CFUmlFromAutomaticProcess.HasValue ? row.CFUmlFromAutomaticProcess.Value.ToString() : "NULL"));
+                    values.Append("," + (row.CFUmlFromAutomaticProcess.HasValue ? Convert.ToString(row.CFUmlFromAutomaticProcess.Value, CultureInfo.InvariantCulture) : "NULL"));
                     fields.Append(") \n");
                     values.Append(") \n");
                     query.Append(" ");
