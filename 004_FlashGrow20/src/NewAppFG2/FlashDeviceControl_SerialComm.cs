@@ -100,8 +100,8 @@ namespace NewAppFG2
 
         /// <summary>
         /// With "Auto detect", exactly one matching device must be found; zero or several throw.
-        /// The port is closed, renamed and reopened only when the name differs from the current
-        /// one. Calling again with the same name leaves the port as it is.
+        /// The port is closed, renamed and reopened when the name differs from the current
+        /// one or the port is not open. Calling again with the same name leaves an open port as it is.
         /// </summary>
         public void DevicePortInit()
         {
@@ -114,7 +114,7 @@ namespace NewAppFG2
                 PORT_NAME = ports[0];
             }
 
-            if (FlashConnection.serialPort.PortName != PORT_NAME)
+            if (FlashConnection.serialPort.PortName != PORT_NAME || !FlashConnection.serialPort.IsOpen)
             {
                 FlashConnection.Close();
                 FlashConnection.serialPort.PortName = PORT_NAME;
