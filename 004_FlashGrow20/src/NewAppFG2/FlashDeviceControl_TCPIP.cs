@@ -73,7 +73,7 @@ namespace NewAppFG2
                 stream = tcpClient.GetStream();
 
                 // A reader thread is started only on the first call, or when the existing one is
-                // no longer flagged as background. Otherwise the running reader is kept and picks
+                // no longer alive. Otherwise the running reader is kept and picks
                 // up the new stream on its next loop.
                 if ( thrReadingFromTCP == null)
                 {
@@ -82,7 +82,7 @@ namespace NewAppFG2
                     thrReadingFromTCP.Start();
                 }
                 else
-                    if ((thrReadingFromTCP.ThreadState & System.Threading.ThreadState.Background) != System.Threading.ThreadState.Background)
+                    if (!thrReadingFromTCP.IsAlive)
                     {
                         try
                         {
