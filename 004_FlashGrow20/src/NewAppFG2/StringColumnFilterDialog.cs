@@ -121,6 +121,32 @@ namespace NewAppFG2 {
         }
 
         /// <summary>
+        /// Quotes a Like pattern for strings, keeping * and % as wildcards; other types go through EncloseValue.
+        /// </summary>
+        private static string EnclosePattern (string value, Type type) {
+            return type == typeof (string) ? "'" + value.Replace ("'", "''") + "'" : EncloseValue (value, "", "", type);
+        }
+
+        /// <summary>
+        /// Index of the joining word surrounded by spaces, outside quoted values and bracketed names, or -1.
+        /// </summary>
+        private static int IndexOfJoin (string value, string word) {
+            string token = " " + word + " ";
+            bool inQuote = false, inName = false;
+            for (int i = 0; i < value.Length; i++) {
+                char c = value[i];
+                if (inName) {
+                    if (c == '\\') i++;
+                    else if (c == ']') inName = false;
+                }
+                else if (c == '\'') inQuote = !inQuote;
+                else if (!inQuote && c == '[') inName = true;
+                else if (!inQuote && string.CompareOrdinal (value, i, token, 0, token.Length) == 0) return i + 1;
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// Gets the DataTable that contains the data being filtered.
         /// </summary>
         public DataTable Table {
@@ -173,7 +199,7 @@ namespace NewAppFG2 {
                     }
 
                     else if (Operator1.Equals (Properties.Resources.Like)) {
-                        return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value1, "", "", PropertyType));
+                        return string.Join (" ", EncloseName (propertyName), "LIKE", EnclosePattern (Value1, PropertyType));
                     }
                     else if (Operator1.Equals (Properties.Resources.IsEquals)) {
                         // Equality on text uses LIKE without wildcards. EncloseValue escapes * and
@@ -218,7 +244,7 @@ namespace NewAppFG2 {
                 }
                 // Value1 is set before being read back below, so ExpandLikeOperator sees the
                 // trimmed text held by the combo.
-                Value1 = match.Groups[3].ToString ().Trim ();
+                Value1 = match.Groups[3].ToString ().Trim ().Replace ("''", "'");
                 string myOperator = Operator1;
                 string myValue = Value1;
                 // Turns the generic Like into Begins, Ends or IsEquals according to where the *
@@ -240,7 +266,7 @@ namespace NewAppFG2 {
             }
             string enclosedValue = myValue.Trim ();
 
-            if (enclosedValue.StartsWith ("*") & enclosedValue.EndsWith ("*")) {
+            if (enclosedValue.Length > 1 & enclosedValue.StartsWith ("*") & enclosedValue.EndsWith ("*")) {
                 myValue = enclosedValue.Substring (1, enclosedValue.Length - 2);
                 myOperator = Properties.Resources.Like;
                 return;
@@ -250,7 +276,7 @@ namespace NewAppFG2 {
                 myOperator = Properties.Resources.Ends;
                 return;
             }
-            else if (!enclosedValue.StartsWith ("*") & enclosedValue.EndsWith ("*")) {
+            else if ((!enclosedValue.StartsWith ("*") | enclosedValue.Length == 1) & enclosedValue.EndsWith ("*")) {
                 myValue = enclosedValue.Substring (0, enclosedValue.Length - 1);
                 myOperator = Properties.Resources.Begins;
                 return;
@@ -316,7 +342,7 @@ namespace NewAppFG2 {
                     }
 
                     else if (Operator2.Equals (Properties.Resources.Like)) {
-                        return string.Join (" ", EncloseName (propertyName), "LIKE", EncloseValue (Value2, "", "", PropertyType));
+                        return string.Join (" ", EncloseName (propertyName), "LIKE", EnclosePattern (Value2, PropertyType));
                     }
                     else if (Operator2.Equals (Properties.Resources.IsEquals)) {
                         return string.Join (" ", EncloseName (propertyName), PropertyType == typeof (string) ? "LIKE" : "=", EncloseValue (Value2, "", "", PropertyType));
@@ -354,7 +380,7 @@ namespace NewAppFG2 {
                         break;
 
                     }
-                Value2 = match.Groups[3].ToString ().Trim ();
+                Value2 = match.Groups[3].ToString ().Trim ().Replace ("''", "'");
                 string myOperator = Operator2;
                 string myValue = Value2;
                 ExpandLikeOperator (ref myOperator, ref myValue);
@@ -385,7 +411,7 @@ namespace NewAppFG2 {
                 // +1 drop the single space on each side of the joining word. Example: [A] LIKE
                 // 'x*' AND [A] <> 'y' has AND at 14, giving [A] LIKE 'x*' (length 13) and [A] <>
                 // 'y' (from 18). value must not be null.
-                int indexOfOperator = value.IndexOf (operatorString);
+                int indexOfOperator = IndexOfJoin (value, operatorString);
                 if (indexOfOperator != -1) {
                     int startIndex = 0;
                     int length = indexOfOperator - 1 - startIndex;
@@ -397,7 +423,7 @@ namespace NewAppFG2 {
                 }
                 else {
                     operatorString = "OR";
-                    indexOfOperator = value.IndexOf (operatorString);
+                    indexOfOperator = IndexOfJoin (value, operatorString);
                     if (indexOfOperator != -1) {
                         int startIndex = 0;
                         int length = indexOfOperator - 1 - startIndex;
