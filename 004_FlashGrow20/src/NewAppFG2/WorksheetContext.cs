@@ -458,7 +458,7 @@ namespace NewAppFG2
             string timestamp = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss.ffff");
             // This uses the worksheet field directly. Worksheet must already have been created,
             // for example by reading the Worksheet property.
-            DataRow[] rows = worksheet.Tables["worksheet"].Select(string.Format("Plate_Id = '{0}'", PlateId));
+            DataRow[] rows = worksheet.Tables["worksheet"].Select(string.Format("Plate_Id = '{0}'", (PlateId ?? "").Replace("'", "''")));
             if (rows.Length != 0)
             {
                 // Rows.Remove detaches the row instead of marking it Deleted. A DataSet change
@@ -468,7 +468,7 @@ namespace NewAppFG2
             }
 
             // En la tabla ExtendedWorksheet se añade DiscardedBy y DiscardedTime
-            DataRow[] rowsX = worksheet.Tables["ExtendedWorksheet"].Select(string.Format("Plate_Id = '{0}' AND DiscardedTime is null", PlateId));
+            DataRow[] rowsX = worksheet.Tables["ExtendedWorksheet"].Select(string.Format("Plate_Id = '{0}' AND DiscardedTime is null", (PlateId ?? "").Replace("'", "''")));
             if (rowsX.Length != 0)
             {
                 DataRow rX = rowsX[0];
@@ -581,6 +581,7 @@ namespace NewAppFG2
                     newDataRow["Dilution_Factor"] = rX["Dilution_Factor"];
                     newDataRow["Th_to_Background"] = rX["Th_to_Background"];
                     newDataRow["Abs_min_diameter"] = rX["Abs_min_diameter"];
+                    newDataRow["Plate_Diameter"] = rX["Plate_Diameter"];
                     newDataRow["Method_Name"] = rX["Method_Name"];
                     newDataRow["CreatedBy"] = rX["CreatedBy"];
                     newDataRow["CreatedTime"] = rX["CreatedTime"];
@@ -768,29 +769,34 @@ namespace NewAppFG2
                     DataTable extw = wks.Tables["worksheet"].Copy();
                     extw.TableName = "ExtendedWorksheet";
                     this.Storage.getNextId("Worksheets");
-                    // These are DataColumn expression columns. Every row shows the same constant,
-                    // and the values cannot be assigned row by row afterwards.
-                    DataColumn id = new DataColumn("Id", Type.GetType("System.Int32"),
-                        Storage.getNextId("Worksheets").ToString());
+                    // These are ordinary columns. Every row gets the same values below, and they
+                    // can still be assigned row by row afterwards.
+                    int nextId = Storage.getNextId("Worksheets");
+                    DataColumn id = new DataColumn("Id", Type.GetType("System.Int32"));
                     extw.Columns.Add(id);
-                    // The file name becomes a string literal inside an expression, so single
-                    // quotes are doubled. For example, O'Neil becomes 'O''Neil'.
-                    DataColumn name = new DataColumn("Name", String.Empty.GetType(), "'" + System.IO.Path.GetFileNameWithoutExtension(XMLPath).Replace("'","''") + "'");
+                    string fileName = System.IO.Path.GetFileNameWithoutExtension(XMLPath);
+                    DataColumn name = new DataColumn("Name", String.Empty.GetType());
                     extw.Columns.Add(name);
-                    // The user id is written as a quoted literal, and the expression converts it
-                    // to the Int32 column type.
-                    DataColumn createdBy = new DataColumn("CreatedBy", Type.GetType("System.Int32"),
-                        "'" + user.ToString() + "'");
+                    DataColumn createdBy = new DataColumn("CreatedBy", Type.GetType("System.Int32"));
                     extw.Columns.Add(createdBy);
-                    DataColumn createdTime = new DataColumn("CreatedTime", DateTime.Now.GetType(),
-                        "'" + created + "'");
+                    DataColumn createdTime = new DataColumn("CreatedTime", DateTime.Now.GetType());
                     extw.Columns.Add(createdTime);
-                    DataColumn utcCreatedTime = new DataColumn("UTCCreatedTime", DateTime.Now.GetType(),
-                        "'" + timestamp + "'");
+                    DataColumn utcCreatedTime = new DataColumn("UTCCreatedTime", DateTime.Now.GetType());
                     extw.Columns.Add(utcCreatedTime);
+                    extw.Columns.Add("DiscardedTime", DateTime.Now.GetType());
+                    extw.Columns.Add("UTCDiscardedTime", DateTime.Now.GetType());
+                    extw.Columns.Add("DiscardedBy", Type.GetType("System.Int32"));
 
                     DataColumn PreviousVersion = new DataColumn("PreviousVersion", Type.GetType("System.Int32"));
                     extw.Columns.Add(PreviousVersion);
+                    foreach (DataRow row in extw.Rows)
+                    {
+                        row["Id"] = nextId;
+                        row["Name"] = fileName;
+                        row["CreatedBy"] = user;
+                        row["CreatedTime"] = created;
+                        row["UTCCreatedTime"] = timestamp;
+                    }
 
                     wks.Tables.Add(extw);
                     this.WorksheetName = System.IO.Path.GetFileNameWithoutExtension(XMLPath);
