@@ -317,7 +317,7 @@ namespace FlashGrow20.AuditTrail
                 // Field<DateTime> throws on a null CreatedTime, and the exception aborts the whole
                 // report in RefreshDataGrid.
                 DateTime dt = row.Field<DateTime>("CreatedTime");
-                if (this.dtFrom <= dt && this.dtTo >= dt)
+                if (this.dtFrom <= dt && this.dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) >= dt)
                 {
                     DataRow newEvent = MethodsEvents.NewRow();
                     if (row["PreviousVersion"] == DBNull.Value)
@@ -379,7 +379,7 @@ namespace FlashGrow20.AuditTrail
 
                 //count settings Discarded
                 //------------------------
-                if (row["DiscardedTime"] != DBNull.Value && (DateTime)row["DiscardedTime"] >= dtFrom && (DateTime)row["DiscardedTime"] <= dtTo && row["countSettingsSonId"] == DBNull.Value)
+                if (row["DiscardedTime"] != DBNull.Value && (DateTime)row["DiscardedTime"] >= dtFrom && (DateTime)row["DiscardedTime"] <= dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) && row["countSettingsSonId"] == DBNull.Value)
                 {
                     DataRow newEvent = MethodsEvents.NewRow();
                     FillDiscardedCountSettingsEvent(ref newEvent, row);
@@ -393,7 +393,7 @@ namespace FlashGrow20.AuditTrail
             foreach (DataRow row in colonyClassSettings.Rows)
             {
                 DateTime dt = row.Field<DateTime>("CreatedTime");
-                if (dtFrom <= dt && dtTo >= dt)
+                if (dtFrom <= dt && dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) >= dt)
                 {
                     DataRow newEvent = MethodsEvents.NewRow();
 
@@ -436,7 +436,7 @@ namespace FlashGrow20.AuditTrail
 
                 //ColonyClass Discarded
                 //------------------------
-                if (row["DiscardedTime"] != DBNull.Value && (DateTime)row["DiscardedTime"] >= dtFrom && (DateTime)row["DiscardedTime"] <= dtTo && row["ColonyClassSonId"] == DBNull.Value)
+                if (row["DiscardedTime"] != DBNull.Value && (DateTime)row["DiscardedTime"] >= dtFrom && (DateTime)row["DiscardedTime"] <= dtTo.Add(new TimeSpan(0, 23, 59, 59, 999)) && row["ColonyClassSonId"] == DBNull.Value)
                 {
                     DataRow newEvent = MethodsEvents.NewRow();
                     FillDiscardedColonyClassEvent(ref newEvent, row);
