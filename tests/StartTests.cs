@@ -54,6 +54,10 @@ public class StartTests
         string id = context.UserID.ToString();
         Assert.Equal(storage.getString("SELECT Id FROM User WHERE Name=@Name AND DiscardedBy IS NULL;", name), id);
         Assert.Equal("", storage.getString("SELECT EndTime FROM Session WHERE UserId=" + id + " ORDER BY Id DESC LIMIT 1;"));
+        // the audit trail with today as the last day lists both
+        var audit = new FlashGrow20.AuditTrail.AuditTrail_ModelView(storage) { DtTo = System.DateTime.Today };
+        Assert.NotEmpty(audit.Report("failedLogins").Select("UserName='programmer'"));
+        Assert.NotEmpty(audit.Report("sesions").Select("User='programmer' AND EndTime IS NULL"));
         context.LogOut();
         Assert.NotEqual("", storage.getString("SELECT EndTime FROM Session WHERE UserId=" + id + " ORDER BY Id DESC LIMIT 1;"));
     }
