@@ -72,6 +72,28 @@ public class CountTests
     }
 
     [Fact]
+    public void ACountIsSavedAlsoWithACommaAsDecimalSeparator()
+    {
+        ProcessContext context = Counted();
+        SystemContext system = context.ImageCaptureContext.SystemContext;
+        system.UseSystemDecimalSeparator = false;
+        system.DecimalSeparator = ",";
+        context.setLanguage();
+        try
+        {
+            double volume = context.CountResults[0].CountVol.Value;
+            int id = new ctrlColonyCount_MV(context) { PlateId = "comma" }.ButtonSaveCount();
+            DataTable run = context.SettingsData.storage.getDataTable("SELECT CountedVolume FROM ColonyClassRun WHERE ColonyCountRun=" + id);
+            Assert.Equal(volume, System.Convert.ToDouble(run.Rows[0][0]), 4);
+        }
+        finally
+        {
+            system.UseSystemDecimalSeparator = true;
+            context.setLanguage();
+        }
+    }
+
+    [Fact]
     public void AColonyRemovedOrAddedByHandChangesTheCountByOne()
     {
         ProcessContext context = Counted();
