@@ -152,21 +152,21 @@ namespace DialogTools
                 DataRow dataRow = DataSource.Rows[i];
                 rowBox.MarkColor = Color.FromArgb(dataRow.Field<int>(1));
                 NumberBox rawCountBox = rowBox.Controls[1] as NumberBox;
-                int rrawCount = dataRow.Field<int>(2);
-                rawCountBox.Text = rrawCount.ToString();
+                int rawCount = dataRow.Field<int>(2);
+                rawCountBox.Text = rawCount.ToString();
                 rawCountBox.BackColor = CountOutOfLimits(dataRow) ? AlarmColorBackground : SystemColors.Window;
                 NumberBox concentrationBox = rowBox.Controls[2] as NumberBox;
                 concentrationBox.Visible = ShowConcentrationAndCountedVolume;
-                float? ccc = dataRow.Field<float?>(4);
+                float? concentration = dataRow.Field<float?>(4);
                 // Two-decimal scientific notation: 12345 shows as 1.23E+004.
-                concentrationBox.Text = ccc != null ? ccc.Value.ToString("E2") : null;
-                int corl = ConcentrationOutOfLimits(dataRow);
+                concentrationBox.Text = concentration != null ? concentration.Value.ToString("E2") : null;
+                int concentrationLevel = ConcentrationOutOfLimits(dataRow);
                 // Alarm colour takes priority over warning colour.
-                concentrationBox.BackColor = corl == 2 ? AlarmColorBackground : corl == 1 ? WarningColorBackground : SystemColors.Window;
+                concentrationBox.BackColor = concentrationLevel == 2 ? AlarmColorBackground : concentrationLevel == 1 ? WarningColorBackground : SystemColors.Window;
                 NumberBox countedVolumeBox = rowBox.Controls[3] as NumberBox;
                 countedVolumeBox.Visible = ShowConcentrationAndCountedVolume;
-                float? cvvv = dataRow.Field<float?>(5);
-                countedVolumeBox.Value = cvvv != null ? cvvv.Value.ToString() : null;
+                float? countedVolume = dataRow.Field<float?>(5);
+                countedVolumeBox.Value = countedVolume != null ? countedVolume.Value.ToString() : null;
             }
         }
 
