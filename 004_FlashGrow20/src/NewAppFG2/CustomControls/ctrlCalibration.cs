@@ -75,9 +75,9 @@ namespace NewAppFG2.CustomControls
       // The limit texts repeat the numbers of MAX_OFFSET_X_MM, MAX_OFFSET_Y_MM and
       // MAX_OFFSET_Z_MM, as do the checks and the comment string in lblPlay_Click; change all of
       // them together.
-      this.lblLimitOffsetX.Text = string.Format("{0} ± {1} mm", (object) Resources.limit, (object) 2f);
-      this.lblLimitOffsetY.Text = string.Format("{0} ± {1} mm", (object) Resources.limit, (object) 2f);
-      this.lblLimitOffsetZ.Text = string.Format("{0} ± {1} mm", (object) Resources.limit, (object) 6f);
+      this.lblLimitOffsetX.Text = string.Format("{0} ± {1} mm", Resources.limit, 2f);
+      this.lblLimitOffsetY.Text = string.Format("{0} ± {1} mm", Resources.limit, 2f);
+      this.lblLimitOffsetZ.Text = string.Format("{0} ± {1} mm", Resources.limit, 6f);
     }
 
     public override void ClearBindings()
@@ -108,11 +108,11 @@ namespace NewAppFG2.CustomControls
     {
       if (this.InvokeRequired)
       {
-        this.BeginInvoke((Delegate) new MethodInvoker(this.ExternTrigger));
+        this.BeginInvoke(new MethodInvoker(this.ExternTrigger));
       }
       else
       {
-        this.lblPlay_Click((object) null, (EventArgs) null);
+        this.lblPlay_Click(null, null);
       }
     }
 
@@ -124,11 +124,11 @@ namespace NewAppFG2.CustomControls
     {
       if (cevent.Value != null)
       {
-        cevent.Value = (object) ((double) cevent.Value).ToString("0.000");
+        cevent.Value = ((double) cevent.Value).ToString("0.000");
       }
       else
       {
-        cevent.Value = (object) 0.0;
+        cevent.Value = 0.0;
       }
     }
 
@@ -140,11 +140,11 @@ namespace NewAppFG2.CustomControls
     {
       if (cevent.Value != null)
       {
-        cevent.Value = (object) ((double) cevent.Value).ToString("0.0000");
+        cevent.Value = ((double) cevent.Value).ToString("0.0000");
       }
       else
       {
-        cevent.Value = (object) 0.0;
+        cevent.Value = 0.0;
       }
     }
 
@@ -153,7 +153,7 @@ namespace NewAppFG2.CustomControls
     /// </summary>
     private void ParseDouble(object sender, ConvertEventArgs cevent)
     {
-      cevent.Value = (object) double.Parse(cevent.Value.ToString());
+      cevent.Value = double.Parse(cevent.Value.ToString());
     }
 
     /// <summary>
@@ -176,36 +176,36 @@ namespace NewAppFG2.CustomControls
       this.Context.SendToHome();
       // Bindings are added here on each call, so they must have been removed before SetBindings
       // runs again, or DataBindings.Add throws for a property already bound.
-      this.txtLastCalibrationDate.DataBindings.Add("Text", (object) this._modelView, "LastCalibrationDate", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
-      this.txtDueCalibrationDate.DataBindings.Add("Text", (object) this._modelView, "NextScheduledCalibrationDate", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
-      Binding binding = new Binding("Text", (object) this._modelView, "OffsetX", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      this.txtLastCalibrationDate.DataBindings.Add("Text", this._modelView, "LastCalibrationDate", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
+      this.txtDueCalibrationDate.DataBindings.Add("Text", this._modelView, "NextScheduledCalibrationDate", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
+      Binding binding = new Binding("Text", this._modelView, "OffsetX", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtOffsetX.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "OffsetY", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "OffsetY", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtOffsetY.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "OffsetZ", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "OffsetZ", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtOffsetZ.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "RIntensity", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "RIntensity", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtReflectedIntensity.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "TIntensity", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "TIntensity", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtTransmittedIntensity.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "RBlueLevel", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "RBlueLevel", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtReflectedBlueLevel.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "TBlueLevel", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "TBlueLevel", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtTransmittedBlueLevel.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "RRedLevel", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "RRedLevel", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtReflectedRedLevel.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "TRedLevel", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "TRedLevel", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble);
       this.txtTransmittedRedLevel.DataBindings.Add(binding);
-      binding = new Binding("Text", (object) this._modelView, "Circularity70mm", true, DataSourceUpdateMode.OnPropertyChanged, (object) string.Empty);
+      binding = new Binding("Text", this._modelView, "Circularity70mm", true, DataSourceUpdateMode.OnPropertyChanged, string.Empty);
       binding.Format += new ConvertEventHandler(this.FormatDouble5);
       this.txtCircularity.DataBindings.Add(binding);
       // The light levels and the circularity are the internal controls of the run, shown to the
@@ -262,7 +262,7 @@ namespace NewAppFG2.CustomControls
         // use the Accept or Discard buttons.
         if (MessageBox.Show((IWin32Window) this, Resources.SuccessfulCalibration + "\n" + Resources.NowAcceptOrCancelCalibration, Resources.SuccessfulCalibration, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.Yes)
         {
-          this.lblAccept_Click((object) this, (EventArgs) null);
+          this.lblAccept_Click(this, null);
         }
       }
       catch (Exception ex)
@@ -318,18 +318,18 @@ namespace NewAppFG2.CustomControls
       {
         this._modelView.ButtonAccept();
         // Repaints the button so its highlight matches the validity after accepting.
-        this.lbl_MouseEnter((object) this.lblAccept, (EventArgs) null);
+        this.lbl_MouseEnter(this.lblAccept, null);
       }
       else
       {
-        this.lblDiscard_Click((object) this, (EventArgs) null);
+        this.lblDiscard_Click(this, null);
       }
     }
 
     private void lblDiscard_Click(object sender, EventArgs e)
     {
       this._modelView.ButtonRestore();
-      this.lbl_MouseEnter((object) this.lblDiscard, (EventArgs) null);
+      this.lbl_MouseEnter(this.lblDiscard, null);
     }
 
     protected override void Dispose(bool disposing)
@@ -622,9 +622,9 @@ namespace NewAppFG2.CustomControls
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
       this.tableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25f));
-      this.tableLayoutPanel1.Controls.Add((Control) this.lblDiscard, 2, 0);
-      this.tableLayoutPanel1.Controls.Add((Control) this.lblAccept, 1, 0);
-      this.tableLayoutPanel1.Controls.Add((Control) this.lblPlay, 0, 0);
+      this.tableLayoutPanel1.Controls.Add(this.lblDiscard, 2, 0);
+      this.tableLayoutPanel1.Controls.Add(this.lblAccept, 1, 0);
+      this.tableLayoutPanel1.Controls.Add(this.lblPlay, 0, 0);
       this.tableLayoutPanel1.Location = new Point(3, 576);
       this.tableLayoutPanel1.Name = "tableLayoutPanel1";
       this.tableLayoutPanel1.RowCount = 1;
@@ -700,40 +700,40 @@ namespace NewAppFG2.CustomControls
       this.AutoScaleMode = AutoScaleMode.None;
       this.AutoScroll = true;
       this.BackColor = Color.White;
-      this.Controls.Add((Control) this.lblLimitOffsetZ);
-      this.Controls.Add((Control) this.lblLimitOffsetY);
-      this.Controls.Add((Control) this.lblLimitOffsetX);
-      this.Controls.Add((Control) this.lblCircularity);
-      this.Controls.Add((Control) this.txtCircularity);
-      this.Controls.Add((Control) this.tableLayoutPanel1);
-      this.Controls.Add((Control) this.label12);
-      this.Controls.Add((Control) this.txtTransmittedRedLevel);
-      this.Controls.Add((Control) this.label13);
-      this.Controls.Add((Control) this.txtTransmittedBlueLevel);
-      this.Controls.Add((Control) this.label14);
-      this.Controls.Add((Control) this.label15);
-      this.Controls.Add((Control) this.txtTransmittedIntensity);
-      this.Controls.Add((Control) this.label8);
-      this.Controls.Add((Control) this.txtReflectedRedLevel);
-      this.Controls.Add((Control) this.label9);
-      this.Controls.Add((Control) this.txtReflectedBlueLevel);
-      this.Controls.Add((Control) this.label10);
-      this.Controls.Add((Control) this.label11);
-      this.Controls.Add((Control) this.txtReflectedIntensity);
-      this.Controls.Add((Control) this.label4);
-      this.Controls.Add((Control) this.txtOffsetZ);
-      this.Controls.Add((Control) this.label5);
-      this.Controls.Add((Control) this.txtOffsetY);
-      this.Controls.Add((Control) this.label6);
-      this.Controls.Add((Control) this.label7);
-      this.Controls.Add((Control) this.txtOffsetX);
-      this.Controls.Add((Control) this.label3);
-      this.Controls.Add((Control) this.txtDueCalibrationDate);
-      this.Controls.Add((Control) this.label2);
-      this.Controls.Add((Control) this.txtLastCalibrationDate);
-      this.Controls.Add((Control) this.lblColonyCount);
-      this.Controls.Add((Control) this.lblOperationData);
-      this.Controls.Add((Control) this.label1);
+      this.Controls.Add(this.lblLimitOffsetZ);
+      this.Controls.Add(this.lblLimitOffsetY);
+      this.Controls.Add(this.lblLimitOffsetX);
+      this.Controls.Add(this.lblCircularity);
+      this.Controls.Add(this.txtCircularity);
+      this.Controls.Add(this.tableLayoutPanel1);
+      this.Controls.Add(this.label12);
+      this.Controls.Add(this.txtTransmittedRedLevel);
+      this.Controls.Add(this.label13);
+      this.Controls.Add(this.txtTransmittedBlueLevel);
+      this.Controls.Add(this.label14);
+      this.Controls.Add(this.label15);
+      this.Controls.Add(this.txtTransmittedIntensity);
+      this.Controls.Add(this.label8);
+      this.Controls.Add(this.txtReflectedRedLevel);
+      this.Controls.Add(this.label9);
+      this.Controls.Add(this.txtReflectedBlueLevel);
+      this.Controls.Add(this.label10);
+      this.Controls.Add(this.label11);
+      this.Controls.Add(this.txtReflectedIntensity);
+      this.Controls.Add(this.label4);
+      this.Controls.Add(this.txtOffsetZ);
+      this.Controls.Add(this.label5);
+      this.Controls.Add(this.txtOffsetY);
+      this.Controls.Add(this.label6);
+      this.Controls.Add(this.label7);
+      this.Controls.Add(this.txtOffsetX);
+      this.Controls.Add(this.label3);
+      this.Controls.Add(this.txtDueCalibrationDate);
+      this.Controls.Add(this.label2);
+      this.Controls.Add(this.txtLastCalibrationDate);
+      this.Controls.Add(this.lblColonyCount);
+      this.Controls.Add(this.lblOperationData);
+      this.Controls.Add(this.label1);
       this.Font = new Font("Microsoft Sans Serif", 9.75f, FontStyle.Regular, GraphicsUnit.Point, (byte) 0);
       this.Name = "ctrlCalibration";
       this.Size = new Size(300, 621);
