@@ -72,12 +72,11 @@ namespace NewAppFG2.CustomControls
       this.lblOperationData.Text = Resources.ImagingDevice;
       this.lblColonyCount.Text = Resources.Calibrate;
       this.lblCircularity.Text = Resources.Circularity;
-      // The limit texts repeat the numbers of MAX_OFFSET_X_MM, MAX_OFFSET_Y_MM and
-      // MAX_OFFSET_Z_MM, as do the checks and the comment string in lblPlay_Click; change all of
-      // them together.
-      this.lblLimitOffsetX.Text = string.Format("{0} ± {1} mm", Resources.limit, 2f);
-      this.lblLimitOffsetY.Text = string.Format("{0} ± {1} mm", Resources.limit, 2f);
-      this.lblLimitOffsetZ.Text = string.Format("{0} ± {1} mm", Resources.limit, 6f);
+      // The limit texts, the checks and the comment string in lblPlay_Click all take their
+      // numbers from MAX_OFFSET_X_MM, MAX_OFFSET_Y_MM and MAX_OFFSET_Z_MM.
+      this.lblLimitOffsetX.Text = string.Format("{0} ± {1} mm", Resources.limit, MAX_OFFSET_X_MM);
+      this.lblLimitOffsetY.Text = string.Format("{0} ± {1} mm", Resources.limit, MAX_OFFSET_Y_MM);
+      this.lblLimitOffsetZ.Text = string.Format("{0} ± {1} mm", Resources.limit, MAX_OFFSET_Z_MM);
     }
 
     public override void ClearBindings()
@@ -242,22 +241,22 @@ namespace NewAppFG2.CustomControls
         // run X, then Y, then Z, so only the first one out of range is reported. The limits
         // compare the absolute value, e.g. an X offset of -2.10 fails against 2.00 while exactly
         // 2.00 passes.
-        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetX.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetX.Value) > 2.0)
+        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetX.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetX.Value) > MAX_OFFSET_X_MM)
         {
-          throw new ApplicationException(Resources.calibration_error_offset_X_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetX.Value.ToString("0.00") + "mm > ±" + 2.0f.ToString("0.00") + "mm");
+          throw new ApplicationException(Resources.calibration_error_offset_X_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetX.Value.ToString("0.00") + "mm > ±" + MAX_OFFSET_X_MM.ToString("0.00") + "mm");
         }
-        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetY.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetY.Value) > 2.0)
+        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetY.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetY.Value) > MAX_OFFSET_Y_MM)
         {
-          throw new ApplicationException(Resources.calibration_error_offset_Y_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetY.Value.ToString("0.00") + "mm > ±" + 2.0f.ToString("0.00") + "mm");
+          throw new ApplicationException(Resources.calibration_error_offset_Y_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetY.Value.ToString("0.00") + "mm > ±" + MAX_OFFSET_Y_MM.ToString("0.00") + "mm");
         }
-        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.Value) > 6.0)
+        if (this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.HasValue && Math.Abs(this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.Value) > MAX_OFFSET_Z_MM)
         {
-          throw new ApplicationException(Resources.calibration_error_offset_Z_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.Value.ToString("0.00") + "mm > ±" + 6f.ToString("0.00") + "mm");
+          throw new ApplicationException(Resources.calibration_error_offset_Z_too_high + "\n" + this.Context.ImageCaptureContext.CalibrationRun.OffsetZ.Value.ToString("0.00") + "mm > ±" + MAX_OFFSET_Z_MM.ToString("0.00") + "mm");
         }
         // The limits in force are recorded on the run as text, e.g. "<<Limits
         // (OffsetX|OffsetY|OffsetZ)mm: (2.00|2.00|6.00)>>"; this is only reached when all three
         // checks pass.
-        this.Context.ImageCaptureContext.CalibrationRun.Comments = "<<Limits (OffsetX|OffsetY|OffsetZ)mm: (" + 2f.ToString("0.00") + "|" + 2f.ToString("0.00") + "|" + 6f.ToString("0.00") + ")>>";
+        this.Context.ImageCaptureContext.CalibrationRun.Comments = "<<Limits (OffsetX|OffsetY|OffsetZ)mm: (" + MAX_OFFSET_X_MM.ToString("0.00") + "|" + MAX_OFFSET_Y_MM.ToString("0.00") + "|" + MAX_OFFSET_Z_MM.ToString("0.00") + ")>>";
         // Answering Yes accepts right away; No leaves the result pending so the operator can still
         // use the Accept or Discard buttons.
         if (MessageBox.Show((IWin32Window) this, Resources.SuccessfulCalibration + "\n" + Resources.NowAcceptOrCancelCalibration, Resources.SuccessfulCalibration, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk) == DialogResult.Yes)
