@@ -1306,10 +1306,6 @@ namespace ProcessTools
                     sortedList.RemoveLower();
                     Bisector testBisec = new Bisector(bisec);
                     testBisec.SetCrossNeighbor();
-                    if (testBisec.id == 28)
-                    {
-                        continue;
-                    }
                 }
                 time2 = DateTime.Now - time;
 
