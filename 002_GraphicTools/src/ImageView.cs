@@ -338,7 +338,7 @@ namespace GraphicTools
       catch { }
     }
 
-    void Ptr_PaintView(object data)
+    internal void Ptr_PaintView(object data)
     {
       // The cached bitmap is built only when Invalidate has cleared it, and enhance is reset on
       // each viewer for that rebuild.

@@ -682,6 +682,13 @@ namespace GraphicTools
 					ev.Graphics.TranslateTransform(x, y);
 					ev.Graphics.ScaleTransform((float)(sc / 1000F), (float)(sc / 1000F));
 					ev.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
+					// The whole image is drawn, as OnPaintViewPanel draws its visible part.
+					image.paintClipRectangle = new RectangleF(0, 0, w, h);
+					image.paintGraphics = ev.Graphics;
+					if (image.ip == null)
+						image.Ptr_PaintView(null);
+					else
+						image.ip.PointerEnabledRun(image.Ptr_PaintView, null);
 					ev.HasMorePages = false;
 					return;
 				}
