@@ -15,9 +15,9 @@ namespace ProcessTools {
       public static readonly Angle PI   = Angle.FromXY(-1   ,  0);
       public static readonly Angle PI2  = Angle.FromXY( 0   ,  1);
       /// <summary>
-      /// Built from magnitude 1 and y 0.5, giving x = sqrt(0.75), so this is a 30 degree angle.
+      /// Built from magnitude 1 and x 0.5, giving y = sqrt(0.75), so this is a 60 degree angle.
       /// </summary>
-      public static readonly Angle PI3  = Angle.FromMY( 1   ,0.5f);
+      public static readonly Angle PI3  = Angle.FromMX( 1   ,0.5f);
       public static readonly Angle PI4  = Angle.FromXY( 1   ,  1);
       private      float?         rad  ;
       private      float?         deg  ; 
