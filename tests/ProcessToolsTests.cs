@@ -102,6 +102,7 @@ public class ProcessToolsRuleTests
         Assert.Equal(circle.PixelCount, hole.PixelCount);
         ImageROI diamond = new ImageROI(new[] { 35, 10, 35, 60 }, new[] { 20, 45, 70, 45 }, size);
         Assert.InRange(diamond.PixelCount, 1250 - 60, 1250 + 60);
+        Assert.Equal(60, Angle.PI3.Deg, 3);
     }
 
     [Fact]
@@ -119,5 +120,8 @@ public class ProcessToolsRuleTests
         Color first = ImageProcess.Rgb8ToWinColor(clusters[0].rgb8Avg);
         Assert.True(first.R > first.B, "the largest cluster holds the brown disks");
         Assert.Contains(clusters, c => ImageProcess.Rgb8ToWinColor(c.rgb8Avg).B > ImageProcess.Rgb8ToWinColor(c.rgb8Avg).R);
+        int layers = Layer.list.Count;
+        Layer split = new Layer(null, new System.Collections.Generic.List<int> { 1, 2 });
+        Assert.Equal((layers + 1, layers), (Layer.list.Count, split.id));
     }
 }

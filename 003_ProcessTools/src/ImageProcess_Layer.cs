@@ -121,11 +121,8 @@ public partial class ImageProcess
 		public			Layer(LayerJoint joint,List<Int32> colorList)
 			: this(joint)
 		{
-			// This repeats the work of the chained constructor, so this layer is added to the
-			// static list twice and its id is one higher than its first entry. The list passed in
-			// is kept by reference, not copied.
-			id = list.Count;
-			list.Add(this);
+			// The chained constructor registers the layer. The list passed in is kept by
+			// reference, not copied.
 			this.joint = joint;
 			blobList = new List<ImageProcess.Blob>();
 			this.colorList = colorList;
