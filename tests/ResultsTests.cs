@@ -165,6 +165,8 @@ public class ResultsTests
         Assert.Equal("0", storage.getString("SELECT count(*) FROM ColonyCountRun WHERE Id=" + day));
         Assert.Equal("1", storage.getString("SELECT count(*) FROM ColonyCountRun WHERE Id=" + recent));
         Assert.Equal((purges + 1).ToString(), storage.getString("SELECT count(*) FROM Purges"));
+        // The connection that attached the images store is closed, so a next archive can attach it again.
+        Assert.Equal("0", storage.getString("SELECT count(*) FROM pragma_database_list WHERE name='IMAGES_DB'"));
     }
 
     [Fact]

@@ -223,9 +223,6 @@ namespace FlashGrow20.Data
                 if (conn == null)
                     return true;
 
-                if (conn.State == ConnectionState.Open)
-                    return true;
-
                 if (conn.State != ConnectionState.Closed)
                     conn.Close();
 
