@@ -81,6 +81,28 @@ public class ExternalCounterTests
             Ui.Call(screen, "ExternalCounterNow", 5, "s5", 0, "");
             string Box(string name) => CountTests.Descendants(screen).Single(c => c.Name == name).Text;
             Assert.Equal(("0.5", "100", "1.00E+003"), (Box("txtInoculatedVolume"), Box("txtDilutionFactor"), Box("txtCFUml")));
+
+            // The saved count sent again is refused; the next count still opens the dialog.
+            Ui.Call(screen, "ExternalCounterCount", 7, "s7", 0, "");
+            bool asked = false;
+            Ui.Soon<SaveExternalCountDialog>(d => { asked = true; d.DialogResult = DialogResult.Cancel; });
+            Ui.Call(screen, "ExternalCounterCount", 8, "s8", 0, "");
+            Assert.True(asked);
+
+            // Text that is no number is refused with a message.
+            var dilution = CountTests.Descendants(screen).OfType<TextBox>().Single(c => c.Name == "txtDilutionFactor");
+            dilution.Text = "ten";
+            Ui.Press("OK");
+            var e = new System.ComponentModel.CancelEventArgs();
+            Ui.Call(screen, "txtDilutionFactor_Validating", dilution, e);
+            Assert.True(e.Cancel);
+
+            // Left and entered again, the screen binds anew.
+            screen.ClearBindings();
+            Ui.Press("OK");
+            screen.SetBindings();
+            context.MethodContext.PlateId = "manual-3";
+            Assert.Equal("manual-3", Box("txtPlateIdentifier"));
             screen.ClearBindings();
         }
     }

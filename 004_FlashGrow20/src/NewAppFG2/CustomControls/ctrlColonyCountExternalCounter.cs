@@ -79,21 +79,25 @@ namespace NewAppFG2.CustomControls
 
             txtCount.DataBindings.Clear();
             txtCFUml.DataBindings.Clear();
+            txtPlateIdentifier.DataBindings.Clear();
+            txtComments.DataBindings.Clear();
+            lblInfoExternalCounter.DataBindings.Clear();
+            lblDilutionFactor.DataBindings.Clear();
+
+            // The dilution and volume bindings are cleared whether or not a counter exists,
+            // because SetBindings adds them whether or not a port was found.
+            txtDilutionFactor.DataBindings.Clear();
+            txtDilutionFactor.Validating -= txtDilutionFactor_Validating;
+
+            txtInoculatedVolume.Validating -= txtInoculatedVolume_Validating;
+            txtInoculatedVolume.DataBindings.Clear();
+            lblInoculatedVolume.DataBindings.Clear();
 
             if (Context.ExternalCounter != null)
             {
                 Context.ExternalCounter.ReadyToRead -= ExternalCounterReady;
                 Context.ExternalCounter.ReceivedCount -= ExternalCounterCount;
                 Context.ExternalCounter.ReceivedNow -= ExternalCounterNow;
-
-                // The dilution and volume bindings are cleared only when a counter exists, because
-                // SetBindings adds them whether or not a port was found.
-                txtDilutionFactor.DataBindings.Clear();
-                txtDilutionFactor.Validating -= txtDilutionFactor_Validating;
-
-                txtInoculatedVolume.Validating -= txtInoculatedVolume_Validating;
-                txtInoculatedVolume.DataBindings.Clear();
-                lblInoculatedVolume.DataBindings.Clear();
 
                 // The counter is disposed and set to null here, so the next SetBindings searches
                 // the ports again.
@@ -232,9 +236,23 @@ namespace NewAppFG2.CustomControls
         private void txtDilutionFactor_Validating(object sender, CancelEventArgs e)
         {
 
+            // Text that is not a number is refused and the last edit undone.
+            double value;
+            try
+            {
+                value = Convert.ToDouble(((TextBox)sender).Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                ((TextBox)sender).Undo();
+                e.Cancel = true;
+                return;
+            }
+
             // Text over the maximum is set to the maximum. The second check then reads the
             // corrected text, so with Min not above Max only one message is shown.
-            if (Convert.ToDouble(((TextBox)sender).Text) > Context.DilutionFactorMax)
+            if (value > Context.DilutionFactorMax)
             {
                 MessageBox.Show
                     (Properties.Resources.ValuesOver + " " + Context.DilutionFactorMax.ToString() + " " + Properties.Resources.AreNotAllowed);
@@ -252,8 +270,20 @@ namespace NewAppFG2.CustomControls
 
         private void txtInoculatedVolume_Validating(object sender, CancelEventArgs e)
         {
+            double value;
+            try
+            {
+                value = Convert.ToDouble(((TextBox)sender).Text);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                ((TextBox)sender).Undo();
+                e.Cancel = true;
+                return;
+            }
 
-            if (Convert.ToDouble(((TextBox)sender).Text) > Context.InoculatedVolumeMax)
+            if (value > Context.InoculatedVolumeMax)
             {
                 MessageBox.Show
                     (Properties.Resources.ValuesOver + " " + Context.InoculatedVolumeMax.ToString() + " " + Properties.Resources.AreNotAllowed);
@@ -293,9 +323,9 @@ namespace NewAppFG2.CustomControls
                 // counts that arrive later are dropped here instead of opening a second dialog.
                 if (Context.ImageCaptureContext.DisableExternalCounter) { return; }
 
-                // The flag is set before the dialog opens. Cancel and a failed result clear it
-                // again. After OK it stays set, and ClearBindings clears it when the screen is
-                // left.
+                // The flag is set before the dialog opens. Cancel, a count the model view refuses
+                // and a failed result clear it again. After OK it stays set, and ClearBindings
+                // clears it when the screen is left.
                 Context.ImageCaptureContext.DisableExternalCounter = true;
 
                 // The dialog opens only when the model view accepts this value and sequence.
@@ -324,6 +354,8 @@ namespace NewAppFG2.CustomControls
                         }
                     }
                 }
+                else
+                    Context.ImageCaptureContext.DisableExternalCounter = false;
             }
             else
             {
