@@ -103,9 +103,15 @@ namespace FlashGrow20.Data
             DataTable CountSettings = storage.getDataTable("SELECT * FROM CountSettings WHERE Id=" + Id.ToString() + ";");
             DataTable LightingMode = storage.getDataTable("SELECT * FROM LightingMode where Id=(SELECT LightingMode FROM CountSettings WHERE Id=" + Id.ToString() + ");");
             DataTable ImageResolution = storage.getDataTable("SELECT * FROM ImageResolution where Id=(SELECT ImageResolution FROM CountSettings WHERE Id=" + Id.ToString() + ");");
-            // A discarded results group yields no row. Rows[0] then throws at the resultsGroup
-            // block below, so export needs an active group.
+            // A discarded results group yields no row. The group is then written blank (id 0),
+            // as MethodFiller leaves it blank when it reads such a method.
             DataTable ResultsGroup = storage.getDataTable("SELECT * FROM ResultsGroup where Id=(SELECT ResultsGroup FROM CountSettings WHERE Id=" + Id.ToString() + ") AND DiscardedTime is null;");
+            if (ResultsGroup.Rows.Count == 0)
+            {
+                DataRow blankGroup = ResultsGroup.NewRow();
+                blankGroup["Id"] = 0L;
+                ResultsGroup.Rows.Add(blankGroup);
+            }
             DataTable SpiralMode = storage.getDataTable("SELECT * FROM SpiralMode where Id=(SELECT SpiralMode FROM CountSettings WHERE Id=" + Id.ToString() + ");");
             // Rows are sorted newest first, so Rows[0] is the most recent 'BD' version. If the
             // table has no such row, the read at the DBVersion element throws.
