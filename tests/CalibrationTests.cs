@@ -24,6 +24,8 @@ public class CalibrationTests
             g.Clear(Color.FromArgb(190, 190, 190));
             if (name != "blank")
                 g.DrawEllipse(new Pen(Color.FromArgb(40, 40, 40), line), width / 2 + offXmm * pxmm - d / 2, height / 2 - offYmm * pxmm - d / 2, d, d);
+            if (name == "dark-centre")
+                g.FillEllipse(new SolidBrush(Color.FromArgb(40, 40, 40)), width / 2 - 15 * pxmm, height / 2 - 15 * pxmm, 30 * pxmm, 30 * pxmm);
             string path = Path.Combine(DataFolder.Path, name + ".png");
             bmp.Save(path);
             return path;
@@ -92,6 +94,10 @@ public class CalibrationTests
             Assert.InRange(PlateOperation.vs.mmCalOffX, 0.65, 0.95);
             Assert.InRange(PlateOperation.vs.mmCalOffY, -0.65, -0.35);
             Assert.Equal("Bad calibration image or results out of range.", Play(screen, Target("blank", 0, 0, 2048, 1536), "OK"));
+            Timer files = Ui.PickFile(Target("dark-centre", 0, 0), 2);
+            var dark = Assert.Throws<ApplicationException>(() => context.PlateOperation.RunCalibration());
+            files.Stop();
+            Assert.StartsWith("Transmitted light error", dark.Message);
             Ui.Call(screen, "lblDiscard_Click", null, EventArgs.Empty);
         });
     }

@@ -32,6 +32,9 @@ public class CountTests
         Assert.Equal(NewAppFG2.Properties.Resources.PlateIdentifierRequiered, refused.Message);
         Assert.False(context.PlateOperation.ResultValid);
         screen.PlateId = "P1";
+        Ui.PickFile(null);
+        screen.ButtonPlay();
+        Assert.False(context.PlateOperation.ResultValid);
         Ui.PickFile(path);
         screen.ButtonPlay();
         Assert.Equal(30, context.CountResults[0].Count);
@@ -69,6 +72,11 @@ public class CountTests
         context.MethodContext.CurrentDilutionFactor = 100;
         context.RefreshOperation(PlateOperation.PrcStep.CountResults);
         Assert.Equal(100 * result.Count / volume, context.CountResults[0].CFUml.Value, 2);
+        context.MethodContext.CurrentInoculationMode = 22;
+        context.MethodContext.CurrentInoculatedVolume = 1;
+        context.MethodContext.CurrentDilutionFactor = null;
+        context.RefreshOperation(PlateOperation.PrcStep.CountResults);
+        Assert.Equal(result.Count, context.CountResults[0].Count);
     }
 
     [Fact]

@@ -8,9 +8,10 @@ using System.Windows.Forms;
 static class Ui
 {
     /// <summary>
-    /// Answers the file dialog that the count from a file opens with the given path.
+    /// Answers the file dialog that the count from a file opens with the given path, or cancels
+    /// it when the path is null. Stopping the timer returned drops the answers not used.
     /// </summary>
-    public static void PickFile(string path, int times = 1)
+    public static Timer PickFile(string path, int times = 1)
     {
         Timer timer = new Timer { Interval = 300 };
         var seen = new System.Collections.Generic.Dictionary<Form, DateTime>();
@@ -31,12 +32,13 @@ static class Ui
                 seen.Remove(form);
                 if (--times == 0)
                     timer.Stop();
-                name.Text = path;
-                open.PerformClick();
+                name.Text = path ?? "";
+                (path == null ? controls.OfType<Button>().First(b => b.Text == "Cancel") : open).PerformClick();
                 return;
             }
         };
         timer.Start();
+        return timer;
     }
 
     /// <summary>

@@ -223,6 +223,12 @@ namespace FlashGrow20
         float pxlmmTop = topBitmap.Height / nominalHeight;
         ImageROI roi = ImageROI.Circle( topBitmap.Size, 0, 0, (float)(25.0 * pxlmmTop) );
         ColorStatistics topStatistics = new ColorStatistics( topBitmap, roi );
+        // Less than half of the region passing the saturation and darkness test leaves the
+        // averages at 0, so there are no levels to compute.
+        if (topStatistics.countedFraction == 0.0f)
+        {
+          throw new ApplicationException( "Transmitted light error: the image is too dark or too light" );
+        }
         // Intensity is the percent by which the exposure actually needed differs from the stored
         // one: tExp 0.02 s and measured 0.025 s gives (0.8 - 1) * 100 = -20.
         vs.tIntensity = (tExp / texp - 1.0f) * 100.0f;
@@ -633,9 +639,9 @@ namespace FlashGrow20
       // 11.11 is the divisor used everywhere to turn nominal exposure into a scale factor; it must
       // stay the same as in GetCaptureValues and PlateCapture, or exposures stop matching.
       float exp = vs.rNomExposure / 11.11f;
-      // This picks the reflected intensity when the top light is on, the reverse of
-      // GetCaptureValues, which uses rIntensity for top light.
-      float inten = topLight ? vs.rIntensity : vs.tIntensity;
+      // This picks the transmitted intensity when the back light is on, as GetCaptureValues does
+      // for light modes 2 and 3.
+      float inten = backLight ? vs.tIntensity : vs.rIntensity;
       float redFactor = (100.0f + inten) / 100.0f;
       float factor = exp / redFactor;
       // Divides out the correction that GetCaptureValues multiplies in, so the stored
@@ -775,8 +781,8 @@ namespace FlashGrow20
     {
       _resultValid = false;
       primaryBitmap = new Bitmap( bitmapPath );
-      PartialInitialization( Step );
-      RunCountOperation( Step );
+      PartialInitialization( PrcStep.ScaledMap );
+      RunCountOperation( PrcStep.ScaledMap );
     }
 
     public void ClearCountResults()
@@ -946,6 +952,9 @@ namespace FlashGrow20
         PlateOperation po = this;
         DateTime tTime = DateTime.Now;
         RunOperationCore( fromStep, ref po, ref prcStep );
+        // A cancelled file dialog leaves _runningCore set and no image to process.
+        if (_runningCore)
+          return;
         if (capturedView == null)
           BuildCapturedView();
         UpdateCapturedView();
@@ -1037,7 +1046,8 @@ namespace FlashGrow20
       {
         double estimVol = (double)vs.inoculatedVolume.Value * (1 - excludedFraction);
         vs[groupIdx].countVol = estimVol;
-        vs[groupIdx].cfuml = (double)context.MethodContext.CurrentMethod.dilutionFactor * count / estimVol;
+        if (context.MethodContext.CurrentMethod.dilutionFactor.HasValue)
+          vs[groupIdx].cfuml = context.MethodContext.CurrentMethod.dilutionFactor.Value * count / estimVol;
       }
     }
 
@@ -1069,7 +1079,8 @@ namespace FlashGrow20
       // For register count.  Register count.
       vs[groupIdx].colonyCount = counted;
       vs[groupIdx].countVol = (double)estimVol;
-      vs[groupIdx].cfuml = (double)context.MethodContext.CurrentDilutionFactor * counted / estimVol;
+      if (context.MethodContext.CurrentDilutionFactor.HasValue)
+        vs[groupIdx].cfuml = context.MethodContext.CurrentDilutionFactor.Value * counted / estimVol;
       // The estimate scales the count by total over counted volume; inoculatedVolume must have a
       // value here or this throws.
       vs[groupIdx].estim = (int)Math.Round( counted * vs.inoculatedVolume.Value * 1000 / volume );
