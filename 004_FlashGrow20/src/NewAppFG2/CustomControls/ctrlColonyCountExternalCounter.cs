@@ -233,22 +233,33 @@ namespace NewAppFG2.CustomControls
             Context.ExternalCounter.SendCountRequest();
         }
 
-        private void txtDilutionFactor_Validating(object sender, CancelEventArgs e)
+        /// <summary>
+        /// Reads the box as a number. Text that is not one is refused with a message, the last
+        /// edit is undone and the focus stays in the box.
+        /// </summary>
+        private static bool ReadNumber(TextBox box, CancelEventArgs e, out double value)
         {
-
-            // Text that is not a number is refused and the last edit undone.
-            double value;
             try
             {
-                value = Convert.ToDouble(((TextBox)sender).Text);
+                value = Convert.ToDouble(box.Text);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                ((TextBox)sender).Undo();
+                box.Undo();
                 e.Cancel = true;
-                return;
+                value = 0;
+                return false;
             }
+        }
+
+        private void txtDilutionFactor_Validating(object sender, CancelEventArgs e)
+        {
+
+            double value;
+            if (!ReadNumber((TextBox)sender, e, out value))
+                return;
 
             // Text over the maximum is set to the maximum. The second check then reads the
             // corrected text, so with Min not above Max only one message is shown.
@@ -271,17 +282,8 @@ namespace NewAppFG2.CustomControls
         private void txtInoculatedVolume_Validating(object sender, CancelEventArgs e)
         {
             double value;
-            try
-            {
-                value = Convert.ToDouble(((TextBox)sender).Text);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(ex.Message);
-                ((TextBox)sender).Undo();
-                e.Cancel = true;
+            if (!ReadNumber((TextBox)sender, e, out value))
                 return;
-            }
 
             if (value > Context.InoculatedVolumeMax)
             {
